@@ -1,0 +1,7 @@
+public class GlobalLogger : LoggerSingleton<GlobalLogger>
+{
+    public GlobalLogger()
+    {
+        SetLoggerName("GlobalLogger");
+    }
+}

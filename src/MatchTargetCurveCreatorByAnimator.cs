@@ -1,0 +1,6 @@
+using UnityEngine;
+using Zenmetor.Animation;
+
+public class MatchTargetCurveCreatorByAnimator : MonoBehaviour
+{
+}

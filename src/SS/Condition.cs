@@ -1,0 +1,7 @@
+namespace SS
+{
+    public abstract class Condition : Element
+    {
+        public abstract bool Succeeded();
+    }
+}

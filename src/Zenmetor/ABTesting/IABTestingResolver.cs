@@ -1,0 +1,7 @@
+namespace Zenmetor.ABTesting
+{
+	public interface IABTestingResolver
+	{
+		ABTestingResolution Resolve();
+	}
+}

@@ -1,0 +1,9 @@
+using NGUIControlsLibrary;
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class BankDot : ProgressDot<Transform>
+	{
+	}
+}

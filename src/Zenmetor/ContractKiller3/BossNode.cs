@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class BossNode : EnemyNode
+	{
+		public BossNode() {
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using Zenmetor.ContractKiller3.Game;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.UI;
+using UnityEngine;
+using Attr = Zenmetor.ContractKiller3.Game.Server.TutorialData.Step;
+
+namespace Zenmetor.ContractKiller3
+{
+    public class CheatTutorialButton : MonoBehaviour
+    {
+        public Attr Step;
+
+        private void OnClick()
+        {
+            Env.play.SetTutorialStep(Step);
+            Env.netflow.FlushOperationsQueue(() => Env.Restart());
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using Zenmetor.Localization;
+namespace Zenmetor.ContractKiller3 {
+	public class CheatsMenu: ModalDialogContent {
+
+	}
+}

@@ -1,0 +1,11 @@
+using Zenmetor.ContractKiller3.Equipment;
+using Zenmetor.ContractKiller3.Model;
+using NGUIControlsLibrary;
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class EquipmentStoreScreen : BigPlatesStoreScreen
+	{
+	}
+}

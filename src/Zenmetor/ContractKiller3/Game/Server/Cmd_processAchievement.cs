@@ -1,0 +1,57 @@
+using System;
+using zenmetor.Telbeto;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.Game.Services;
+
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+    public class Cmd_processAchievement : Cmd
+    {
+        public class Request : CmdRequest
+        {
+            public string command = "processAchievement";
+            public Parameters parameters;
+            public class Parameters : Cmd.Parameters
+            {
+                public AchievementRef.Type type;
+                public string data;
+            }
+        }
+
+        public class Response
+        {
+            public string result;
+        }
+
+        public Action<Response> OnResponse;
+
+        public Cmd_processAchievement(Request.Parameters args)
+        {
+            var request = new Request();
+            request.parameters = args;
+            BuildRequest(request);
+        }
+
+        protected override CmdFlow GetFlow()
+        {
+            return CmdFlow.Directive;
+        }
+
+        protected override Object BuildResponse(string response)
+        {
+            return Zenmetor.JSON.JSONCodec.Decode<Response>(response);
+        }
+
+        protected override void HandleResponse()
+        {
+            if (OnResponse != null)
+                OnResponse((Response)response);
+        }
+
+        protected override void HandleDefaultResponse()
+        {
+            if (OnResponse != null)
+                OnResponse(new Response() { result = "OK" });
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using Zenmetor.Localization;
+using Zenmetor.JSON;
+
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+    public class Cmd_setGameSettings : Cmd
+    {
+		public class Request : CmdRequest
+		{
+			public string command = "setGameSettings";
+			public Request.Parameters parameters;
+
+			public class Parameters : Cmd.Parameters
+			{
+				public bool musicEnabled;
+				public bool soundsEnabled;
+				public int sensivityLevel;
+				public bool notificationsEnabled;
+				public bool braggingEnabled;
+			}
+		}
+
+		public class Response
+		{
+			public string result;
+		}
+
+		public Action<Response> OnResponse;
+
+		public Cmd_setGameSettings(Request.Parameters args)
+		{
+			BuildRequest(new Request { parameters = args });
+		}
+
+		protected override CmdFlow GetFlow()
+		{
+			return CmdFlow.Directive;
+		}
+
+		protected override object BuildResponse(string response)
+		{
+			object callResult = Zenmetor.JSON.JSONCodec.Decode<Response>(response);
+			return callResult;
+		}
+
+		protected override void HandleResponse()
+		{
+			if (OnResponse != null)
+				OnResponse((Response) response);
+		}
+
+		protected override void HandleDefaultResponse()
+		{
+			if (OnResponse != null)
+				OnResponse(new Response { result = "OK" });
+		}
+    };
+}

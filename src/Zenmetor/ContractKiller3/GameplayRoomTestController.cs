@@ -1,0 +1,13 @@
+namespace Zenmetor.ContractKiller3
+{
+    using Diagnostics;
+    using UnityEngine;
+
+    public class GameplayRoomTestController : MonoBehaviour
+    {
+        private void Start()
+        {
+            Assertion.Fail("GameplayRoomTestController in release build", new object[0]);
+        }
+    }
+}

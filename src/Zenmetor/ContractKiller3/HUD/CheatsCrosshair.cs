@@ -1,0 +1,7 @@
+namespace Zenmetor.ContractKiller3.HUD
+{
+	public class CheatsCrosshair : PlayerFiringCrosshair
+	{
+
+	}
+}

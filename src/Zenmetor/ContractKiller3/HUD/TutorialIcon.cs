@@ -1,0 +1,6 @@
+namespace Zenmetor.ContractKiller3.HUD
+{
+	public class TutorialIcon : UnitPlatePart
+	{
+	}
+}

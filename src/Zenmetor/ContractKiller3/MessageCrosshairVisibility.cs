@@ -1,0 +1,20 @@
+using zenmetor.Karma;
+using zenmetor.Localization;
+using zenmetor.Platform;
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class MessageCrosshairVisibility : Message
+	{
+		public interface ISubscriber : Message.ISubscriber
+		{
+			void OnCrosshairVisibilityChanged(bool visible);
+		}
+		
+		public void Send(bool visible)
+		{
+			SendAll((Message.ISubscriber m) => (m as ISubscriber).OnCrosshairVisibilityChanged(visible));
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using zenmetor.Karma;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class MessageDialogsSetVisibility : Message
+	{
+		public interface ISubscriber : Message.ISubscriber
+		{
+			void OnDialogsSetVisibility();
+		}
+
+		public void Send()
+		{
+			SendAll((Message.ISubscriber m) => (m as ISubscriber).OnDialogsSetVisibility());
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using zenmetor.Karma;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class MessageEquipmentButtonPressed : Message
+	{
+		public interface ISubscriber : Message.ISubscriber
+		{
+			void OnEquipmentButtonPressed();
+		}
+
+		public void Send()
+		{
+			SendAll((Message.ISubscriber m) => (m as ISubscriber).OnEquipmentButtonPressed());
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.MessageBox;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class MessageUnreadMailCountChanged: Message
+	{
+		public interface ISubscriber: Message.ISubscriber
+		{
+			void OnUnreadMailCountChanged();
+		}
+		
+		public void Send()
+		{
+			SendAll(m => (m as ISubscriber).OnUnreadMailCountChanged());
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using Zenmetor.ContractKiller3.Animation;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class MessageViewTransitionAnimationEvent: Message
+	{
+		public interface ISubscriber: Message.ISubscriber
+		{
+			void OnViewTransitionAnimationEvent(ViewTransitionEvents animationEvent);
+		}
+		
+		public void Send(ViewTransitionEvents animationEvent)
+		{
+			SendAll(m => (m as ISubscriber).OnViewTransitionAnimationEvent(animationEvent));
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+    public class BaseParameterRef : EntityRef, ILocRef
+    {
+        public string lid { get; set; }
+    }
+}

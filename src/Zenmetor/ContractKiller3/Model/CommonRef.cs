@@ -1,0 +1,7 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+    public class CommonRef : EntityRef
+    {
+        public string value;
+    }
+}

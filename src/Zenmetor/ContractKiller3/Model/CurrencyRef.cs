@@ -1,0 +1,4 @@
+namespace Zenmetor.ContractKiller3.Model {
+  public class CurrencyRef : EntityRef, IAlwaysAddableRef {
+  }
+}

@@ -1,0 +1,7 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	public class EarlyUnlockItemRef : EntityRef
+	{
+		public string	chapter_id { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	public class SentryGunAppearanceRef : EntityRef
+	{
+		public string enemy_appearance_tag;
+		public string navmesh_id;
+		public string prefab_id;
+	}
+}

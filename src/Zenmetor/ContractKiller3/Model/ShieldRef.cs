@@ -1,0 +1,6 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+    public class ShieldRef : WatchdogRef, IAlwaysAddableRef
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+	public class WatchdogRef : EntityRef
+	{
+		public float	duration;
+	}
+}

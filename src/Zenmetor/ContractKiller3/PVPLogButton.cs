@@ -1,0 +1,4 @@
+namespace Zenmetor.ContractKiller3 {
+	public class PVPLogButton : ModalDialogContent {
+	}
+}

@@ -1,0 +1,7 @@
+using Zenmetor.Localization;
+using UnityEngine;
+namespace Zenmetor.ContractKiller3 {
+	public class PVPLogDialog : ModalDialogContent {
+		
+	}
+}

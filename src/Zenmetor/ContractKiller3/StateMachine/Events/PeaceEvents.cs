@@ -1,0 +1,4 @@
+namespace Zenmetor.ContractKiller3.StateMachine.Events {
+  class PeaceNodeProcessed : BaseEvent<PeaceNodeProcessed> { };
+  class PeaceNodeArrival : BaseEvent<PeaceNodeArrival> { };
+}

@@ -1,0 +1,9 @@
+namespace Zenmetor.ContractKiller3
+{
+	using UnityEngine;
+
+	public class UnitNodesSet : MonoBehaviour
+	{
+		
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zenmetor.UIAnimation
+{
+	public class CompactAttribute : PropertyAttribute
+	{
+		
+	}
+}
