@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.Animation;
 
 public class MatchTargetCurveCreatorByAnimator : MonoBehaviour
 {

@@ -1,6 +1,3 @@
-using Zenmetor.Compatibility.Device;
-using Zenmetor.Diagnostics;
-using Zenmetor.Json;
 
 namespace Services
 {

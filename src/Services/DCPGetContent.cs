@@ -4,14 +4,10 @@ using System.IO;
 using AJavaTools;
 using UnityEngine;
 using Zenmetor.ABTesting;
-using Zenmetor.Analytics;
-using Zenmetor.Broadcasting;
 using Zenmetor.ContractKiller3;
 using Zenmetor.DynamicContentPipeline;
 using Zenmetor.DynamicContentPipeline.CustomConfigs;
 using Zenmetor.Localization;
-using zenmetor.Localization;
-using zenmetor.Security.Encryption;
 using DLC.SuperPack;
 
 namespace Services

@@ -10,8 +10,6 @@ using Zenmetor.DynamicContentPipeline;
 using Zenmetor.DynamicContentPipeline.CustomConfigs;
 using Zenmetor.JSON;
 using Zenmetor.Localization;
-using zenmetor.Localization;
-using Zenmetor.Services;
 using zenmetor.Telbeto;
 
 

@@ -1,5 +1,4 @@
 using System;
-using Zenmetor.DebugSupport;
 using Zenmetor.ContractKiller3.Model;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3;

@@ -2,12 +2,8 @@ using System;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.PVPCore;
-using Zenmetor.ActionLib;
 using System.Linq;
 using Zenmetor.ContractKiller3.Utils;
-using Zenmetor.ServicesLib;
-using SWSoundLabels;
 
 namespace Services
 {

@@ -1,4 +1,3 @@
-using Zenmetor.Analytics;
 
 namespace Services
 {

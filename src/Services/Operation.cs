@@ -2,7 +2,6 @@ namespace Services
 {
     using System;
     using Zenmetor.ContractKiller3;
-    using p2db = Zenmetor.ContractKiller3.Model.AbilityWeapon;
     using Plugins.PiratesToolBox;
     using UnityEngine;
     using zenmetor.Telbeto;

@@ -3,7 +3,6 @@ namespace Services
 using System;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using p2db = Zenmetor.ContractKiller3.Model.AbilityWeapon;
 using Plugins.PiratesToolBox;
 using UnityEngine;
 using zenmetor.Telbeto;

@@ -3,7 +3,6 @@ using System.IO;
 
 using Zenmetor;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Reference;
 
 namespace Services
 {

@@ -1,7 +1,6 @@
 namespace Services
 {
     using Zenmetor.ContractKiller3;
-    using p2db = Zenmetor.ContractKiller3.Model.AbilityWeapon;
     using Plugins.PiratesToolBox;
     using Zenmetor.ContractKiller3.Model;
     using Zenmetor.ContractKiller3.Game.Server;

@@ -4,12 +4,9 @@ using zenmetor.Telbeto;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.ContractKiller3.Server;
 using UnityEngine;
 
 using OperationSet = System.Collections.Generic.List<Services.Operation>;
-using OperationList = Services.OperationList;
-using CGSMessage = Services.CGSMessage;
 
 namespace Services
 {	

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.ActionLib;
 using Zenmetor.Localization;
-using Zenmetor.PVPCore;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Utils;
 using Zenmetor.DynamicContentPipeline;
-using Zenmetor.ServicesLib;
-using SWSoundLabels;
 using UnityEngine;
 
 namespace Services

@@ -1,6 +1,5 @@
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Utilities.Log;
 using System;
 using Zenmetor.JSON;
 using UnityEngine;

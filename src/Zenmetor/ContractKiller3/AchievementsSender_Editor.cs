@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Utilities.Log;
 
 namespace Zenmetor.ContractKiller3
 {

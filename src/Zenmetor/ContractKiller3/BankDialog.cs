@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using Zenmetor.Analytics;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.Gameplay;
 using Zenmetor.IAP;
 using Zenmetor.UIAnimation;
 using NGUIControlsLibrary;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using zenmetor.Telbeto;
-using Zenmetor.ActionSquad;
 using Zenmetor.JSON;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;

@@ -1,7 +1,6 @@
 using System;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
-using LocalTimeKeeping;
 using UnityEngine;
 using Zenmetor.UIAnimation.Interpolators;
 

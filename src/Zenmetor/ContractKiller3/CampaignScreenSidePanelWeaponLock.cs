@@ -4,7 +4,6 @@ using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
 using UnityEngine;
 using Zenmetor.UIAnimation.Interpolators;
-using ItemStats;
 
 namespace Zenmetor.ContractKiller3
 {

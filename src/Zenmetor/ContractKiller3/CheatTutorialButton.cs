@@ -1,6 +1,5 @@
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.ContractKiller3.UI;
 using UnityEngine;
 using Attr = Zenmetor.ContractKiller3.Game.Server.TutorialData.Step;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Jigl;
 using Zenmetor.Destructible;
 using Zenmetor.ContractKiller3.Model;
 

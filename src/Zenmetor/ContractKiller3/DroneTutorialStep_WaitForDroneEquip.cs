@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 
 using Zenmetor.ContractKiller3.Game.Server;
-using StoreScreenControllers;
 using Zenmetor.UIAnimation;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Services=Zenmetor.ContractKiller3.Services;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenmetor.Destructible;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.MiniGame;
 using Zenmetor.SoundManager;
 
 namespace Zenmetor.ContractKiller3

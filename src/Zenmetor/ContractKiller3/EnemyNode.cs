@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace Zenmetor.ContractKiller3
 {
-	using IdleNodes;
-	using KnowledgeGeneAPI.Sensors;
 
 	public class EnemyNode : UnitNode, IOccupiedNode, ISpawnNode
 	{

@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.Equipment;
 using Zenmetor.ContractKiller3.Model;
 using NGUIControlsLibrary;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.Debugging;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3;
 using Zenmetor.UIAnimation;

@@ -1,13 +1,10 @@
 namespace Zenmetor.ContractKiller3
 {
     using AJavaTools;
-    using Diagnostics;
-    using Zenmetor.ContractKiller3.Achievements;
     using Zenmetor.ContractKiller3.Analytics;
     using Zenmetor.ContractKiller3.Game.Server;
     using Zenmetor.ContractKiller3.Inventory;
     using Zenmetor.ContractKiller3.Model;
-    using Zenmetor.ContractKiller3.Services.Tutorial;
     using Zenmetor.Destructible;
     using Zenmetor.GameplayUtils;
     using System;

@@ -1,6 +1,5 @@
 namespace Zenmetor.ContractKiller3
 {
-    using Diagnostics;
     using UnityEngine;
 
     public class GameplayRoomTestController : MonoBehaviour

@@ -1,6 +1,5 @@
 namespace Zenmetor.ContractKiller3
 {
-    using Diagnostics;
     using Zenmetor.ContractKiller3.Model;
     using Zenmetor.SoundManager;
     using System;

@@ -1,4 +1,3 @@
-using Zenmetor.Scope;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

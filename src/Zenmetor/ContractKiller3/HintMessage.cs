@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.GLUI3;
 using Zenmetor.Localization;
 
 

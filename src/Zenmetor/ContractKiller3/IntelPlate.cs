@@ -3,7 +3,6 @@ using System.Linq;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
-using Zenmetor.GLUI3;
 using UnityEngine;
 using Zenmetor.UIAnimation;
 using Zenmetor.UIAnimation.Interpolators;

@@ -1,6 +1,3 @@
-using zenmetor.Karma;
-using zenmetor.Localization;
-using zenmetor.Platform;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

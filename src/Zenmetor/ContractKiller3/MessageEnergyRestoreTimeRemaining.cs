@@ -1,4 +1,3 @@
-using zenmetor.Karma;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

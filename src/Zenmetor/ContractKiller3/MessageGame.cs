@@ -1,5 +1,4 @@
 using System;
-using zenmetor.Karma;
 
 namespace Zenmetor.ContractKiller3
 {

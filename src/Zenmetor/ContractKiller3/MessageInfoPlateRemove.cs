@@ -1,4 +1,3 @@
-using zenmetor.Karma;
 using UnityEngine;
 using Zenmetor.ContractKiller3.HUD;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using zenmetor.Telbeto;
-using zenmetor.Karma;
 
 namespace Zenmetor.ContractKiller3
 {

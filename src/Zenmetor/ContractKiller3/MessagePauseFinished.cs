@@ -1,4 +1,3 @@
-using zenmetor.Karma;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,4 +1,3 @@
-using zenmetor.Karma;
 using Zenmetor.ContractKiller3.Model;
 
 namespace Zenmetor.ContractKiller3

@@ -1,5 +1,4 @@
 using Zenmetor;
-using Zenmetor.Dev;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenmetor.ContractKiller3.HUD;
-using Zenmetor.ContractKiller3.Player;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,5 +1,4 @@
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.MessageBox;
 
 namespace Zenmetor.ContractKiller3
 {

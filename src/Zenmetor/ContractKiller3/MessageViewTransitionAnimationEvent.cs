@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.Animation;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
-using Zenmetor.GLUI3;
 
 namespace Zenmetor.ContractKiller3
 {

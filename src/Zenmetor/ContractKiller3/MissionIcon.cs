@@ -4,7 +4,6 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
 using Zenmetor.Localization;
-using Zenmetor.GLUI3;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -2,7 +2,6 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 using UnityEngine;
 using Zenmetor.Localization;
-using Zenmetor.ContractKiller3.Game.Client;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.Env;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.JSON;

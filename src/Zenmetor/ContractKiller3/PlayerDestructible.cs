@@ -3,7 +3,6 @@ using System;
 namespace Zenmetor.ContractKiller3
 {
 	using UnityEngine;
-	using Zenmetor.Components;
 	using Zenmetor.Destructible;
 	using Zenmetor.ContractKiller3.Model;
 	using Zenmetor.ContractKiller3.AI.Humanoid;

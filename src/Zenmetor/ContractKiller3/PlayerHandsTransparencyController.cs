@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenmetor.ExternalUtils;
 using UnityEngine;
 using UnityEngine.Rendering;
 

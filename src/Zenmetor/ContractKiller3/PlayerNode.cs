@@ -6,7 +6,6 @@ namespace Zenmetor.ContractKiller3
 {
 	using AI;
 	using AI.Humanoid;
-	using KnowledgeGeneAPI;
 
 	public class PlayerNode : UnitNode
 	{

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.Animation;
 using Zenmetor.CharacterActor;
 using UnityEngine;
 using Zenmetor.SoundManager;

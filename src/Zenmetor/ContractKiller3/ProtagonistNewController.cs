@@ -1,6 +1,4 @@
 using System;
-using Zenmetor.Animation;
-using Zenmetor.Scripting;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

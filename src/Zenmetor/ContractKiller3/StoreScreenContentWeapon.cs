@@ -5,7 +5,6 @@ using Action = System.Action;
 
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.UI;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenmetor.Analytics;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.Game.Contracts;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

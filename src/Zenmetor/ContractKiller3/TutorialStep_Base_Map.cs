@@ -1,4 +1,3 @@
-using Services = Zenmetor.ContractKiller3.Services;
 
 namespace Zenmetor.ContractKiller3
 {

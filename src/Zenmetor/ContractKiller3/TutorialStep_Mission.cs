@@ -1,6 +1,5 @@
 namespace Zenmetor.ContractKiller3 {
     using Game.Server;
-    using Game.Tutorial;
 
     public class TutorialStep_Mission : TutorialStep, LevelLoadedMessage.ISubscriber, Message.ISubscriber, TutorialHUDStartedMessage.ISubscriber {
         private readonly string _missionId;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Zenmetor.Actor;
 using Zenmetor.Destructible;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.Properties;
 
 namespace Zenmetor.ContractKiller3
 {

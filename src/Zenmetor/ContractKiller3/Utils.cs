@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Zenmetor.WASP;
 using Zenmetor.Actor;
 using Zenmetor.Destructible;
 using System.Collections.Generic;

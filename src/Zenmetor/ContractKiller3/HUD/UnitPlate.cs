@@ -6,7 +6,6 @@ using UnityEngine;
 namespace Zenmetor.ContractKiller3.HUD
 {
 	using Actor;
-	using HUD.Model;
 	using Model;
 
 	[RequireComponent(typeof (HUDElementVisibility))]

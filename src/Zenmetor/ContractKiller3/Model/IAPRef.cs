@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.IOC;
 
 namespace Zenmetor.ContractKiller3.Model {
   public class IAPRef : EntityRef, IOverridableRef {

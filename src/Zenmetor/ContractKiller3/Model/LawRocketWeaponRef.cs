@@ -1,6 +1,5 @@
 #region
 
-using Zenmetor.ContractKiller3.Env;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.JSON;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenmetor.ContractKiller3.Env;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.JSON;
 using JetBrains.Annotations;

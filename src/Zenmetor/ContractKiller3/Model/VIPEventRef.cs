@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenmetor.ContractKiller3.Env;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.JSON;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Zenmetor.Receivings;
 
 namespace Zenmetor.ContractKiller3.AI.Humanoid
 {

@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
-using Zenmetor.CGS.API.Models;
-using Zenmetor.ContractKiller3.Env;
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.MHF;
 using Zenmetor.JSON;
-using Zenmetor.Timer;
 using UnityEngine;
 using zenmetor.Telbeto;
 

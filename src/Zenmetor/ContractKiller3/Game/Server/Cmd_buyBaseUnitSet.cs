@@ -1,5 +1,4 @@
 using System;
-using Zenmetor.CGS.API.Models;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.JSON;
 

@@ -1,6 +1,5 @@
 using System;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.CGS.API.Models;
 using Zenmetor.JSON;
 
 namespace Zenmetor.ContractKiller3.Game.Server

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Game.Services;
 using zenmetor.Telbeto;
 
 namespace Zenmetor.ContractKiller3.Game.Server

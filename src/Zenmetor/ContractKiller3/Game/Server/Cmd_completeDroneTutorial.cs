@@ -1,5 +1,4 @@
 using System;
-using DurableDataStorageLibrary;
 using Zenmetor.ContractKiller3.Model;
 using zenmetor.Telbeto;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Game.Services;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {

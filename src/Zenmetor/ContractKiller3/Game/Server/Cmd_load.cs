@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Game.Services;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {

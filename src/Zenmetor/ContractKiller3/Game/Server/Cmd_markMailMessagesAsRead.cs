@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DurableDataStorageLibrary;
 using Zenmetor.ContractKiller3.Model;
 using zenmetor.Telbeto;
 

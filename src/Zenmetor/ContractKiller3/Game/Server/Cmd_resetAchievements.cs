@@ -1,6 +1,5 @@
 using System;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Game.Services;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {

@@ -1,7 +1,6 @@
 using System;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Game.Services;
 
 namespace Zenmetor.ContractKiller3.Game.Server
 {

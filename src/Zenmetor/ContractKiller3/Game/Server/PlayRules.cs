@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-using Zenmetor.ContractKiller3.TuningProperty;
 
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Analytics;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Zenmetor.ContractKiller3.Specific.Tutorial;
 using Zenmetor.ContractKiller3.StateMachine;
 using Zenmetor.ContractKiller3.StateMachine.Events;
-using Zenmetor.ContractKiller3.StateMachine.Events.Node;
 using UnityEngine;
 using Zenmetor.ContractKiller3.AI.Humanoid;
 using Zenmetor.ContractKiller3.AI;

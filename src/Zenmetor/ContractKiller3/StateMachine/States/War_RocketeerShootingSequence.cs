@@ -4,7 +4,6 @@ using Zenmetor.ContractKiller3.AI.Humanoid;
 using Zenmetor.ContractKiller3.StateMachine.Events;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Logger = Zenmetor.ContractKiller3.Logger;
 
 namespace Zenmetor.ContractKiller3.StateMachine.States
 {
