@@ -139,7 +139,7 @@ public static class Env
         Env.cgs = ((!Env.flags.Has(EnvFlags.UsesOfflineProxy)) ? Env.StartupService<CGS>() : Env.StartupService<CGSOffline>());
         Env.sessionWriter = Env.StartupService<Assets.Scripts.Services.Network.SessionWriter>();
         Env.play = Env.StartupService<Play>();
-        Env.realTime = Env.StartupService<RealTime>();
+        Env.realTime = Env.StartupService<Services.RealTime>();
         Env.serverTime = Env.StartupService<ServerTime>();
         Env.overrides = Env.StartupService<Overrides>();
         Env.events = Env.StartupService<Events>();

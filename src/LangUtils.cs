@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class LangUtils
 {
-	public static void InvokeEvent(Action del)
+	public static void InvokeEvent(this Action del)
 	{
 		if (del != null)
 		{
@@ -13,7 +13,7 @@ public static class LangUtils
 		}
 	}
 
-	public static void InvokeEvent<T>(Action<T> del, T param)
+	public static void InvokeEvent<T>(this Action<T> del, T param)
 	{
 		if (del != null)
 		{
@@ -21,7 +21,7 @@ public static class LangUtils
 		}
 	}
 
-	public static void InvokeEvent<T1, T2>(Action<T1, T2> del, T1 param1, T2 param2)
+	public static void InvokeEvent<T1, T2>(this Action<T1, T2> del, T1 param1, T2 param2)
 	{
 		if (del != null)
 		{
@@ -29,7 +29,7 @@ public static class LangUtils
 		}
 	}
 
-	public static void InvokeEvent<T1, T2, T3>(Action<T1, T2, T3> del, T1 param1, T2 param2, T3 param3)
+	public static void InvokeEvent<T1, T2, T3>(this Action<T1, T2, T3> del, T1 param1, T2 param2, T3 param3)
 	{
 		if (del != null)
 		{
@@ -37,7 +37,7 @@ public static class LangUtils
 		}
 	}
 
-	public static void InvokeEvent<T1, T2, T3, T4>(Action<T1, T2, T3, T4> del, T1 param1, T2 param2, T3 param3, T4 param4)
+	public static void InvokeEvent<T1, T2, T3, T4>(this Action<T1, T2, T3, T4> del, T1 param1, T2 param2, T3 param3, T4 param4)
 	{
 		if (del != null)
 		{
@@ -191,7 +191,7 @@ public static class LangUtils
 	}
 
 	/// <summary>For konPName = Normal Collector return NC</summary>
-	public static string AsAbbreviature(string s)
+	public static string AsAbbreviature(this string s)
 	{
 		if (string.IsNullOrEmpty(s))
 		{

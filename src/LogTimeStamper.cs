@@ -1,5 +1,5 @@
 using System;
-using Logging;
+using static Logging;
 
 public class LogTimeStamper : IFormatter
 {

@@ -51,7 +51,7 @@ public class TweenLabelOutline : UITweener
         }
     }
 
-    static public TweenLabelOutline Begin(GameObject go, float duration, Vector2 to, Color effectColor, Color? labelColor)
+    static public TweenLabelOutline Begin(GameObject go, float duration, Vector2 to, Color effectColor, Color? labelColor = null)
     {
 	    TweenLabelOutline comp = UITweener.Begin<TweenLabelOutline>(go, duration);
 	    comp.to = to;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Zenmetor.DynamicContentPipeline;
-using Zenmetor.DynamicContentPipeline.DynamicContent;
+using static Zenmetor.DynamicContentPipeline.DynamicContent;
 
 namespace DLC
 {

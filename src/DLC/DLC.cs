@@ -65,7 +65,7 @@ namespace DLC
 
             foreach (IAssetBundlePack newPack in newPacks)
             {
-                if (oldPacks.ContainsKey(newPack.id) && oldPacks[newPack.id].status != AssetBundlePack.Status.None && string.Equals(oldPacks[newPack.id].data.url, newPack.data.url))
+                if (oldPacks.ContainsKey(newPack.id) && oldPacks[newPack.id].status != AssetBundlePack.Status.Unknown && string.Equals(oldPacks[newPack.id].data.url, newPack.data.url))
                 {
                     _packs[newPack.id] = oldPacks[newPack.id];
                 }
@@ -97,7 +97,7 @@ namespace DLC
 
             foreach (var pack in _packs.Values)
             {
-                if (pack.status == AssetBundlePack.Status.None)
+                if (pack.status == AssetBundlePack.Status.Unknown)
                 {
                     Logger.Info("CheckStatusFor " + pack.id);
 

@@ -6,7 +6,7 @@ using UnityEngine;
 using Zenmetor.ABTesting;
 using Zenmetor.ContractKiller3;
 using Zenmetor.DynamicContentPipeline;
-using Zenmetor.DynamicContentPipeline.CustomConfigs;
+using static Zenmetor.DynamicContentPipeline.CustomConfigs;
 using Zenmetor.Localization;
 using DLC.SuperPack;
 

@@ -3,7 +3,6 @@ namespace Services {
 	using System;
 	using Zenmetor;
 	using Zenmetor.Localization;
-	using Zenmetor.Plugins.AReporter;
 	using Zenmetor.ContractKiller3;
 	using Zenmetor.DynamicContentPipeline;
 	using UnityEngine;

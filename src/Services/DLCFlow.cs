@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Services;
 using DLC;
-using Zenmetor.AssetBundles.IndexInfo;
+using static Zenmetor.AssetBundles.IndexInfo;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 

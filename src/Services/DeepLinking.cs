@@ -2,7 +2,7 @@ using System;
 using Zenmetor.ContractKiller3.Model;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3;
-using Logging;
+using static Logging;
 
 namespace Services
 {

@@ -2,7 +2,7 @@ using System;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Message;
+using static Zenmetor.ContractKiller3.Message;
 using Services;
 
 namespace Services

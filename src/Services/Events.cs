@@ -6,6 +6,7 @@ using zenmetor.Telbeto;
 using Zenmetor.JSON;
 using System.Collections.Generic;
 using UnityEngine;
+using Model = Zenmetor.ContractKiller3.Model;
 
 namespace Services
 {

@@ -7,7 +7,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.JSON;
-using Zenmetor.ContractKiller3.Message;
+using static Zenmetor.ContractKiller3.Message;
 
 namespace Services
 {
@@ -33,13 +33,13 @@ namespace Services
 		{
 			base.StartUp();
 			GameMessenger.Get<MessageUnreadMailCountChanged>().Subscribe(this);
-			Telbeto.Instance.AddMailMessageCallback(OnTelbetoMailMessage);
+			zenmetor.Telbeto.Telbeto.Instance.AddMailMessageCallback(OnTelbetoMailMessage);
 		}
 		
 		public override void ShutDown()
 		{
 			GameMessenger.UnsubscribeFromAll(this);
-			Telbeto.Instance.RemoveMailMessageCallback(OnTelbetoMailMessage);
+			zenmetor.Telbeto.Telbeto.Instance.RemoveMailMessageCallback(OnTelbetoMailMessage);
 			
 			base.ShutDown();
 		}

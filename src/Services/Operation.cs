@@ -2,7 +2,6 @@ namespace Services
 {
     using System;
     using Zenmetor.ContractKiller3;
-    using Plugins.PiratesToolBox;
     using UnityEngine;
     using zenmetor.Telbeto;
 

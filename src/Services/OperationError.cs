@@ -3,7 +3,6 @@ namespace Services
 using System;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using Plugins.PiratesToolBox;
 using UnityEngine;
 using zenmetor.Telbeto;
 
@@ -207,12 +206,12 @@ internal class AuthenticationAttempt : GameAction
         }
         else
         {
-            Logger.Info("CK3 TELBETO: SUCCESSED AUTHENTICATION ATTEMPT. Player ID: {0}", Telbeto.Instance.playerInfo.playerId);
+            Logger.Info("CK3 TELBETO: SUCCESSED AUTHENTICATION ATTEMPT. Player ID: {0}", zenmetor.Telbeto.Telbeto.Instance.playerInfo.playerId);
             LangUtils.InvokeEvent(onAuthenticaionAttemptSuccess);
-            ADebug.Log("DDD: TelbeTo signed in as Player ID: " + Telbeto.Instance.playerInfo.playerId + " on " + Env.ids.telbeToEndPoint.ToString().ToUpper());
+            ADebug.Log("DDD: TelbeTo signed in as Player ID: " + zenmetor.Telbeto.Telbeto.Instance.playerInfo.playerId + " on " + Env.ids.telbeToEndPoint.ToString().ToUpper());
             AAds_Wrapper.Instance.AAdsInitWithUserId();
 			ACS_Wrapper.Instance.SetUserID();
-            GWH_Wrapper.Init(Telbeto.Instance.playerInfo.playerId);
+            GWH_Wrapper.Init(zenmetor.Telbeto.Telbeto.Instance.playerInfo.playerId);
             Finish();
         }
     }

@@ -813,7 +813,7 @@ namespace Services
 			if (item is MysteryBoxRef || item is ItemPackRef) return null;
 
 			PVPEventRef eventRef = null;
-			var events = Services.Env.leaderboards.GetCurrentEventsRefs();
+			var events = Env.leaderboards.GetCurrentEventsRefs();
 			if (events.Count > 0)
 			{
 				foreach (var epic in events)
@@ -1203,7 +1203,7 @@ namespace Services
 			}
 		}
 
-		public void ShowInsufficiencyOf(CountableItem.Type currency, bool findingOpponent)
+		public void ShowInsufficiencyOf(CountableItem.Type currency, bool findingOpponent = false)
 		{
 			if (currency == CountableItem.Type.tc)
 			{
@@ -1907,7 +1907,7 @@ namespace Services
 			},
 			response =>
 			{
-				if (response.result == Cmd_changeNickname.Response.Result.Accepted)
+				if (response.result == Cmd_changeNickname.Response.Code.OK)
 				{
 					rules.ChangeNickname(nickname);
 				}
@@ -1929,7 +1929,7 @@ namespace Services
 				this, true);
 		}
 
-		public void AddPartnerCurrencyFrom(IEnumerable<MailMessage> messages)
+		public void AddPartnerCurrencyFrom(IEnumerable<zenmetor.Telbeto.MailMessage> messages)
 		{
 			int amount = 0;
 			var idsForMarkAsRead = new List<string>();
@@ -1957,7 +1957,7 @@ namespace Services
 			});
 		}
 
-		public void AddRewardFrom(IEnumerable<MailMessage> messages)
+		public void AddRewardFrom(IEnumerable<zenmetor.Telbeto.MailMessage> messages)
 		{
 			var activeCVADialog = CVAOfferDialog.GetActiveWaitDialog();
 			if (activeCVADialog != null)

@@ -1,7 +1,6 @@
 namespace Services
 {
     using Zenmetor.ContractKiller3;
-    using Plugins.PiratesToolBox;
     using Zenmetor.ContractKiller3.Model;
     using Zenmetor.ContractKiller3.Game.Server;
 

@@ -2,7 +2,7 @@ namespace Services
 {
 	using System.Collections.Generic;
 	using Zenmetor.ContractKiller3;
-	using Zenmetor.ContractKiller3.Message;
+	using static Zenmetor.ContractKiller3.Message;
 	using Zenmetor.ContractKiller3.Model;
 
 	public class Player : Service, ISubscriber, MessageWeaponUpgradeBought.ISubscriber

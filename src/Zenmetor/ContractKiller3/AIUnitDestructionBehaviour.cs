@@ -1,4 +1,3 @@
-using Zenmetor.ContractKiller3.Analytics;
 
 using UnityEngine;
 

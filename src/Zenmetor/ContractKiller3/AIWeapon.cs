@@ -83,7 +83,7 @@ namespace Zenmetor.ContractKiller3
             MakeShot(target - firingPosition, damageMultiplier);
         }
 
-        public void MakeStraightShot(float damageMultiplier)
+        public void MakeStraightShot(float damageMultiplier = 1f)
         {
             MakeShot(transform.forward, damageMultiplier);
         }

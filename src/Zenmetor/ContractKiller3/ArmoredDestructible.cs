@@ -1,4 +1,5 @@
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Destructible;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -34,7 +34,7 @@ namespace Zenmetor.ContractKiller3
 
 		public static BankDialog Create()
 		{
-			Env.gameAnalytics.IAPS__ADD_CURRENCY_BTN_CLICKED(new IAPContext());
+			Env.gameAnalytics.IAPS__ADD_CURRENCY_BTN_CLICKED(new Analytics.IAPContext());
 			BankDialog content = ModalDialog.CreateFrom(RESOURCE_PATH) as BankDialog;
 			content.Init();
             content.OnTryValidateIAPs();

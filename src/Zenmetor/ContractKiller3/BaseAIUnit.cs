@@ -446,7 +446,7 @@ namespace Zenmetor.ContractKiller3
 
     public void OnFinalSequence(MessageFinalSequence.Type messageType)
     {
-      if (messageType == MessageFinalSequence.Type.FirstFloor && _stateMachine != null)
+      if (messageType == MessageFinalSequence.Type.Started && _stateMachine != null)
       {
         _stateMachine.TriggerEvent(FinalSequenceStared.Instance);
       }

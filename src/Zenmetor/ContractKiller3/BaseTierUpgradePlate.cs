@@ -1,6 +1,6 @@
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -5,6 +5,7 @@ using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
 using NGUIControlsLibrary;
 using UnityEngine;
+using Zenmetor.ContractKiller3.GUI;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -66,7 +66,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnFinalSequence(MessageFinalSequence.Type type)
         {
-            if(type == MessageFinalSequence.Type.MemberEnteringPodium)
+            if(type == MessageFinalSequence.Type.Started)
             {
                 _synchWithWorldCamera = true;
             }

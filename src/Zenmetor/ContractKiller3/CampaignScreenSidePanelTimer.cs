@@ -2,7 +2,7 @@ using System;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
 using UnityEngine;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 
 namespace Zenmetor.ContractKiller3
 {

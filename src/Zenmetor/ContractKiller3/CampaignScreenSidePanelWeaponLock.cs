@@ -3,7 +3,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
 using UnityEngine;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 
 namespace Zenmetor.ContractKiller3
 {

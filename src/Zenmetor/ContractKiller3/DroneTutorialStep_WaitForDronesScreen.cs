@@ -4,6 +4,7 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Debug = UnityEngine.Debug;
 using Zenmetor.UIAnimation;
 using UnityEngine;
+using Zenmetor.ContractKiller3.GUI;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -98,7 +98,7 @@ namespace Zenmetor.ContractKiller3
 
 		public void OnScriptMessage (MessageScript.Type messageType)
 		{
-			if (messageType == MessageScript.Type.ValueActivated && GameplayController.CurrentRoom.IsSniper)
+			if (messageType == MessageScript.Type.WaveSpawned && GameplayController.CurrentRoom.IsSniper)
 			{
 				foreach (var explosive in GameplayController.CurrentRoom.UnitController.Explosives)
 					TagIfInSet (explosive);

@@ -33,7 +33,7 @@ namespace Zenmetor.ContractKiller3
             }
         }
 
-        public void Fade(Action onFinish, bool direction, float fadeTime)
+        public void Fade(Action onFinish, bool direction, float fadeTime = 0.5f)
         {
             if (_fadeToBlackOnHUD != null)
             {

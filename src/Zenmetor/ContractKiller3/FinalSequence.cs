@@ -51,7 +51,7 @@ namespace Zenmetor.ContractKiller3
 
 		public void OnTouch(MessageTouch.Type inputType, Vector2 screenPos)
 		{
-			if (inputType == MessageTouch.Type.END_TOUCH)
+			if (inputType == MessageTouch.Type.Released)
 			{
 				if (_started && _finished == false && _timeFromStart > SKIP_TIME)
 				{

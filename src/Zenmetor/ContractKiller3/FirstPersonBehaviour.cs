@@ -65,7 +65,7 @@ namespace Zenmetor.ContractKiller3 {
         }
 
         public void OnFinalSequence(MessageFinalSequence.Type type) {
-            if(type == MessageFinalSequence.Type.Pre) {
+            if(type == MessageFinalSequence.Type.Started) {
                 SetHandsActive(false);
             }
         }

@@ -124,14 +124,4 @@ namespace Zenmetor.ContractKiller3
 		UnitNode TargetNode { get; }
 		void PlaceOnNode(UnitNode node);
 	}
-
-	public interface INodeSetSelector
-	{
-		UnitNodesSet SelectNodeSet(GameObject room);
-	}
-
-	public interface INodeSpecification
-	{
-		bool IsSatisfied(UnitNode node);
-	}
 }

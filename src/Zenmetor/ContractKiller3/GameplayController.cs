@@ -1,7 +1,7 @@
 namespace Zenmetor.ContractKiller3
 {
     using AJavaTools;
-    using Zenmetor.ContractKiller3.Analytics;
+    using Analytics;
     using Zenmetor.ContractKiller3.Game.Server;
     using Zenmetor.ContractKiller3.Inventory;
     using Zenmetor.ContractKiller3.Model;

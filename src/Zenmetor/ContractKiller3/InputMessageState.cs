@@ -3,7 +3,7 @@ namespace Zenmetor.ContractKiller3
 	using System; 
 	using System.Collections.Generic; 
 	using UnityEngine;
-	using Message;
+	using static Message;
 
 
 	public class InputMessageState : MonoBehaviour, ISubscriber, MessageInput.ISubscriber

@@ -5,7 +5,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using UnityEngine;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 
 namespace Zenmetor.ContractKiller3
 {

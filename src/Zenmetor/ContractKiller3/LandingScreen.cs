@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
-using Zenmetor.Plugins.AChartboost;
 using Zenmetor.Plugins.AInAppPurchase;
-using Zenmetor.Plugins.ASocial.Android;
-using Zenmetor.Plugins.AVideoAds;
-using Zenmetor.Plugins.AnAnalytics;
 using Zenmetor.SoundManager;
 using Zenmetor.UIAnimation;
 using NGUIControlsLibrary;
 using UnityEngine;
+using Zenmetor.ContractKiller3.GUI;
 
 namespace Zenmetor.ContractKiller3
 {
@@ -393,7 +390,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnTestReceiveMail()
         {
-            MailOffline.TestReceiveMessage();
+            Services.MailOffline.TestReceiveMessage();
         }
 
         public void OnChangeNickname()

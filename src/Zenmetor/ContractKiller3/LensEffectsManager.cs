@@ -18,7 +18,7 @@ namespace Zenmetor.ContractKiller3
             }
 
             List<GameObject> effectsPrefab = new List<GameObject>();
-            Light[] lensLights = gameObject.GetComponent<Room>().LensLights;
+            var lensLights = gameObject.GetComponent<Room>().LensLights;
             foreach (Light lensLight in lensLights)
             {
                 var le = lensLight.GetComponent<LensEffect>();

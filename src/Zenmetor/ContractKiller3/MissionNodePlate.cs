@@ -5,7 +5,7 @@ using UnityEngine;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
 using Zenmetor.SoundManager;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 using Zenmetor.Localization;
 using DLC;
 

@@ -1,5 +1,5 @@
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 
 using UnityEngine;
 

@@ -179,7 +179,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnPlayer(MessagePlayer.Type messageType)
         {
-            if (messageType == MessagePlayer.Type.Dead)
+            if (messageType == MessagePlayer.Type.Died)
             {
                 this.ResetFinalSequence();
                 PlayerFailSequence item = this._sequences.Find(sequence => sequence is PlayerFailSequence) as PlayerFailSequence;

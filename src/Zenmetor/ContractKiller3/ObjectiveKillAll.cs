@@ -79,7 +79,7 @@ namespace Zenmetor.ContractKiller3
         {
             switch (messageType)
             {
-                case MessageScript.Type.AllowObjectiveKillAll:
+                case MessageScript.Type.AllowKillAllObjective:
                     _allowObjective = true;
                     UnityEngine.Debug.Log("Trololo");
                     break;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 using Zenmetor.ContractKiller3.Model;
-using Message;
+using static Zenmetor.ContractKiller3.Message;
 
 namespace Zenmetor.ContractKiller3
 {

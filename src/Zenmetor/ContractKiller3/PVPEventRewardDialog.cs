@@ -18,7 +18,7 @@ namespace Zenmetor.ContractKiller3
 
         private Action _onClaimTapped;
 
-        public static void CreatePopupsForReward(PVPEventRewardRef rewardRef, long? rank, Action onClaimTapped)
+        public static void CreatePopupsForReward(PVPEventRewardRef rewardRef, long? rank = null, Action onClaimTapped = null)
         {
             var itemIds = rewardRef.store_item_ids.ToList();
             var weaponParts =

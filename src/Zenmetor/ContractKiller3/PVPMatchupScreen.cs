@@ -96,7 +96,7 @@ namespace Zenmetor.ContractKiller3
 			SetupPlayerPanel();
 		}
 
-		public void Setup(Cmd_findOpponent.Response response, string mailId)
+		public void Setup(Cmd_findOpponent.Response response, string mailId = null)
 		{
 			_currency = Env.play.rules.GetPvpFindCurrency();
 			_price = Env.play.rules.GetPvpFindPrice();

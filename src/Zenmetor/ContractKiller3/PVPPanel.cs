@@ -5,7 +5,6 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.GUI;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
-using Analytics=Zenmetor.ContractKiller3.Analytics;
 
 namespace Zenmetor.ContractKiller3 {
   public class PVPPanel : MonoBehaviour {

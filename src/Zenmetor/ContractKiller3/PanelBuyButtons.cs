@@ -4,7 +4,7 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.GUI;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 
 namespace Zenmetor.ContractKiller3 {
 public class PanelBuyButtons : MonoBehaviour {

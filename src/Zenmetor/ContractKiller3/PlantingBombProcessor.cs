@@ -145,7 +145,7 @@ namespace Zenmetor.ContractKiller3
         {
             switch(messageType)
             {
-                case MessageFinalSequence.Type.execution_target_launched:
+                case MessageFinalSequence.Type.Started:
                     
                     if (_state != PlantingStates.Stop)
                     {

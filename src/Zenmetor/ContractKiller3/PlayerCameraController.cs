@@ -145,7 +145,7 @@ namespace Zenmetor.ContractKiller3
             Assertion.Check(this._playerController != null, "Cannot find PlayerController on scene");
             LayerMask enemiesLayerMask = this._enemiesLayerMask;
             int num = (int) this._enemiesLayerMask;
-            LayerMask mask = enemiesLayerMask = (LayerMask) (num | ((int) Actor.TeamManager.Instance.GetTeamMask(Team.Enemy)));
+            LayerMask mask = enemiesLayerMask = (LayerMask) (num | ((int) TeamManager.Instance.GetTeamMask(Team.Enemy)));
             this._enemiesLayerMask = enemiesLayerMask;
             this._currentLayerMask = mask;
             this._message = GameMessenger.Get<MessageAimingToDestructable>();
@@ -401,7 +401,7 @@ namespace Zenmetor.ContractKiller3
                                 }
                                 if (targetNode.Type != PlayerNode.NodeType.Finish)
                                 {
-                                    vector += base.transform.right * this.CameraOffsetOnRunning.x * runngingProgress * ((targetNode.NodeOverpassType != NodeOverpass.Left) ? 1f : -1f);
+                                    vector += base.transform.right * this.CameraOffsetOnRunning.x * runngingProgress * ((targetNode.NodeOverpassType != PlayerNode.OverpassType.Left) ? 1f : -1f);
                                 }
                             }
                         }

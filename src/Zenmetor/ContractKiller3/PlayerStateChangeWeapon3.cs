@@ -2,7 +2,7 @@ namespace Zenmetor.ContractKiller3
 {
 	using System;
 	using System.Collections.Generic;
-	using Message;
+	using static Message;
     
 	public class PlayerStateChangeWeapon3 : PlayerInterruptibleState, ISubscriber, MessageBombPlantingStarted.ISubscriber
 	{

@@ -1,7 +1,7 @@
 namespace Zenmetor.ContractKiller3
 {
 	using System;
-	using Message;
+	using static Message;
 
     public class PlayerStateFire : PlayerState, ISubscriber, MessageBombPlantingStarted.ISubscriber, MessageInput.ISubscriber, MessageLowAmmo.ISubscriber, MessagePlayerMoveToNode.ISubscriber, PlayerStateProperty.IAbleToSwitchWeapon
 	{

@@ -1,6 +1,6 @@
 namespace Zenmetor.ContractKiller3
 {
-    using Message;
+    using static Message;
 	using Zenmetor.ContractKiller3.Model;
 
 	public class PlayerStateFirstPerson : PlayerState, ISubscriber, MessageBombPlantingStarted.ISubscriber, MessageInput.ISubscriber, MessagePlayerMoveToNode.ISubscriber, PlayerStateProperty.IAbleToSwitchWeapon

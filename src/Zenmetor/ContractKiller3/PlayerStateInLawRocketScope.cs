@@ -105,7 +105,7 @@ namespace Zenmetor.ContractKiller3
         #region MessageHUDState.ISubscriber implementation
         public void OnHUDStateChanged(HUDState state)
         {
-            if (state == HUDState.Active)
+            if (state == HUDState.FinalSequence)
             {
                 GetPlayerController().SetPlayerModelVisibility(true);
                 HideLawRocket();

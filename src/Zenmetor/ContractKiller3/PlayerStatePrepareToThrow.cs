@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Model;
-using SoundManager;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -141,7 +141,7 @@ namespace Zenmetor.ContractKiller3 {
                 _crouchType = (crouchingVariants != null && crouchingVariants.Length > 0) ? crouchingVariants[Random.Range(0, crouchingVariants.Length)]  : PlayerNodeLink.CrouchTypesEnum.Forward;
                 _crouchingSide = (mainLink != null) ? mainLink.crouchingSide : PlayerNodeLink.CrouchingSideEnum.Right;
                 Room room = (actor as IActorInRoom).roomBehaviour.CurrentRoom;
-                var navigation = new Navigation(room.RoomToNav, room.NavToRoom);
+                var navigation = new Actor.Navigation(room.RoomToNav, room.NavToRoom);
                 var roomPath = new List<Vector3>(navigation.CalculatePath(corners.ToArray(), useNavMesh));
                 roomPath.Add(_targetNode.transform.position);
                 _rootMotion.SetXZModeTrajectory(roomPath.ToArray(), (completed) => {

@@ -7,6 +7,7 @@ namespace Zenmetor.ContractKiller3
 	using Zenmetor.ContractKiller3.Model;
 	using Zenmetor.Actor;
 	using Zenmetor.CharacterActor;
+	using Zenmetor.Destructible;
 
 	public class PlayerUnit : CharacterUnit
 	{

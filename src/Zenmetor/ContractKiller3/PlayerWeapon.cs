@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Destructible;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -2,6 +2,12 @@ namespace Zenmetor.ContractKiller3
 {
     public class ProgressData
     {
+        public enum STANDART_BOOT_SEQUENCE
+        {
+            COLLECTING_ASSETS = 5,
+            LOADING_ASSETS = 6
+        }
+
         public int Step { get; private set; }
         public float StepProgress { get; private set; }
 

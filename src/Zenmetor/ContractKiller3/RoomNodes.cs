@@ -144,7 +144,7 @@ namespace Zenmetor.ContractKiller3
 					if (fireNode != null)
 					{
 
-						if (!fireNode.IsBusy)
+						if (!fireNode.IsOccupied)
 						{
 							if (nodesList == null)
 								nodesList = new List<EnemyFiringNode>();
@@ -174,7 +174,7 @@ namespace Zenmetor.ContractKiller3
 					if (fireNode != null)
 					{
 
-						if (!fireNode.IsBusy && fireNode is CoveredFiringNode)
+						if (!fireNode.IsOccupied && fireNode is CoveredFiringNode)
 						{
 							if(nodesList == null)
 								nodesList = new List<EnemyFiringNode>();
@@ -202,7 +202,7 @@ namespace Zenmetor.ContractKiller3
 			return null;
 		}
 
-		public IEnumerable<UnitNode> GetAll(INodeSpecification spec)
+		public List<UnitNode> GetAll(INodeSpecification spec)
 		{
 			var result = new List<UnitNode>();
 			var frontlines = new List<int>(_frontlines.Keys);
@@ -221,6 +221,16 @@ namespace Zenmetor.ContractKiller3
 			}
 
 			return result;
+		}
+
+		public List<UnitNode> GetAllNodesOfType<T>() where T : UnitNode
+		{
+			return GetAll(new NodeTypeSpecification<T>());
+		}
+
+		public string SetName
+		{
+			get { return _targetNodesSet.name; }
 		}
 
 		public void BackupColliderToNode(Collider collider)

@@ -20,7 +20,7 @@ namespace Zenmetor.ContractKiller3
             return false;
         }
 
-        public static ScrollableDialog Create(string title, string message, Action onOk)
+        public static ScrollableDialog Create(string title, string message, Action onOk = null)
         {
             var dlg = ModalDialog.CreateFrom(RESOURCE_PATH) as ScrollableDialog;
 			dlg.Title.nonLocalizedText = title;

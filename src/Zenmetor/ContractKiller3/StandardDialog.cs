@@ -44,7 +44,7 @@ namespace Zenmetor.ContractKiller3
             return dlg;
         }
 
-        public static StandardDialog CreateOK(string title, string message, Action onOk)
+        public static StandardDialog CreateOK(string title, string message, Action onOk = null)
         {
             var dlg = Create(title, message);
 
@@ -82,7 +82,7 @@ namespace Zenmetor.ContractKiller3
             return dlg;
         }
 
-        public static StandardDialog CreateYesNo(string title, string message, Action onYes, Action onNo)
+        public static StandardDialog CreateYesNo(string title, string message, Action onYes, Action onNo = null)
         {
             var dlg = Create(title, message);
 

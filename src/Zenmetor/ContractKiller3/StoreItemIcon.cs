@@ -80,7 +80,7 @@ namespace Zenmetor.ContractKiller3 {
                 var packId = _storeItem.Get_icon_pack_id();
                 if (Env.props.UseAssetBundles && !string.IsNullOrEmpty(packId) &&
                     (Env.dlc.dlc.GetPackStatus(packId) == DLC.AssetBundlePack.Status.UpToDate ||
-                    Env.dlc.dlc.GetPackStatus(packId) == DLC.AssetBundlePack.Status.Error)) {
+                    Env.dlc.dlc.GetPackStatus(packId) == DLC.AssetBundlePack.Status.Unknown)) {
                     RefreshIcon();
                 }
             }

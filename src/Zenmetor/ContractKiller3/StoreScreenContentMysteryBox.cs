@@ -74,7 +74,7 @@ namespace Zenmetor.ContractKiller3 {
             CustomAndroidUtils.isMysteryBoxActive = true;
 
             _camera = UICamera.list[0].cachedCamera;
-            _item = storeItem as MysteryBoxRef;
+            _item = ItemRef as MysteryBoxRef;
             _alternativeItem = Env.play.reference.GetAll<MysteryBoxRef>().Find(m => {
                 return m.Get_item_id() == _item.Get_item_id() && m != _item && m.items.Select(i => i.storeItemId).SequenceEqual(_item.items.Select(i => i.storeItemId));
             });

@@ -6,7 +6,7 @@ using Rect = UnityEngine.Rect;
 using Mathf = UnityEngine.Mathf;
 
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using static Zenmetor.UIAnimation.Interpolators;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -5,7 +5,6 @@ using Debug = UnityEngine.Debug;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.Game.Server;
-using TutorialStep = Zenmetor.ContractKiller3.Game.Server.TutorialData.Step;
 
 
 namespace Zenmetor.ContractKiller3
@@ -27,7 +26,7 @@ namespace Zenmetor.ContractKiller3
 			get { return (Env.droneTutorial != null) && Env.droneTutorial.Executing; }
 		}
 
-		public static TutorialStep CurrentStep
+		public static TutorialData.Step CurrentStep
 		{
 			get { return Env.play.rules.gameState.TutorialData.GetCurrentStep(); }
 		}
@@ -38,12 +37,12 @@ namespace Zenmetor.ContractKiller3
 
 			switch (CurrentStep)
 			{
-				case TutorialStep.After_Mission_001_WithAssault:
-				case TutorialStep.After_Mission_002:
-				case TutorialStep.After_Mission_003_WithUpgrade:
-				case TutorialStep.After_Mission_006:
+				case TutorialData.Step.After_Mission_001_WithAssault:
+				case TutorialData.Step.After_Mission_002:
+				case TutorialData.Step.After_Mission_003_WithUpgrade:
+				case TutorialData.Step.After_Mission_006:
 					return true;
-				case TutorialStep.Wait_For_Mission_005:
+				case TutorialData.Step.Wait_For_Mission_005:
 					return missionId == RefUtils.GetString(Env.play.reference, "tutorial_mission_005");
 				default:
 					return false;
@@ -58,13 +57,13 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Mission_001:
-					case TutorialStep.Mission_002:
-					case TutorialStep.Mission_003:
-					case TutorialStep.Mission_004:
-					case TutorialStep.Mission_005:
-					case TutorialStep.Mission_1001:
-					case TutorialStep.PVP:
+					case TutorialData.Step.Mission_001:
+					case TutorialData.Step.Mission_002:
+					case TutorialData.Step.Mission_003:
+					case TutorialData.Step.Mission_004:
+					case TutorialData.Step.Mission_005:
+					case TutorialData.Step.Mission_1001:
+					case TutorialData.Step.PVP:
 						return false;
 					default:
 						return true;
@@ -83,13 +82,13 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Mission_001:
-					case TutorialStep.Mission_002:
-					case TutorialStep.Mission_003:
-					case TutorialStep.Mission_004:
-					case TutorialStep.Mission_005:
-					case TutorialStep.Mission_1001:
-					case TutorialStep.PVP:
+					case TutorialData.Step.Mission_001:
+					case TutorialData.Step.Mission_002:
+					case TutorialData.Step.Mission_003:
+					case TutorialData.Step.Mission_004:
+					case TutorialData.Step.Mission_005:
+					case TutorialData.Step.Mission_1001:
+					case TutorialData.Step.PVP:
 						return true;
 					default:
 						return false;
@@ -99,7 +98,7 @@ namespace Zenmetor.ContractKiller3
 
 		public static bool ShouldShowSpecialLoadingScreen
 		{
-			get { return InProgress && (CurrentStep == TutorialStep.Mission_001); }
+			get { return InProgress && (CurrentStep == TutorialData.Step.Mission_001); }
 		}
 
 		public static bool SkipMissionObjectiveAtStart
@@ -113,13 +112,13 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Mission_001:
-					case TutorialStep.Mission_002:
-					case TutorialStep.Mission_003:
-					case TutorialStep.Mission_004:
-					case TutorialStep.Mission_005:
-					case TutorialStep.Mission_1001:
-					case TutorialStep.PVP:
+					case TutorialData.Step.Mission_001:
+					case TutorialData.Step.Mission_002:
+					case TutorialData.Step.Mission_003:
+					case TutorialData.Step.Mission_004:
+					case TutorialData.Step.Mission_005:
+					case TutorialData.Step.Mission_1001:
+					case TutorialData.Step.PVP:
 						return true;
 					default:
 						return false;
@@ -135,12 +134,12 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Mission_001:
-					case TutorialStep.Mission_002:
-					case TutorialStep.Mission_003:
-					case TutorialStep.Mission_005:
-					case TutorialStep.Mission_1001:
-					case TutorialStep.PVP:
+					case TutorialData.Step.Mission_001:
+					case TutorialData.Step.Mission_002:
+					case TutorialData.Step.Mission_003:
+					case TutorialData.Step.Mission_005:
+					case TutorialData.Step.Mission_1001:
+					case TutorialData.Step.PVP:
 						return true;
 					default:
 						return false;
@@ -156,7 +155,7 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Mission_004:
+					case TutorialData.Step.Mission_004:
 						return true;
 					default:
 						return false;
@@ -172,13 +171,13 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Mission_001:
-					case TutorialStep.Mission_002:
-					case TutorialStep.Mission_003:
-					case TutorialStep.Mission_004:
-					case TutorialStep.Mission_005:
-					case TutorialStep.Mission_1001:
-					case TutorialStep.PVP:
+					case TutorialData.Step.Mission_001:
+					case TutorialData.Step.Mission_002:
+					case TutorialData.Step.Mission_003:
+					case TutorialData.Step.Mission_004:
+					case TutorialData.Step.Mission_005:
+					case TutorialData.Step.Mission_1001:
+					case TutorialData.Step.PVP:
 						return true;
 					default:
 						return false;
@@ -194,13 +193,13 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Mission_001:
-					case TutorialStep.Mission_002:
-					case TutorialStep.Mission_003:
-					case TutorialStep.Mission_004:
-					case TutorialStep.Mission_005:
-					case TutorialStep.Mission_1001:
-					case TutorialStep.PVP:
+					case TutorialData.Step.Mission_001:
+					case TutorialData.Step.Mission_002:
+					case TutorialData.Step.Mission_003:
+					case TutorialData.Step.Mission_004:
+					case TutorialData.Step.Mission_005:
+					case TutorialData.Step.Mission_1001:
+					case TutorialData.Step.PVP:
 						return true;
 					default:
 						return false;
@@ -216,8 +215,8 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Mission_004:
-					case TutorialStep.Mission_005:
+					case TutorialData.Step.Mission_004:
+					case TutorialData.Step.Mission_005:
 						return true;
 					default:
 						return false;
@@ -233,12 +232,12 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.After_Mission_006:
-					case TutorialStep.PVP:
-					case TutorialStep.Base:
-					case TutorialStep.After_Mission_001:
-					case TutorialStep.After_Mission_001_WithAssault:
-					case TutorialStep.After_Mission_002:
+					case TutorialData.Step.After_Mission_006:
+					case TutorialData.Step.PVP:
+					case TutorialData.Step.Base:
+					case TutorialData.Step.After_Mission_001:
+					case TutorialData.Step.After_Mission_001_WithAssault:
+					case TutorialData.Step.After_Mission_002:
 						return true;
 					default:
 						return false;
@@ -254,13 +253,13 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.After_Mission_001:
-					case TutorialStep.After_Mission_001_WithAssault:
-					case TutorialStep.After_Mission_002:
-					case TutorialStep.After_Mission_003:
-					case TutorialStep.After_Mission_006:
-					case TutorialStep.PVP:
-					case TutorialStep.Base:
+					case TutorialData.Step.After_Mission_001:
+					case TutorialData.Step.After_Mission_001_WithAssault:
+					case TutorialData.Step.After_Mission_002:
+					case TutorialData.Step.After_Mission_003:
+					case TutorialData.Step.After_Mission_006:
+					case TutorialData.Step.PVP:
+					case TutorialData.Step.Base:
 						return true;
 					default:
 						return false;
@@ -286,10 +285,10 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.After_Mission_001:
-					case TutorialStep.After_Mission_001_WithAssault:
-					case TutorialStep.After_Mission_002:
-					case TutorialStep.After_Mission_003:
+					case TutorialData.Step.After_Mission_001:
+					case TutorialData.Step.After_Mission_001_WithAssault:
+					case TutorialData.Step.After_Mission_002:
+					case TutorialData.Step.After_Mission_003:
 						return true;
 					default:
 						return false;
@@ -305,17 +304,17 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.After_Mission_001:
-					case TutorialStep.After_Mission_001_WithAssault:
-					case TutorialStep.After_Mission_002:
-					case TutorialStep.After_Mission_003:
-					case TutorialStep.After_Mission_003_WithUpgrade:
-					case TutorialStep.Wait_For_Mission_005:
-					case TutorialStep.Until_After_Mission_006:
-					case TutorialStep.After_Mission_006:
-					case TutorialStep.WaitForSomeMissions:
-					case TutorialStep.PVP:
-					case TutorialStep.Collect:
+					case TutorialData.Step.After_Mission_001:
+					case TutorialData.Step.After_Mission_001_WithAssault:
+					case TutorialData.Step.After_Mission_002:
+					case TutorialData.Step.After_Mission_003:
+					case TutorialData.Step.After_Mission_003_WithUpgrade:
+					case TutorialData.Step.Wait_For_Mission_005:
+					case TutorialData.Step.Until_After_Mission_006:
+					case TutorialData.Step.After_Mission_006:
+					case TutorialData.Step.WaitForSomeMissions:
+					case TutorialData.Step.PVP:
+					case TutorialData.Step.Collect:
 						return true;
 					default:
 						return false;
@@ -331,18 +330,18 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.After_Mission_001:
-					case TutorialStep.After_Mission_001_WithAssault:
-					case TutorialStep.After_Mission_002:
-					case TutorialStep.After_Mission_003:
-					case TutorialStep.After_Mission_003_WithUpgrade:
-					case TutorialStep.Wait_For_Mission_005:
-					case TutorialStep.Until_After_Mission_006:
-					case TutorialStep.After_Mission_006:
-					case TutorialStep.WaitForSomeMissions:
-					case TutorialStep.Base:
-					case TutorialStep.BaseWithUpgrade:
-					case TutorialStep.Collect:
+					case TutorialData.Step.After_Mission_001:
+					case TutorialData.Step.After_Mission_001_WithAssault:
+					case TutorialData.Step.After_Mission_002:
+					case TutorialData.Step.After_Mission_003:
+					case TutorialData.Step.After_Mission_003_WithUpgrade:
+					case TutorialData.Step.Wait_For_Mission_005:
+					case TutorialData.Step.Until_After_Mission_006:
+					case TutorialData.Step.After_Mission_006:
+					case TutorialData.Step.WaitForSomeMissions:
+					case TutorialData.Step.Base:
+					case TutorialData.Step.BaseWithUpgrade:
+					case TutorialData.Step.Collect:
 						return true;
 					default:
 						return false;
@@ -358,9 +357,9 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.PVP:
-					case TutorialStep.Base:
-					case TutorialStep.Collect:
+					case TutorialData.Step.PVP:
+					case TutorialData.Step.Base:
+					case TutorialData.Step.Collect:
 						return true;
 					default:
 						return false;
@@ -376,19 +375,19 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.After_Mission_001:
-					case TutorialStep.After_Mission_001_WithAssault:
-					case TutorialStep.After_Mission_002:
-					case TutorialStep.After_Mission_003:
-					case TutorialStep.After_Mission_003_WithUpgrade:
-					case TutorialStep.Wait_For_Mission_005:
-					case TutorialStep.Until_After_Mission_006:
-					case TutorialStep.After_Mission_006:
-					case TutorialStep.WaitForSomeMissions:
-					case TutorialStep.PVP:
-					case TutorialStep.Base:
-					case TutorialStep.BaseWithUpgrade:
-					case TutorialStep.Collect:
+					case TutorialData.Step.After_Mission_001:
+					case TutorialData.Step.After_Mission_001_WithAssault:
+					case TutorialData.Step.After_Mission_002:
+					case TutorialData.Step.After_Mission_003:
+					case TutorialData.Step.After_Mission_003_WithUpgrade:
+					case TutorialData.Step.Wait_For_Mission_005:
+					case TutorialData.Step.Until_After_Mission_006:
+					case TutorialData.Step.After_Mission_006:
+					case TutorialData.Step.WaitForSomeMissions:
+					case TutorialData.Step.PVP:
+					case TutorialData.Step.Base:
+					case TutorialData.Step.BaseWithUpgrade:
+					case TutorialData.Step.Collect:
 						return true;
 					default:
 						return false;
@@ -403,11 +402,11 @@ namespace Zenmetor.ContractKiller3
 				if (InProgress == false) return false;
 				switch (CurrentStep)
 				{
-					case TutorialStep.PVP:
-					case TutorialStep.Base:
-					case TutorialStep.BaseWithUpgrade:
-					case TutorialStep.Complete:
-					case TutorialStep.Completed:
+					case TutorialData.Step.PVP:
+					case TutorialData.Step.Base:
+					case TutorialData.Step.BaseWithUpgrade:
+					case TutorialData.Step.Complete:
+					case TutorialData.Step.Completed:
 						return false;
 					default:
 						return true;
@@ -423,8 +422,8 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.Complete:
-					case TutorialStep.Completed:
+					case TutorialData.Step.Complete:
+					case TutorialData.Step.Completed:
 						return false;
 					default:
 						return true;
@@ -440,8 +439,8 @@ namespace Zenmetor.ContractKiller3
 
 				switch (CurrentStep)
 				{
-					case TutorialStep.After_Mission_003:
-					case TutorialStep.Base:
+					case TutorialData.Step.After_Mission_003:
+					case TutorialData.Step.Base:
 						return true;
 					default:
 						return false;
@@ -453,8 +452,8 @@ namespace Zenmetor.ContractKiller3
 		{
 			get
 			{
-				return InProgress && (CurrentStep != TutorialStep.WaitForSomeMissions) &&
-					   (CurrentStep != TutorialStep.Complete) && (CurrentStep != TutorialStep.Completed);
+				return InProgress && (CurrentStep != TutorialData.Step.WaitForSomeMissions) &&
+					   (CurrentStep != TutorialData.Step.Complete) && (CurrentStep != TutorialData.Step.Completed);
 			}
 		}
 

@@ -1,4 +1,5 @@
 namespace Zenmetor.ContractKiller3 {
+    using Zenmetor.ContractKiller3.GUI;
     using UnityEngine;
     public class TutorialStep_Base_WaitForBaseCategoryScreen : TutorialStep {
         private bool _baseCategoryScreenOpened;

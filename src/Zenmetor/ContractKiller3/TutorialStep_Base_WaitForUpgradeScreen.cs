@@ -1,4 +1,5 @@
 namespace Zenmetor.ContractKiller3 {
+    using Zenmetor.ContractKiller3.GUI;
     using Zenmetor.Localization;
     using Zenmetor.UIAnimation;
     using UnityEngine;

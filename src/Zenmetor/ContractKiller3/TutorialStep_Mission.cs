@@ -5,7 +5,7 @@ namespace Zenmetor.ContractKiller3 {
         private readonly string _missionId;
         private bool _levelLoaded;
         public TutorialStep_Mission(TutorialData.Step chapter, string missionId) : base(chapter) {
-            _missionId = RefUtils.GetString(Env.play.reference, missionId);
+            _missionId = Model.RefUtils.GetString(Env.play.reference, missionId);
             Assertion.Check(_missionId != null, "Cannot find \"{0}\" in CommonRef", missionId);
         }
         protected override void OnPrepare() {

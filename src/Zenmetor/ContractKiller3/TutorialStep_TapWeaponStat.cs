@@ -1,4 +1,3 @@
-using Zenmetor.Plugins.AdMob.MiniJSON;
 using UnityEngine;
 using Zenmetor.UIAnimation;
 using Zenmetor.ContractKiller3.Game.Server;

@@ -32,7 +32,7 @@ namespace Zenmetor.ContractKiller3
 
         public void OnFinalSequence(MessageFinalSequence.Type messageType)
         {
-            if (messageType == MessageFinalSequence.Type.CameraMoveToBullseyeFinished)
+            if (messageType == MessageFinalSequence.Type.Started)
             {
                 HideMessage();
             }

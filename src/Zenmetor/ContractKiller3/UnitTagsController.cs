@@ -112,7 +112,7 @@ namespace Zenmetor.ContractKiller3
 
 		public void OnFinalSequence (MessageFinalSequence.Type type)
 		{
-			if (type == MessageFinalSequence.Type.CameraFocusesOnUnauthorizedHint)
+			if (type == MessageFinalSequence.Type.Started)
 				ForEachStrategy (s => s.OnFinalSequence());
 		}
 

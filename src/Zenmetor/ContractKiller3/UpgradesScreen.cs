@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.UIAnimation;
 
 namespace Zenmetor.ContractKiller3

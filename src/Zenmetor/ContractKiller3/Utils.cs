@@ -9,7 +9,7 @@ namespace Zenmetor.ContractKiller3
 {
 	public static class Utils
     {
-        public static Transform FindChildTransform(Transform trans, string name)
+        public static Transform FindChildTransform(this Transform trans, string name)
         {
             var t = trans.FindChild(name);
             if (t != null)
@@ -25,7 +25,7 @@ namespace Zenmetor.ContractKiller3
             return null;
         }
 
-        public static void SetObjectLayer(GameObject gameObject, int layer)
+        public static void SetObjectLayer(this GameObject gameObject, int layer)
         {
             var renderers = gameObject.GetComponentsInChildren<Renderer>(true);
             foreach (var renderer in renderers)
@@ -57,7 +57,7 @@ namespace Zenmetor.ContractKiller3
             return path;
         }
 
-        public static GameObject LoadAndInstantiate(string resourcePath)
+        public static GameObject LoadAndInstantiate(this string resourcePath)
         {
             var prefab = Load(resourcePath);
             return Instantiate(prefab);
@@ -101,7 +101,7 @@ namespace Zenmetor.ContractKiller3
             return null;
         }
 
-        public static void PlaceUnder(GameObject go, Transform parent)
+        public static void PlaceUnder(this GameObject go, Transform parent)
         {
             if (go == null)
                 return;
@@ -116,6 +116,12 @@ namespace Zenmetor.ContractKiller3
             tr.localScale = Vector3.one;
         }
 
+        public static T CheckAndAdd<T>(GameObject go) where T : Component
+        {
+            var c = go.GetComponent<T>();
+            return c != null ? c : go.AddComponent<T>();
+        }
+
         public static void Shift(GameObject go, int shift)
         {
             var pos = go.transform.localPosition;
@@ -125,7 +131,7 @@ namespace Zenmetor.ContractKiller3
             NGUITools.AdjustDepth(go, shift);
         }
 
-        public static void PlaceUnderAndApplyLayer(GameObject go, Transform parent)
+        public static void PlaceUnderAndApplyLayer(this GameObject go, Transform parent)
         {
             PlaceUnder(go, parent);
 
@@ -186,7 +192,7 @@ namespace Zenmetor.ContractKiller3
 
         public static Vector3
             TransformCoordFromMainCameraSpace(
-                Camera dest,
+                this Camera dest,
                 Vector3 point, 
                 out float distance, 
                 out bool visible)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -28,6 +28,18 @@ namespace Zenmetor.Destructible
             get { return damage * explosives_multiplier; }
         }
 
+        public DamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt) : this(dmg, hum_mlt, tur_mlt, expl_mlt, false, false)
+        {
+        }
+
+        public DamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, float coverDamage) : this(dmg, hum_mlt, tur_mlt, expl_mlt, coverDamage, false, false)
+        {
+        }
+
+        public DamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, float coverDamage, bool need_stun) : this(dmg, hum_mlt, tur_mlt, expl_mlt, coverDamage, need_stun, false)
+        {
+        }
+
         public DamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, bool need_stun, bool critical_)
         {
             damage = dmg;

@@ -60,7 +60,7 @@ public static class UIAnimationPresets
         anim.Play();
     }
 
-    public static void SetTextAndAnimate(this LabelLocalization label, string text, float typingPart, float delay, float duration)
+    public static void SetTextAndAnimate(this LabelLocalization label, string text, float typingPart = 0.4f, float delay = 0f, float duration = 0.5f)
     {
         var anim = label.gameObject.AddMissingComponent<UIAnimationTypingTextWithSticking>();
         anim.Stop();

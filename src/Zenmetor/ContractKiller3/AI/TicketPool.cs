@@ -55,7 +55,7 @@ namespace Zenmetor.ContractKiller3.AI
 
             while (ticketsTmp.Count > 0)
             {
-                var rnd = Random.Range(0, ticketsTmp.Count);
+                var rnd = UnityEngine.Random.Range(0, ticketsTmp.Count);
                 _freeTickets.Add(ticketsTmp[rnd]);
                 ticketsTmp.RemoveAt(rnd);
             }
@@ -117,7 +117,7 @@ namespace Zenmetor.ContractKiller3.AI
         {
             if (_mySkin == null)
             {
-                _mySkin = UnityEngine.Object.Instantiate(GUI.skin) as GUISkin;
+                _mySkin = UnityEngine.Object.Instantiate(UnityEngine.GUI.skin) as GUISkin;
 
                 _texBack = new Texture2D(1, 1, TextureFormat.ARGB32, false);
                 _texBack.SetPixel(0, 0, new Color(0.9f, 0.9f, 0.9f, 0.9f));
@@ -136,8 +136,8 @@ namespace Zenmetor.ContractKiller3.AI
                 _texFront.Apply();
             }
 
-            var tmp = GUI.skin;
-            GUI.skin = _mySkin;
+            var tmp = UnityEngine.GUI.skin;
+            UnityEngine.GUI.skin = _mySkin;
 
             var width = screenRect.width / _totalTicketsCount;
             var cellRect = screenRect;
@@ -150,7 +150,7 @@ namespace Zenmetor.ContractKiller3.AI
                 brect.y += 1;
                 brect.width = width - 2;
                 brect.height -= 2;
-                GUI.DrawTexture(brect, _texBack);
+                UnityEngine.GUI.DrawTexture(brect, _texBack);
 
                 // border
                 brect.x += 1;
@@ -162,7 +162,7 @@ namespace Zenmetor.ContractKiller3.AI
 
                 if (foundTicket != null)
                 {
-                    GUI.DrawTexture(brect, _texFree);
+                    UnityEngine.GUI.DrawTexture(brect, _texFree);
 
                     var cd = 0f;
 
@@ -177,12 +177,12 @@ namespace Zenmetor.ContractKiller3.AI
                         brect.x += brect.width * cd;
                         brect.width *= (1 - cd);
 
-                        GUI.DrawTexture(brect, _texBusy);
+                        UnityEngine.GUI.DrawTexture(brect, _texBusy);
                     }
                 }
                 else
                 {
-                    GUI.DrawTexture(brect, _texBusy);
+                    UnityEngine.GUI.DrawTexture(brect, _texBusy);
                 }
             }
 
@@ -198,10 +198,10 @@ namespace Zenmetor.ContractKiller3.AI
                 screenRect.x += screenRect.width * gcd;
                 screenRect.width *= (1 - gcd);
 
-                GUI.DrawTexture(screenRect, _texFront);
+                UnityEngine.GUI.DrawTexture(screenRect, _texFront);
             }
 
-            GUI.skin = tmp;
+            UnityEngine.GUI.skin = tmp;
         }
     }
 }

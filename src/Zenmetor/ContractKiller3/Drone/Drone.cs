@@ -163,7 +163,7 @@ namespace Zenmetor.ContractKiller3.Drone
 
         public void OnFinalSequence(MessageFinalSequence.Type messageType)
         {
-            if (messageType == MessageFinalSequence.Type.Spawn && Model != null)
+            if (messageType == MessageFinalSequence.Type.Started && Model != null)
             {
                 _stateMachine.TriggerEvent(BaseEvent<DroneEvents.FinalSequenceState>.Instance);
             }

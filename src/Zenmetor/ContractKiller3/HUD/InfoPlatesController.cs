@@ -138,7 +138,7 @@ namespace Zenmetor.ContractKiller3.HUD
 
 		public void OnFinalSequence(MessageFinalSequence.Type messageType)
 		{
-			if (messageType == MessageFinalSequence.Type.CameraFocusesOnUnauthorizedHint)
+			if (messageType == MessageFinalSequence.Type.Started)
 				ReleaseAllPlates();
 		}
 

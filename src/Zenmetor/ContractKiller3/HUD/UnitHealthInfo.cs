@@ -42,7 +42,7 @@ namespace Zenmetor.ContractKiller3.HUD
             if (_actor == null)
                 return;
 
-            Destructible destructible = _actor.destructible;
+            var destructible = _actor.destructible;
             if (destructible == null)
                 return;
 

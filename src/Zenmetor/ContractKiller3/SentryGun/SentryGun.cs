@@ -186,7 +186,7 @@ public class SentryGun : Unit, Message.ISubscriber, MessageFinalSequence.ISubscr
 	
 	public void OnFinalSequence(MessageFinalSequence.Type messageType)
 	{
-		if (messageType==MessageFinalSequence.Type.Hide)
+		if (messageType==MessageFinalSequence.Type.Started)
 		{
 			if (Model!=null)
 			{

@@ -36,7 +36,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 						kontagentEvent.St1("Notifications_Set_To");
 						kontagentEvent.St2(ANM_Wrapper.Instance.Enable.ToString());
 
-						Kontagent.LogEvent("NOTIFICATIONS", kontagentEvent);
+						Zenmetor.Plugins.AStats.Kontagent.LogEvent("NOTIFICATIONS", kontagentEvent);
 					}
 				}
 				else

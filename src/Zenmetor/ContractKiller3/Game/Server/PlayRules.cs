@@ -5,7 +5,7 @@ using System.Linq;
 
 
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Analytics;
+using Analytics;
 
 
 namespace Zenmetor.ContractKiller3.Game.Server
@@ -1938,7 +1938,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 this.ConsumeCurrency(null, CountableItem.Type.hc, hcAmount);
 
                 Env.gameAnalytics.ECO__CURRENCY_SINK(hcAmount, CountableItem.Type.hc,
-                    (currency == CountableItem.Type.sc ? Analytics.SINK_REASON.ConvertedAndConsumedSC : Analytics.SINK_REASON.ConvertedAndConsumedTC), item);
+                    (currency == CountableItem.Type.sc ? Analytics.SINK_REASON.SC_CONVERSION : Analytics.SINK_REASON.TC_CONVERSION), item);
                 Env.gameAnalytics.ECO__CURRENCY_ACQUIRED(lack, currency, CurrencySource.CONVERSION, item);
 
                 this.ConsumeCurrency(null, currency, amount - lack);
@@ -2357,7 +2357,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         public StoreItemRef GetRefillEnergyItem(bool full)
         {
-            string itemId = CountableItem.id(full ? CountableItem.Type.RefillEnergyFull : CountableItem.Type.RefillEnergy);
+            string itemId = CountableItem.id(full ? CountableItem.Type.full_energy_recharger : CountableItem.Type.one_energy_recharger);
             var refillItem = this.reference.GetAll<StoreItemRef>().Find(itemRef => itemRef.Get_item_id().Equals(itemId)
                 && itemRef.Get_category_id().Equals("energy"));
             Assertion.Check(refillItem != null, "There should be {0}!", itemId);
@@ -2468,8 +2468,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
             {
                 bool isAssaultMapType = missionRef.room_wave_sets.First().Weapon1 == WeaponType.Assault;
                 List<CVAOfferRef> offers = GetAvailableCVAOffersByType(CVAOfferRef.EventType.Mission,
-                    win ? CVAOfferRef.MissionResultType.Win : CVAOfferRef.MissionResultType.Lose, CVAOfferRef.EnergyEventType.None,
-                    (int)CVAOfferRef.MapType.Single | (isAssaultMapType ? (int)CVAOfferRef.MapType.Assault : (int)CVAOfferRef.MapType.Stealth), 
+                    win ? CVAOfferRef.MissionResultType.Success : CVAOfferRef.MissionResultType.Fail, CVAOfferRef.EnergyEventType.None,
+                    (int)CVAOfferRef.MissionMapType.PVE | (isAssaultMapType ? (int)CVAOfferRef.MissionMapType.PVEShort : (int)CVAOfferRef.MissionMapType.PVELong), 
                     missionRef.mission_type.ToString());
                 if(offers.Count > 0)
                 {
@@ -2498,7 +2498,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             var opponentBaseRef = reference.Get<BaseRoomSetRef>(gameState.ActiveDuelData.opponentRoomSetId);
             bool isAssaultMapType = opponentBaseRef.roomSets.First().Weapon1 == WeaponType.Assault;
             List<CVAOfferRef> missionOffers = GetAvailableCVAOffersByType(CVAOfferRef.EventType.Mission,
-                win ? CVAOfferRef.MissionResultType.Win : CVAOfferRef.MissionResultType.Lose, CVAOfferRef.EnergyEventType.None,
+                win ? CVAOfferRef.MissionResultType.Success : CVAOfferRef.MissionResultType.Fail, CVAOfferRef.EnergyEventType.None,
                 16 | (isAssaultMapType ? 64 : 32), 
                 MissionType.pvp.ToString());
             if (missionOffers.Count > 0)

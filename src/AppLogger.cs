@@ -1,0 +1,7 @@
+public class AppLogger : LoggerSingleton<AppLogger>
+{
+    public AppLogger()
+    {
+        SetLoggerName("AppLogger");
+    }
+}

@@ -1,0 +1,6 @@
+namespace Assets.Scripts.Services.Network
+{
+	public class SessionWriter : global::Services.Service
+	{
+	}
+}

@@ -1,0 +1,7 @@
+public class LoadingLogger : LoggerSingleton<LoadingLogger>
+{
+    public LoadingLogger()
+    {
+        SetLoggerName("LoadingLogger");
+    }
+}

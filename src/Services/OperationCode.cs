@@ -1,0 +1,18 @@
+public enum OperationCode
+{
+	None,
+	TelbeToInit,
+	DCPUpdate,
+	StatusCheck,
+	ServerRequest,
+	IAPPurchase,
+	TelbeToAuthenticate,
+	TelbeToCGSMessage,
+	TelbeToLBPlayerEntry,
+	TelbeToLBEntriesByRankRange,
+	TelbeToABTesting,
+	TelbeToMail,
+	RequestFindOpponent,
+	RequestDuplicate,
+	NetworkConnection
+}

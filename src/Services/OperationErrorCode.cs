@@ -1,0 +1,7 @@
+namespace Services
+{
+	public enum OperationErrorCode
+	{
+		NO_ERROR
+	}
+}

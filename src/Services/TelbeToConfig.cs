@@ -1,0 +1,10 @@
+namespace Services
+{
+	public static class TelbeToConfig
+	{
+		public static string GetEdgeDistributorUrl()
+		{
+			return "telbeto://edge/" + Env.ids.telbeToEndPoint.ToString().ToLower();
+		}
+	}
+}

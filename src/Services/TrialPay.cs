@@ -1,0 +1,7 @@
+namespace Services
+{
+	public class TrialPay : Service
+	{
+		public bool offerEnabled;
+	}
+}

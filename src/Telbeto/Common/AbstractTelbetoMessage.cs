@@ -1,0 +1,7 @@
+namespace Telbeto.Common
+{
+	public abstract class AbstractTelbetoMessage
+	{
+		public string passthrough { get; set; }
+	}
+}

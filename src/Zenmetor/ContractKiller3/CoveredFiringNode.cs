@@ -1,0 +1,6 @@
+namespace Zenmetor.ContractKiller3
+{
+    public class CoveredFiringNode : EnemyFiringNode
+    {
+    }
+}

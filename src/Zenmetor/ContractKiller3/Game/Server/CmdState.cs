@@ -1,0 +1,11 @@
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+	public enum CmdState
+	{
+		PendingForStart,
+		NotSent = PendingForStart,
+		SentAndWaitingForResponse,
+		ReceivedResponse,
+		Failed
+	}
+}

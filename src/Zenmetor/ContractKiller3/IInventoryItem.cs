@@ -1,0 +1,6 @@
+namespace Zenmetor.ContractKiller3
+{
+    public interface IInventoryItem
+    {
+    }
+}

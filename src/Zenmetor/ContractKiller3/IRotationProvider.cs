@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+    public interface IRotationProvider
+    {
+        Quaternion GetRotation();
+    }
+}

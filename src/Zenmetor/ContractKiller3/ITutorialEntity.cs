@@ -1,0 +1,8 @@
+namespace Zenmetor.ContractKiller3
+{
+    public interface ITutorialEntity
+    {
+        void Activate();
+        void Deactivate();
+    }
+}

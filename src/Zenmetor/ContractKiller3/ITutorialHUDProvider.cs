@@ -1,0 +1,7 @@
+namespace Zenmetor.ContractKiller3
+{
+    public interface ITutorialHUDProvider
+    {
+        TutorialHUD hud { get; }
+    }
+}

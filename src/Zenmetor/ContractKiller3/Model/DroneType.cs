@@ -1,0 +1,9 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+    public enum DroneType
+    {
+        none,
+        minigun,
+        rocket
+    }
+}

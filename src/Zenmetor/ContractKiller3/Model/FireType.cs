@@ -1,0 +1,10 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+    public enum FireType
+    {
+        single,
+        Auto,
+        burst,
+        OnRepeat
+    }
+}

@@ -1,0 +1,12 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+    public enum MissionType
+    {
+        story,
+        boss,
+        trial,
+        pvp,
+        challenge,
+        open
+    }
+}

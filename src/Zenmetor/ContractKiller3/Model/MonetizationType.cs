@@ -1,0 +1,9 @@
+namespace Zenmetor.ContractKiller3.Model
+{
+    public enum MonetizationType
+    {
+        Any,
+        Yes,
+        No
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zenmetor.ContractKiller3
+{
+    public enum MoreGamesService
+    {
+        PlayHaven,
+        AdColony,
+        ChartBoost
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zenmetor.ContractKiller3
+{
+    public enum TreeNodePlateState
+    {
+        LOCKED,
+        AVAILABLE,
+        EARNED,
+        Owned
+    }
+}

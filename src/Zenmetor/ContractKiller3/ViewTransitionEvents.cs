@@ -1,0 +1,10 @@
+namespace Zenmetor.ContractKiller3
+{
+    public enum ViewTransitionEvents
+    {
+        FirstToThirdPlayerHide,
+        FirstToThirdPlayerHideInCover,
+        FirstToThirdPlayerShoots,
+        ThirdToFirstPlayerUnhideInCover
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zenmetor.DynamicContentPipeline
+{
+	public static class ContentLayout
+	{
+		public static string platformDirectory = "android";
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Zenmetor.DynamicContentPipeline
+{
+	public class DiskOutOfFreeSpaceException : Exception
+	{
+		public DiskOutOfFreeSpaceException(string message) : base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Zenmetor.Localization
+{
+	public class FontProvider : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,29 @@
+// Stand-in for NGUI: UIRect, the base of widgets and panels (alpha, anchors, cached transform).
+using UnityEngine;
+
+public abstract class UIRect : MonoBehaviour
+{
+	public class AnchorPoint
+	{
+		public Transform target;
+		public float relative;
+		public int absolute;
+	}
+
+	public AnchorPoint leftAnchor = new AnchorPoint();
+	public AnchorPoint rightAnchor = new AnchorPoint();
+	public AnchorPoint bottomAnchor = new AnchorPoint();
+	public AnchorPoint topAnchor = new AnchorPoint();
+
+	public abstract float alpha { get; set; }
+
+	public abstract float finalAlpha { get; }
+
+	public Transform cachedTransform { get { return transform; } }
+
+	public GameObject cachedGameObject { get { return gameObject; } }
+
+	public virtual void UpdateAnchors()
+	{
+	}
+}

@@ -1,0 +1,495 @@
+// Stand-in for the Unity engine: legacy Animation and Mecanim Animator. They keep states and
+// parameters; nothing is animated and no clip is reported playing.
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+	public enum PlayMode
+	{
+		StopSameLayer = 0,
+		StopAll = 4
+	}
+
+	public enum QueueMode
+	{
+		CompleteOthers = 0,
+		PlayNow = 2
+	}
+
+	public enum AnimationBlendMode
+	{
+		Blend = 0,
+		Additive = 1
+	}
+
+	public sealed class AnimationClip : Object
+	{
+		public float length { get; set; }
+		public float frameRate { get; set; } = 60f;
+		public WrapMode wrapMode { get; set; }
+		public bool legacy { get; set; } = true;
+
+		public void SampleAnimation(GameObject go, float time)
+		{
+		}
+	}
+
+	public sealed class AnimationState
+	{
+		internal AnimationState(string name, AnimationClip clip)
+		{
+			this.name = name;
+			this.clip = clip;
+		}
+
+		public string name { get; set; }
+		public AnimationClip clip { get; private set; }
+		public bool enabled { get; set; }
+		public float weight { get; set; }
+		public WrapMode wrapMode { get; set; }
+		public float time { get; set; }
+		public float speed { get; set; } = 1f;
+		public int layer { get; set; }
+		public AnimationBlendMode blendMode { get; set; }
+		public float length { get { return clip != null ? clip.length : 0f; } }
+
+		public float normalizedTime
+		{
+			get { return length > 0f ? time / length : 0f; }
+			set { time = value * length; }
+		}
+
+		public float normalizedSpeed
+		{
+			get { return length > 0f ? speed / length : 0f; }
+			set { speed = value * length; }
+		}
+
+		public void AddMixingTransform(Transform mix, bool recursive = true)
+		{
+		}
+
+		public void RemoveMixingTransform(Transform mix)
+		{
+		}
+	}
+
+	public sealed class Animation : Behaviour, IEnumerable
+	{
+		readonly List<AnimationState> m_States = new List<AnimationState>();
+		AnimationClip m_Clip;
+
+		public AnimationClip clip
+		{
+			get { return m_Clip; }
+			set
+			{
+				m_Clip = value;
+				if (value != null && GetState(value.name) == null)
+					AddClip(value, value.name);
+			}
+		}
+
+		public bool playAutomatically { get; set; } = true;
+		public WrapMode wrapMode { get; set; }
+		public bool animatePhysics { get; set; }
+		public bool isPlaying { get { return false; } }
+
+		AnimationState GetState(string name)
+		{
+			foreach (AnimationState state in m_States)
+				if (state.name == name)
+					return state;
+			return null;
+		}
+
+		public AnimationState this[string name]
+		{
+			get
+			{
+				if (name == null)
+					return null;
+				return GetState(name) ?? Add(name, null);
+			}
+		}
+
+		AnimationState Add(string name, AnimationClip clip)
+		{
+			AnimationState state = new AnimationState(name, clip) { wrapMode = wrapMode };
+			m_States.Add(state);
+			return state;
+		}
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			AnimationState state = GetState(newName);
+			if (state != null)
+				m_States.Remove(state);
+			Add(newName, clip);
+		}
+
+		public void RemoveClip(string clipName)
+		{
+			AnimationState state = GetState(clipName);
+			if (state != null)
+				m_States.Remove(state);
+		}
+
+		public void RemoveClip(AnimationClip clip)
+		{
+			m_States.RemoveAll(s => s.clip == clip);
+		}
+
+		public AnimationClip GetClip(string name)
+		{
+			AnimationState state = GetState(name);
+			return state != null ? state.clip : null;
+		}
+
+		public int GetClipCount()
+		{
+			return m_States.Count;
+		}
+
+		public bool IsPlaying(string name)
+		{
+			return false;
+		}
+
+		public bool Play()
+		{
+			return m_Clip != null && Play(m_Clip.name);
+		}
+
+		public bool Play(PlayMode mode)
+		{
+			return Play();
+		}
+
+		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+		{
+			AnimationState state = this[animation];
+			if (state == null)
+				return false;
+			state.time = 0f;
+			return true;
+		}
+
+		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer)
+		{
+			Play(animation, mode);
+		}
+
+		public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f)
+		{
+			AnimationState state = this[animation];
+			if (state != null)
+				state.weight = targetWeight;
+		}
+
+		public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
+		{
+			return this[animation];
+		}
+
+		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
+		{
+			return this[animation];
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState state in m_States)
+				state.time = 0f;
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState state = GetState(name);
+			if (state != null)
+				state.time = 0f;
+		}
+
+		public void Rewind()
+		{
+			Stop();
+		}
+
+		public void Rewind(string name)
+		{
+			Stop(name);
+		}
+
+		public void Sample()
+		{
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return new List<AnimationState>(m_States).GetEnumerator();
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal int m_Name;
+		internal float m_NormalizedTime;
+
+		public int nameHash { get { return m_Name; } }
+		public int fullPathHash { get { return m_Name; } }
+		public int shortNameHash { get { return m_Name; } }
+		public int tagHash { get { return 0; } }
+		public float normalizedTime { get { return m_NormalizedTime; } }
+		public float length { get { return 0f; } }
+		public float speed { get { return 1f; } }
+		public bool loop { get { return false; } }
+
+		public bool IsName(string name)
+		{
+			int hash = Animator.StringToHash(name);
+			return hash == m_Name;
+		}
+
+		public bool IsTag(string tag)
+		{
+			return Animator.StringToHash(tag) == tagHash;
+		}
+	}
+
+	public struct AnimatorTransitionInfo
+	{
+		public int nameHash { get { return 0; } }
+		public int userNameHash { get { return 0; } }
+		public float normalizedTime { get { return 0f; } }
+		public bool anyState { get { return false; } }
+
+		public bool IsName(string name)
+		{
+			return false;
+		}
+
+		public bool IsUserName(string name)
+		{
+			return false;
+		}
+	}
+
+	public enum AnimatorCullingMode
+	{
+		AlwaysAnimate = 0,
+		BasedOnRenderers = 1,
+		CullCompletely = 2
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
+	}
+
+	public class Avatar : Object
+	{
+	}
+
+	public sealed class Animator : Behaviour
+	{
+		// Plain lists of engine structs, so that Instantiate gives the copy its own parameters.
+		struct Parameter
+		{
+			public int id;
+			public float value;
+		}
+
+		struct Layer
+		{
+			public int index;
+			public float weight;
+			public AnimatorStateInfo state;
+		}
+
+		List<Parameter> m_Parameters = new List<Parameter>();
+		List<Layer> m_Layers = new List<Layer>();
+
+		float Get(int id)
+		{
+			foreach (Parameter p in m_Parameters)
+				if (p.id == id)
+					return p.value;
+			return 0f;
+		}
+
+		void Set(int id, float value)
+		{
+			for (int i = 0; i < m_Parameters.Count; i++)
+			{
+				if (m_Parameters[i].id == id)
+				{
+					m_Parameters[i] = new Parameter { id = id, value = value };
+					return;
+				}
+			}
+			m_Parameters.Add(new Parameter { id = id, value = value });
+		}
+
+		int LayerIndex(int layer)
+		{
+			for (int i = 0; i < m_Layers.Count; i++)
+				if (m_Layers[i].index == layer)
+					return i;
+			m_Layers.Add(new Layer { index = layer, weight = layer == 0 ? 1f : 0f });
+			return m_Layers.Count - 1;
+		}
+
+		public float speed { get; set; } = 1f;
+		public bool applyRootMotion { get; set; }
+		public AnimatorCullingMode cullingMode { get; set; }
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public Avatar avatar { get; set; }
+		public Vector3 deltaPosition { get { return Vector3.zero; } }
+		public Quaternion deltaRotation { get { return Quaternion.identity; } }
+		public int layerCount { get { return 1; } }
+		public bool isHuman { get { return avatar != null; } }
+
+		static uint[] s_Crc;
+
+		public static int StringToHash(string name)
+		{
+			if (s_Crc == null)
+			{
+				uint[] table = new uint[256];
+				for (uint i = 0; i < 256; i++)
+				{
+					uint c = i;
+					for (int k = 0; k < 8; k++)
+						c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+					table[i] = c;
+				}
+				s_Crc = table;
+			}
+			uint crc = 0xFFFFFFFFu;
+			foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+				crc = s_Crc[(crc ^ b) & 0xFF] ^ (crc >> 8);
+			return (int)(crc ^ 0xFFFFFFFFu);
+		}
+
+		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
+		public void SetFloat(int id, float value) { Set(id, value); }
+
+		public void SetFloat(string name, float value, float dampTime, float deltaTime)
+		{
+			SetFloat(StringToHash(name), value, dampTime, deltaTime);
+		}
+
+		public void SetFloat(int id, float value, float dampTime, float deltaTime)
+		{
+			if (dampTime <= 0f)
+			{
+				SetFloat(id, value);
+				return;
+			}
+			float current = GetFloat(id);
+			SetFloat(id, Mathf.Lerp(current, value, deltaTime / dampTime));
+		}
+
+		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+
+		public float GetFloat(int id) { return Get(id); }
+
+		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
+		public void SetInteger(int id, int value) { Set(id, value); }
+		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+
+		public int GetInteger(int id) { return (int)Get(id); }
+
+		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+		public void SetBool(int id, bool value) { Set(id, value ? 1f : 0f); }
+		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+
+		public bool GetBool(int id) { return Get(id) != 0f; }
+
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id) { Set(id, 1f); }
+		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+		public void ResetTrigger(int id) { Set(id, 0f); }
+
+		public void SetLayerWeight(int layerIndex, float weight)
+		{
+			int i = LayerIndex(layerIndex);
+			Layer layer = m_Layers[i];
+			layer.weight = weight;
+			m_Layers[i] = layer;
+		}
+
+		public float GetLayerWeight(int layerIndex)
+		{
+			return m_Layers[LayerIndex(layerIndex)].weight;
+		}
+
+		public string GetLayerName(int layerIndex)
+		{
+			return layerIndex == 0 ? "Base Layer" : "";
+		}
+
+		public bool IsInTransition(int layerIndex)
+		{
+			return false;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return m_Layers[LayerIndex(layerIndex)].state;
+		}
+
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo();
+		}
+
+		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
+		{
+			return new AnimatorTransitionInfo();
+		}
+
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			Play(StringToHash(stateName), layer, normalizedTime);
+		}
+
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			AnimatorStateInfo info = new AnimatorStateInfo();
+			info.m_Name = stateNameHash;
+			info.m_NormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+			int i = LayerIndex(layer < 0 ? 0 : layer);
+			Layer l = m_Layers[i];
+			l.state = info;
+			m_Layers[i] = l;
+		}
+
+		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			Play(stateName, layer, normalizedTime);
+		}
+
+		public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			Play(stateNameHash, layer, normalizedTime);
+		}
+
+		public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f)
+		{
+		}
+
+		public void SetLookAtPosition(Vector3 lookAtPosition)
+		{
+		}
+
+		public void Update(float deltaTime)
+		{
+		}
+
+		public void Rebind()
+		{
+		}
+	}
+}

@@ -1,0 +1,176 @@
+// Stand-in for the Unity engine: AnimationCurve and Keyframe (Hermite evaluation between keys).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum WrapMode
+	{
+		Once = 1,
+		Loop = 2,
+		PingPong = 4,
+		Default = 0,
+		ClampForever = 8,
+		Clamp = 1
+	}
+
+	public struct Keyframe
+	{
+		public float time;
+		public float value;
+		public float inTangent;
+		public float outTangent;
+		public int tangentMode;
+
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f)
+		{
+		}
+
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{
+			this.time = time;
+			this.value = value;
+			this.inTangent = inTangent;
+			this.outTangent = outTangent;
+			tangentMode = 0;
+		}
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		List<Keyframe> m_Keys = new List<Keyframe>();
+
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			this.keys = keys;
+		}
+
+		public AnimationCurve()
+		{
+		}
+
+		public WrapMode preWrapMode { get; set; }
+		public WrapMode postWrapMode { get; set; }
+
+		public Keyframe[] keys
+		{
+			get { return m_Keys.ToArray(); }
+			set
+			{
+				m_Keys = new List<Keyframe>(value ?? new Keyframe[0]);
+				m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
+			}
+		}
+
+		public int length { get { return m_Keys.Count; } }
+
+		public Keyframe this[int index] { get { return m_Keys[index]; } }
+
+		public int AddKey(Keyframe key)
+		{
+			int i = 0;
+			while (i < m_Keys.Count && m_Keys[i].time < key.time)
+				i++;
+			if (i < m_Keys.Count && m_Keys[i].time == key.time)
+				return -1;
+			m_Keys.Insert(i, key);
+			return i;
+		}
+
+		public int AddKey(float time, float value)
+		{
+			int i = AddKey(new Keyframe(time, value));
+			if (i >= 0)
+				SmoothTangents(i, 0f);
+			return i;
+		}
+
+		public int MoveKey(int index, Keyframe key)
+		{
+			m_Keys.RemoveAt(index);
+			int i = AddKey(key);
+			if (i < 0)
+			{
+				m_Keys.Insert(index, key);
+				return index;
+			}
+			return i;
+		}
+
+		public void RemoveKey(int index)
+		{
+			m_Keys.RemoveAt(index);
+		}
+
+		public void SmoothTangents(int index, float weight)
+		{
+			Keyframe k = m_Keys[index];
+			float slope = 0f;
+			if (index > 0 && index < m_Keys.Count - 1)
+			{
+				Keyframe p = m_Keys[index - 1], n = m_Keys[index + 1];
+				slope = (n.value - p.value) / (n.time - p.time);
+			}
+			else if (m_Keys.Count > 1)
+			{
+				Keyframe o = index > 0 ? m_Keys[index - 1] : m_Keys[index + 1];
+				slope = (o.value - k.value) / (o.time - k.time);
+			}
+			k.inTangent = k.outTangent = slope;
+			m_Keys[index] = k;
+		}
+
+		public float Evaluate(float time)
+		{
+			int n = m_Keys.Count;
+			if (n == 0)
+				return 0f;
+			if (n == 1)
+				return m_Keys[0].value;
+			float start = m_Keys[0].time, end = m_Keys[n - 1].time, len = end - start;
+			if (time < start)
+				time = Wrap(preWrapMode, time, start, len);
+			else if (time > end)
+				time = Wrap(postWrapMode, time, start, len);
+			if (time <= start)
+				return m_Keys[0].value;
+			if (time >= end)
+				return m_Keys[n - 1].value;
+			int i = 1;
+			while (m_Keys[i].time < time)
+				i++;
+			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+			float dt = k1.time - k0.time;
+			if (dt <= 0f)
+				return k1.value;
+			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent))
+				return k0.value;
+			float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
+			return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * dt * k0.outTangent
+				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
+		}
+
+		static float Wrap(WrapMode mode, float time, float start, float len)
+		{
+			if (len <= 0f)
+				return start;
+			if (mode == WrapMode.Loop)
+				return start + Mathf.Repeat(time - start, len);
+			if (mode == WrapMode.PingPong)
+				return start + Mathf.PingPong(time - start, len);
+			return time;
+		}
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+		}
+
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+		}
+	}
+}

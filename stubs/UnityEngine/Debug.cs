@@ -1,0 +1,88 @@
+// Stand-in for the Unity engine: Debug, writing to the console (errors and exceptions to stderr); drawing is a no-op.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static bool isDebugBuild { get; set; } = true;
+
+		public static bool developerConsoleVisible { get; set; }
+
+		static void Write(string kind, object message, Object context)
+		{
+			var text = (kind.Length > 0 ? kind + ": " : string.Empty) + (message ?? "Null");
+			if (kind == "Error" || kind == "Exception")
+				Console.Error.WriteLine(text);
+			else
+				Console.WriteLine(text);
+		}
+
+		public static void Log(object message)
+		{
+			Write(string.Empty, message, null);
+		}
+
+		public static void Log(object message, Object context)
+		{
+			Write(string.Empty, message, context);
+		}
+
+		public static void LogFormat(string format, params object[] args)
+		{
+			Write(string.Empty, string.Format(format, args), null);
+		}
+
+		public static void LogWarning(object message)
+		{
+			Write("Warning", message, null);
+		}
+
+		public static void LogWarning(object message, Object context)
+		{
+			Write("Warning", message, context);
+		}
+
+		public static void LogWarningFormat(string format, params object[] args)
+		{
+			Write("Warning", string.Format(format, args), null);
+		}
+
+		public static void LogError(object message)
+		{
+			Write("Error", message, null);
+		}
+
+		public static void LogError(object message, Object context)
+		{
+			Write("Error", message, context);
+		}
+
+		public static void LogErrorFormat(string format, params object[] args)
+		{
+			Write("Error", string.Format(format, args), null);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Write("Exception", exception, null);
+		}
+
+		public static void LogException(Exception exception, Object context)
+		{
+			Write("Exception", exception, context);
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
+		{
+		}
+
+		public static void Break()
+		{
+		}
+	}
+}

@@ -1,0 +1,143 @@
+// Stand-in for the Unity engine: navigation mesh queries, the Social API and the small namespaces the
+// scripts import. There is no navigation mesh and no social platform: NavMesh queries find nothing and
+// the local user is never authenticated.
+using System;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine
+{
+	public struct NavMeshHit
+	{
+		public Vector3 position { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public int mask { get; set; }
+		public bool hit { get; set; }
+	}
+
+	public enum NavMeshPathStatus
+	{
+		PathComplete = 0,
+		PathPartial = 1,
+		PathInvalid = 2
+	}
+
+	public sealed class NavMeshPath
+	{
+		public Vector3[] corners { get; internal set; } = new Vector3[0];
+		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
+
+		public void ClearCorners()
+		{
+			corners = new Vector3[0];
+		}
+	}
+
+	public static class NavMesh
+	{
+		public const int AllAreas = -1;
+
+		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+		{
+			hit = new NavMeshHit { position = sourcePosition, distance = Mathf.Infinity };
+			return false;
+		}
+
+		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
+		{
+			path.ClearCorners();
+			path.status = NavMeshPathStatus.PathInvalid;
+			return false;
+		}
+	}
+
+	public static class Social
+	{
+		static readonly LocalUser s_LocalUser = new LocalUser();
+
+		public static ILocalUser localUser { get { return s_LocalUser; } }
+
+		public static void ReportScore(long score, string board, Action<bool> callback)
+		{
+			if (callback != null)
+				callback(false);
+		}
+
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (callback != null)
+				callback(false);
+		}
+
+		public static void ShowAchievementsUI()
+		{
+		}
+
+		public static void ShowLeaderboardUI()
+		{
+		}
+
+		sealed class LocalUser : ILocalUser
+		{
+			public bool authenticated { get { return false; } }
+			public string userName { get { return ""; } }
+			public string id { get { return "0"; } }
+			public bool underage { get { return false; } }
+
+			public void Authenticate(Action<bool> callback)
+			{
+				if (callback != null)
+					callback(false);
+			}
+		}
+	}
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+	public interface ILocalUser
+	{
+		bool authenticated { get; }
+		string userName { get; }
+		string id { get; }
+		bool underage { get; }
+		void Authenticate(Action<bool> callback);
+	}
+}
+
+namespace UnityEngine.SocialPlatforms.GameCenter
+{
+	public class GameCenterPlatform
+	{
+		public static void ShowDefaultAchievementCompletionBanner(bool value)
+		{
+		}
+
+		public static void ResetAllAchievements(Action<bool> callback)
+		{
+			if (callback != null)
+				callback(false);
+		}
+	}
+}
+
+namespace UnityEngine.Rendering
+{
+	public enum ShadowCastingMode
+	{
+		Off = 0,
+		On = 1,
+		TwoSided = 2,
+		ShadowsOnly = 3
+	}
+}
+
+namespace UnityEngine.Assertions
+{
+	public class AssertionException : Exception
+	{
+		public AssertionException(string message, string userMessage) : base(message + (userMessage != null ? " " + userMessage : ""))
+		{
+		}
+	}
+}

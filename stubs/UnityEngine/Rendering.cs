@@ -1,0 +1,801 @@
+// Stand-in for the Unity engine: renderers, meshes, materials, shaders, textures and render settings.
+// They keep what the code sets and give it back; nothing is drawn.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		Material[] m_Materials = new Material[0];
+		int m_InstancedBy;
+
+		public bool enabled { get; set; } = true;
+		public bool isVisible { get { return false; } }
+		public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode { get; set; } = UnityEngine.Rendering.ShadowCastingMode.On;
+		public bool castShadows
+		{
+			get { return shadowCastingMode != UnityEngine.Rendering.ShadowCastingMode.Off; }
+			set { shadowCastingMode = value ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off; }
+		}
+		public bool receiveShadows { get; set; } = true;
+		public bool useLightProbes { get; set; }
+		public int lightmapIndex { get; set; } = -1;
+		public int sortingOrder { get; set; }
+		public int sortingLayerID { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+
+		public virtual Bounds bounds
+		{
+			get { return new Bounds(transform.position, Vector3.zero); }
+		}
+
+		public Material sharedMaterial
+		{
+			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
+			set
+			{
+				if (m_Materials.Length == 0)
+					m_Materials = new Material[1];
+				else
+					m_Materials = (Material[])m_Materials.Clone();
+				m_Materials[0] = value;
+			}
+		}
+
+		public Material[] sharedMaterials
+		{
+			get { return (Material[])m_Materials.Clone(); }
+			set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
+		}
+
+		public Material material
+		{
+			get
+			{
+				InstanceMaterials();
+				return sharedMaterial;
+			}
+			set { sharedMaterial = value; }
+		}
+
+		public Material[] materials
+		{
+			get
+			{
+				InstanceMaterials();
+				return sharedMaterials;
+			}
+			set { sharedMaterials = value; }
+		}
+
+		void InstanceMaterials()
+		{
+			if (m_InstancedBy == GetInstanceID())
+				return;
+			m_InstancedBy = GetInstanceID();
+			m_Materials = (Material[])m_Materials.Clone();
+			for (int i = 0; i < m_Materials.Length; i++)
+			{
+				if (m_Materials[i] != null)
+					m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
+			}
+		}
+	}
+
+	public class MeshRenderer : Renderer
+	{
+		public override Bounds bounds
+		{
+			get
+			{
+				MeshFilter filter = GetComponent<MeshFilter>();
+				Mesh mesh = filter != null ? filter.sharedMesh : null;
+				if (mesh == null)
+					return base.bounds;
+				return TransformBounds(mesh.bounds, transform);
+			}
+		}
+
+		internal static Bounds TransformBounds(Bounds local, Transform t)
+		{
+			Vector3 c = local.center, e = local.extents;
+			Bounds b = new Bounds(t.TransformPoint(c), Vector3.zero);
+			for (int i = 0; i < 8; i++)
+				b.Encapsulate(t.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
+			return b;
+		}
+	}
+
+	public enum SkinQuality
+	{
+		Auto = 0,
+		Bone1 = 1,
+		Bone2 = 2,
+		Bone4 = 4
+	}
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh { get; set; }
+		public Transform[] bones { get; set; } = new Transform[0];
+		public Transform rootBone { get; set; }
+		public SkinQuality quality { get; set; }
+		public bool updateWhenOffscreen { get; set; }
+		public Bounds localBounds { get; set; }
+	}
+
+	public class LineRenderer : Renderer
+	{
+		Vector3[] m_Positions = new Vector3[2];
+
+		public bool useWorldSpace { get; set; } = true;
+		public float startWidth { get; set; } = 1f;
+		public float endWidth { get; set; } = 1f;
+		public Color startColor { get; set; } = Color.white;
+		public Color endColor { get; set; } = Color.white;
+		public int positionCount { get { return m_Positions.Length; } set { SetVertexCount(value); } }
+
+		public void SetVertexCount(int count)
+		{
+			Array.Resize(ref m_Positions, Math.Max(0, count));
+		}
+
+		public void SetPosition(int index, Vector3 position)
+		{
+			m_Positions[index] = position;
+		}
+
+		public Vector3 GetPosition(int index)
+		{
+			return m_Positions[index];
+		}
+
+		public void SetWidth(float start, float end)
+		{
+			startWidth = start;
+			endWidth = end;
+		}
+
+		public void SetColors(Color start, Color end)
+		{
+			startColor = start;
+			endColor = end;
+		}
+	}
+
+	public class MeshFilter : Component
+	{
+		Mesh m_Mesh;
+		int m_InstancedBy;
+
+		public Mesh sharedMesh
+		{
+			get { return m_Mesh; }
+			set
+			{
+				m_Mesh = value;
+				m_InstancedBy = 0;
+			}
+		}
+
+		public Mesh mesh
+		{
+			get
+			{
+				if (m_InstancedBy != GetInstanceID() && m_Mesh != null)
+				{
+					m_Mesh = Object.Instantiate(m_Mesh);
+					m_InstancedBy = GetInstanceID();
+				}
+				return m_Mesh;
+			}
+			set
+			{
+				m_Mesh = value;
+				m_InstancedBy = GetInstanceID();
+			}
+		}
+	}
+
+	public sealed class Mesh : Object
+	{
+		Vector3[] m_Vertices = new Vector3[0];
+		int[] m_Triangles = new int[0];
+		Vector3[] m_Normals = new Vector3[0];
+		Vector4[] m_Tangents = new Vector4[0];
+		Vector2[] m_UV = new Vector2[0];
+		Vector2[] m_UV2 = new Vector2[0];
+		Color[] m_Colors = new Color[0];
+		Color32[] m_Colors32 = new Color32[0];
+		Matrix4x4[] m_Bindposes = new Matrix4x4[0];
+
+		static T[] Copy<T>(T[] array)
+		{
+			return array != null ? (T[])array.Clone() : new T[0];
+		}
+
+		public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); } }
+		public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); } }
+		public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
+		public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
+		public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
+		public Vector2[] uv2 { get { return Copy(m_UV2); } set { m_UV2 = Copy(value); } }
+		public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
+		public Color32[] colors32 { get { return Copy(m_Colors32); } set { m_Colors32 = Copy(value); } }
+		public Matrix4x4[] bindposes { get { return Copy(m_Bindposes); } set { m_Bindposes = Copy(value); } }
+		public Bounds bounds { get; set; }
+		public int vertexCount { get { return m_Vertices.Length; } }
+		public int subMeshCount { get { return 1; } set { } }
+
+		public void Clear()
+		{
+			Clear(true);
+		}
+
+		public void Clear(bool keepVertexLayout)
+		{
+			m_Vertices = new Vector3[0];
+			m_Triangles = new int[0];
+			m_Normals = new Vector3[0];
+			m_Tangents = new Vector4[0];
+			m_UV = new Vector2[0];
+			m_UV2 = new Vector2[0];
+			m_Colors = new Color[0];
+			m_Colors32 = new Color32[0];
+			bounds = new Bounds();
+		}
+
+		public void SetTriangles(int[] triangles, int submesh)
+		{
+			this.triangles = triangles;
+		}
+
+		public int[] GetTriangles(int submesh)
+		{
+			return triangles;
+		}
+
+		public void RecalculateBounds()
+		{
+			if (m_Vertices.Length == 0)
+			{
+				bounds = new Bounds();
+				return;
+			}
+			Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
+			foreach (Vector3 v in m_Vertices)
+				b.Encapsulate(v);
+			bounds = b;
+		}
+
+		public void RecalculateNormals()
+		{
+			Vector3[] n = new Vector3[m_Vertices.Length];
+			for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
+			{
+				int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
+				Vector3 face = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
+				n[a] += face;
+				n[b] += face;
+				n[c] += face;
+			}
+			for (int i = 0; i < n.Length; i++)
+				n[i] = n[i].normalized;
+			m_Normals = n;
+		}
+
+		public void MarkDynamic()
+		{
+		}
+	}
+
+	public class Material : Object
+	{
+		// Property tables are copied on each write, so a copy made by Instantiate never shares changes.
+		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+		Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
+		Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
+		Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+		Dictionary<string, Matrix4x4> m_Matrices = new Dictionary<string, Matrix4x4>();
+		Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
+		Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
+		Dictionary<string, string> m_Tags = new Dictionary<string, string>();
+
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+			name = shader != null ? shader.name : "";
+		}
+
+		public Material(Material source)
+		{
+			name = source.name;
+			CopyPropertiesFromMaterial(source);
+		}
+
+		public Shader shader { get; set; }
+		public string[] shaderKeywords { get; set; } = new string[0];
+		int m_RenderQueue = -1;
+
+		public int renderQueue
+		{
+			get { return m_RenderQueue >= 0 ? m_RenderQueue : shader != null ? shader.renderQueue : 2000; }
+			set { m_RenderQueue = value; }
+		}
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+
+		public void CopyPropertiesFromMaterial(Material mat)
+		{
+			shader = mat.shader;
+			shaderKeywords = (string[])mat.shaderKeywords.Clone();
+			m_RenderQueue = mat.m_RenderQueue;
+			m_Floats = mat.m_Floats;
+			m_Colors = mat.m_Colors;
+			m_Vectors = mat.m_Vectors;
+			m_Textures = mat.m_Textures;
+			m_Matrices = mat.m_Matrices;
+			m_Offsets = mat.m_Offsets;
+			m_Scales = mat.m_Scales;
+			m_Tags = mat.m_Tags;
+		}
+
+		static void Set<T>(ref Dictionary<string, T> dict, string name, T value)
+		{
+			dict = new Dictionary<string, T>(dict);
+			dict[name] = value;
+		}
+
+		static T Get<T>(Dictionary<string, T> dict, string name, T fallback)
+		{
+			T value;
+			return dict.TryGetValue(name, out value) ? value : fallback;
+		}
+
+		public void SetOverrideTag(string tag, string val)
+		{
+			Set(ref m_Tags, tag, val);
+		}
+
+		public string GetTag(string tag, bool searchFallbacks, string defaultValue = "")
+		{
+			string value;
+			if (m_Tags.TryGetValue(tag, out value))
+				return value;
+			if (tag == "Queue")
+				return renderQueue >= 4000 ? "Overlay" : renderQueue >= 3000 ? "Transparent" : renderQueue >= 2450 ? "AlphaTest" : renderQueue >= 2000 ? "Geometry" : "Background";
+			return defaultValue;
+		}
+
+		public bool SetPass(int pass)
+		{
+			return true;
+		}
+
+		public bool HasProperty(string propertyName)
+		{
+			return m_Floats.ContainsKey(propertyName) || m_Colors.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName)
+				|| m_Textures.ContainsKey(propertyName) || m_Matrices.ContainsKey(propertyName);
+		}
+
+		public bool HasProperty(int nameID) { return HasProperty(Shader.IDToName(nameID)); }
+
+		public void SetFloat(string propertyName, float value) { Set(ref m_Floats, propertyName, value); }
+		public float GetFloat(string propertyName) { return Get(m_Floats, propertyName, 0f); }
+		public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
+		public float GetFloat(int nameID) { return GetFloat(Shader.IDToName(nameID)); }
+		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
+		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
+		public void SetColor(string propertyName, Color value) { Set(ref m_Colors, propertyName, value); }
+		public Color GetColor(string propertyName) { return Get(m_Colors, propertyName, Color.white); }
+		public void SetColor(int nameID, Color value) { SetColor(Shader.IDToName(nameID), value); }
+		public Color GetColor(int nameID) { return GetColor(Shader.IDToName(nameID)); }
+		public void SetVector(string propertyName, Vector4 value) { Set(ref m_Vectors, propertyName, value); }
+		public Vector4 GetVector(string propertyName) { return Get(m_Vectors, propertyName, Vector4.zero); }
+		public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IDToName(nameID), value); }
+		public Vector4 GetVector(int nameID) { return GetVector(Shader.IDToName(nameID)); }
+		public void SetTexture(string propertyName, Texture value) { Set(ref m_Textures, propertyName, value); }
+		public Texture GetTexture(string propertyName) { return Get(m_Textures, propertyName, null); }
+		public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
+		public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
+		public void SetMatrix(string propertyName, Matrix4x4 value) { Set(ref m_Matrices, propertyName, value); }
+		public Matrix4x4 GetMatrix(string propertyName) { return Get(m_Matrices, propertyName, Matrix4x4.identity); }
+		public void SetTextureOffset(string propertyName, Vector2 offset) { Set(ref m_Offsets, propertyName, offset); }
+		public Vector2 GetTextureOffset(string propertyName) { return Get(m_Offsets, propertyName, Vector2.zero); }
+		public void SetTextureScale(string propertyName, Vector2 scale) { Set(ref m_Scales, propertyName, scale); }
+		public Vector2 GetTextureScale(string propertyName) { return Get(m_Scales, propertyName, Vector2.one); }
+	}
+
+	public sealed class Shader : Object
+	{
+		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
+		static readonly List<string> s_PropertyNames = new List<string>();
+		static readonly HashSet<string> s_GlobalKeywords = new HashSet<string>();
+		static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
+
+		Shader(string name)
+		{
+			this.name = name;
+		}
+
+		public int maximumLOD { get; set; } = -1;
+		public int renderQueue { get; set; } = 2000;
+		public bool isSupported { get { return true; } }
+
+		public static int globalMaximumLOD { get; set; } = int.MaxValue;
+
+		public static Shader Find(string name)
+		{
+			if (string.IsNullOrEmpty(name))
+				return null;
+			Shader shader;
+			if (!s_Shaders.TryGetValue(name, out shader))
+				s_Shaders[name] = shader = new Shader(name);
+			return shader;
+		}
+
+		public static int PropertyToID(string name)
+		{
+			int id = s_PropertyNames.IndexOf(name);
+			if (id < 0)
+			{
+				id = s_PropertyNames.Count;
+				s_PropertyNames.Add(name);
+			}
+			return id;
+		}
+
+		internal static string IDToName(int id)
+		{
+			return id >= 0 && id < s_PropertyNames.Count ? s_PropertyNames[id] : "";
+		}
+
+		public static void EnableKeyword(string keyword) { s_GlobalKeywords.Add(keyword); }
+		public static void DisableKeyword(string keyword) { s_GlobalKeywords.Remove(keyword); }
+		public static bool IsKeywordEnabled(string keyword) { return s_GlobalKeywords.Contains(keyword); }
+
+		static T GetGlobal<T>(string name, T fallback)
+		{
+			object value;
+			return s_Globals.TryGetValue(name, out value) && value is T ? (T)value : fallback;
+		}
+
+		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
+		public static void SetGlobalInt(string propertyName, int value) { s_Globals[propertyName] = (float)value; }
+		public static void SetGlobalColor(string propertyName, Color value) { s_Globals[propertyName] = value; }
+		public static void SetGlobalVector(string propertyName, Vector4 value) { s_Globals[propertyName] = value; }
+		public static void SetGlobalTexture(string propertyName, Texture value) { s_Globals[propertyName] = value; }
+		public static void SetGlobalMatrix(string propertyName, Matrix4x4 value) { s_Globals[propertyName] = value; }
+		public static float GetGlobalFloat(string propertyName) { return GetGlobal(propertyName, 0f); }
+		public static Color GetGlobalColor(string propertyName) { return GetGlobal(propertyName, Color.clear); }
+		public static Vector4 GetGlobalVector(string propertyName) { return GetGlobal(propertyName, Vector4.zero); }
+		public static Texture GetGlobalTexture(string propertyName) { return GetGlobal<Texture>(propertyName, null); }
+		public static Matrix4x4 GetGlobalMatrix(string propertyName) { return GetGlobal(propertyName, Matrix4x4.identity); }
+	}
+
+	public sealed class Font : Object
+	{
+		public Font()
+		{
+		}
+
+		public Font(string name)
+		{
+			this.name = name;
+		}
+
+		public Material material { get; set; }
+		public string[] fontNames { get; set; } = new string[0];
+
+		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal)
+		{
+		}
+	}
+
+	public enum TextureFormat
+	{
+		Alpha8 = 1,
+		ARGB4444 = 2,
+		RGB24 = 3,
+		RGBA32 = 4,
+		ARGB32 = 5,
+		RGB565 = 7,
+		DXT1 = 10,
+		DXT5 = 12,
+		RGBA4444 = 13,
+		BGRA32 = 14
+	}
+
+	public enum RenderTextureFormat
+	{
+		ARGB32 = 0,
+		Depth = 1,
+		ARGBHalf = 2,
+		Shadowmap = 3,
+		RGB565 = 4,
+		ARGB4444 = 5,
+		ARGB1555 = 6,
+		Default = 7,
+		DefaultHDR = 9
+	}
+
+	public enum RenderTextureReadWrite
+	{
+		Default = 0,
+		Linear = 1,
+		sRGB = 2
+	}
+
+	public enum TextureWrapMode
+	{
+		Repeat = 0,
+		Clamp = 1
+	}
+
+	public enum FilterMode
+	{
+		Point = 0,
+		Bilinear = 1,
+		Trilinear = 2
+	}
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public TextureWrapMode wrapMode { get; set; }
+		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public int anisoLevel { get; set; } = 1;
+		public float mipMapBias { get; set; }
+	}
+
+	public sealed class Texture2D : Texture
+	{
+		Color[] m_Pixels;
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+		{
+		}
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			this.width = width;
+			this.height = height;
+			this.format = format;
+			mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
+			m_Pixels = new Color[Math.Max(0, width * height)];
+		}
+
+		public TextureFormat format { get; private set; }
+		public int mipmapCount { get; private set; }
+
+		public void SetPixel(int x, int y, Color color)
+		{
+			if (x >= 0 && y >= 0 && x < width && y < height)
+				m_Pixels[y * width + x] = color;
+		}
+
+		public Color GetPixel(int x, int y)
+		{
+			x = Mathf.Clamp(x, 0, width - 1);
+			y = Mathf.Clamp(y, 0, height - 1);
+			return m_Pixels.Length > 0 ? m_Pixels[y * width + x] : Color.clear;
+		}
+
+		public Color[] GetPixels()
+		{
+			return (Color[])m_Pixels.Clone();
+		}
+
+		public void SetPixels(Color[] colors)
+		{
+			Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
+		}
+
+		public void Apply()
+		{
+		}
+
+		public void Apply(bool updateMipmaps)
+		{
+		}
+
+		public bool Resize(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+			m_Pixels = new Color[width * height];
+			return true;
+		}
+	}
+
+	public struct RenderBuffer
+	{
+	}
+
+	public sealed class RenderTexture : Texture
+	{
+		bool m_Created;
+
+		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default, RenderTextureReadWrite.Default)
+		{
+		}
+
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default)
+		{
+		}
+
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
+		{
+			this.width = width;
+			this.height = height;
+			this.depth = depth;
+			this.format = format;
+		}
+
+		public static RenderTexture active { get; set; }
+
+		public int depth { get; set; }
+		public RenderTextureFormat format { get; set; }
+		public bool isPowerOfTwo { get; set; }
+		public bool useMipMap { get; set; }
+		public RenderBuffer colorBuffer { get { return new RenderBuffer(); } }
+		public RenderBuffer depthBuffer { get { return new RenderBuffer(); } }
+
+		public bool Create()
+		{
+			m_Created = true;
+			return true;
+		}
+
+		public void Release()
+		{
+			m_Created = false;
+		}
+
+		public bool IsCreated()
+		{
+			return m_Created;
+		}
+
+		public void DiscardContents()
+		{
+		}
+
+		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
+		{
+			return new RenderTexture(width, height, depthBuffer, format);
+		}
+
+		public static void ReleaseTemporary(RenderTexture temp)
+		{
+			if (temp != null)
+				temp.Release();
+		}
+	}
+
+	public sealed class Projector : Behaviour
+	{
+		public Material material { get; set; }
+		public float nearClipPlane { get; set; } = 0.1f;
+		public float farClipPlane { get; set; } = 100f;
+		public float fieldOfView { get; set; } = 60f;
+		public float aspectRatio { get; set; } = 1f;
+		public bool orthographic { get; set; }
+		public float orthographicSize { get; set; } = 10f;
+		public int ignoreLayers { get; set; }
+	}
+
+	public enum LightType
+	{
+		Spot = 0,
+		Directional = 1,
+		Point = 2,
+		Area = 3
+	}
+
+	public enum LightShadows
+	{
+		None = 0,
+		Hard = 1,
+		Soft = 2
+	}
+
+	public sealed class Light : Behaviour
+	{
+		public LightType type { get; set; } = LightType.Point;
+		public Color color { get; set; } = Color.white;
+		public float intensity { get; set; } = 1f;
+		public float range { get; set; } = 10f;
+		public float spotAngle { get; set; } = 30f;
+		public LightShadows shadows { get; set; }
+		public float shadowStrength { get; set; } = 1f;
+		public int cullingMask { get; set; } = -1;
+		public Texture cookie { get; set; }
+		public Flare flare { get; set; }
+	}
+
+	public sealed class Flare : Object
+	{
+	}
+
+	public enum FogMode
+	{
+		Linear = 1,
+		Exponential = 2,
+		ExponentialSquared = 3
+	}
+
+	public sealed class RenderSettings : Object
+	{
+		public static bool fog { get; set; }
+		public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
+		public static Color fogColor { get; set; } = Color.gray;
+		public static float fogDensity { get; set; } = 0.01f;
+		public static float fogStartDistance { get; set; }
+		public static float fogEndDistance { get; set; } = 300f;
+		public static Color ambientLight { get; set; } = Color.black;
+		public static Material skybox { get; set; }
+	}
+
+	public enum BlendWeights
+	{
+		OneBone = 1,
+		TwoBones = 2,
+		FourBones = 4
+	}
+
+	public sealed class QualitySettings : Object
+	{
+		public static int antiAliasing { get; set; }
+		public static int masterTextureLimit { get; set; }
+		public static BlendWeights blendWeights { get; set; } = BlendWeights.TwoBones;
+		public static int vSyncCount { get; set; }
+		public static int pixelLightCount { get; set; } = 1;
+		public static float shadowDistance { get; set; } = 40f;
+		public static float lodBias { get; set; } = 1f;
+	}
+
+	public sealed class StaticBatchingUtility
+	{
+		public static void Combine(GameObject staticBatchRoot)
+		{
+		}
+
+		public static void Combine(GameObject[] gos, GameObject staticBatchRoot)
+		{
+		}
+	}
+
+	public sealed class GL
+	{
+		public const int TRIANGLES = 4;
+		public const int TRIANGLE_STRIP = 5;
+		public const int QUADS = 7;
+		public const int LINES = 1;
+
+		public static void PushMatrix() { }
+		public static void PopMatrix() { }
+		public static void LoadOrtho() { }
+		public static void LoadIdentity() { }
+		public static void LoadProjectionMatrix(Matrix4x4 mat) { }
+		public static void MultMatrix(Matrix4x4 mat) { }
+		public static void Begin(int mode) { }
+		public static void End() { }
+		public static void Vertex3(float x, float y, float z) { }
+		public static void Vertex(Vector3 v) { }
+		public static void TexCoord2(float x, float y) { }
+		public static void Color(Color c) { }
+		public static void Viewport(Rect pixelRect) { }
+		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+
+		public static Matrix4x4 GetGPUProjectionMatrix(Matrix4x4 proj, bool renderIntoTexture)
+		{
+			return proj;
+		}
+	}
+}

@@ -1,0 +1,66 @@
+// Stand-in for the Unity engine: Screen (a plain landscape phone screen; the host may set the size).
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width { get; set; } = 1280;
+
+		public static int height { get; set; } = 720;
+
+		public static float dpi { get; set; } = 160f;
+
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
+		public static bool fullScreen { get; set; } = true;
+
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+
+		public static Resolution currentResolution
+		{
+			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+		}
+
+		public static Resolution[] resolutions
+		{
+			get { return new[] { currentResolution }; }
+		}
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
+		}
+	}
+
+	public struct Resolution
+	{
+		public int width { get; set; }
+
+		public int height { get; set; }
+
+		public int refreshRate { get; set; }
+
+		public override string ToString()
+		{
+			return width + " x " + height + " @ " + refreshRate + "Hz";
+		}
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public enum ScreenOrientation
+	{
+		Unknown = 0,
+		Portrait = 1,
+		PortraitUpsideDown = 2,
+		LandscapeLeft = 3,
+		LandscapeRight = 4,
+		AutoRotation = 5,
+		Landscape = 3
+	}
+}

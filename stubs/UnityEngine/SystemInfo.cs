@@ -1,0 +1,170 @@
+// Stand-in for the Unity engine: SystemInfo, from this machine where natural; there is no graphics device.
+using System;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class SystemInfo
+	{
+		public static string deviceModel
+		{
+			get { return RuntimeInformation.OSArchitecture + " " + RuntimeInformation.OSDescription; }
+		}
+
+		public static string deviceName
+		{
+			get { return Environment.MachineName; }
+		}
+
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				var hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+				return Convert.ToHexString(hash).ToLowerInvariant();
+			}
+		}
+
+		public static DeviceType deviceType
+		{
+			get { return DeviceType.Desktop; }
+		}
+
+		public static string operatingSystem
+		{
+			get { return RuntimeInformation.OSDescription; }
+		}
+
+		public static string processorType
+		{
+			get { return RuntimeInformation.ProcessArchitecture.ToString(); }
+		}
+
+		public static int processorCount
+		{
+			get { return Environment.ProcessorCount; }
+		}
+
+		public static int systemMemorySize
+		{
+			get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
+		}
+
+		public static int graphicsMemorySize
+		{
+			get { return 0; }
+		}
+
+		public static string graphicsDeviceName
+		{
+			get { return "Null Device"; }
+		}
+
+		public static string graphicsDeviceVendor
+		{
+			get { return string.Empty; }
+		}
+
+		public static int graphicsDeviceID
+		{
+			get { return 0; }
+		}
+
+		public static int graphicsDeviceVendorID
+		{
+			get { return 0; }
+		}
+
+		public static string graphicsDeviceVersion
+		{
+			get { return "NULL"; }
+		}
+
+		public static int graphicsShaderLevel
+		{
+			get { return 0; }
+		}
+
+		public static int graphicsPixelFillrate
+		{
+			get { return -1; }
+		}
+
+		public static bool supportsShadows
+		{
+			get { return false; }
+		}
+
+		public static bool supportsRenderTextures
+		{
+			get { return false; }
+		}
+
+		public static bool supportsImageEffects
+		{
+			get { return false; }
+		}
+
+		public static bool supports3DTextures
+		{
+			get { return false; }
+		}
+
+		public static bool supportsComputeShaders
+		{
+			get { return false; }
+		}
+
+		public static bool supportsInstancing
+		{
+			get { return false; }
+		}
+
+		public static int supportedRenderTargetCount
+		{
+			get { return 1; }
+		}
+
+		public static NPOTSupport npotSupport
+		{
+			get { return NPOTSupport.None; }
+		}
+
+		public static bool supportsAccelerometer
+		{
+			get { return false; }
+		}
+
+		public static bool supportsGyroscope
+		{
+			get { return false; }
+		}
+
+		public static bool supportsLocationService
+		{
+			get { return false; }
+		}
+
+		public static bool supportsVibration
+		{
+			get { return false; }
+		}
+	}
+
+	public enum DeviceType
+	{
+		Unknown = 0,
+		Handheld = 1,
+		Console = 2,
+		Desktop = 3
+	}
+
+	public enum NPOTSupport
+	{
+		None = 0,
+		Restricted = 1,
+		Full = 2
+	}
+}
