@@ -18,6 +18,11 @@ public static class Assertion
 		}
 	}
 
+	public static void Check(bool condition, UnityEngine.Object context, string format, params object[] args)
+	{
+		Check(condition, format, args);
+	}
+
 	public static void Fail()
 	{
 		Fail("Assertion failed");

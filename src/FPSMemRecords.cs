@@ -9,6 +9,11 @@ public class FPSMemRecord
 	{
 		values[key] = value;
 	}
+
+	public void Add(string key, int value)
+	{
+		values[key] = value.ToString();
+	}
 }
 
 public abstract class FPSMemDataAbstract : MonoBehaviour

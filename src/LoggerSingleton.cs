@@ -30,6 +30,11 @@ public class LoggerSingleton<T>
 		Write(Logging.Level.Error, format, args);
 	}
 
+	public static void Error(UnityEngine.Object context, string format, params object[] args)
+	{
+		Write(Logging.Level.Error, format, args);
+	}
+
 	public static void Critical(string format, params object[] args)
 	{
 		Write(Logging.Level.Critical, format, args);

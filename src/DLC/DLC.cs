@@ -113,7 +113,7 @@ namespace DLC
             Logger.Info("CheckStatusForUnknown completed");
         }
 
-        public void Load(string packId, Action onCompleteAction, bool unloadAfterLoad = false, bool temporarily = false)
+        public void Load(string packId, Action onCompleteAction = null, bool unloadAfterLoad = false, bool temporarily = false)
         {
             Load(new [] { packId }, onCompleteAction, unloadAfterLoad, temporarily);
         }

@@ -8,7 +8,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.DynamicContentPipeline;
 using static Zenmetor.DynamicContentPipeline.CustomConfigs;
 using Zenmetor.Localization;
-using DLC.SuperPack;
+using static DLC.SuperPack;
 
 namespace Services
 {

@@ -150,7 +150,7 @@ namespace Services
 			}
 		}
 
-		public void LogEvent(string st1, string st2, string st3, string name, int? value, int? level, Dictionary<string, string> data)
+		public void LogEvent(string st1, string st2, string st3, string name, int? value, int? level, Dictionary<string, string> data = null)
 		{
 			LogEvent(st1, st2, st3, name, value, level, data, false);
 		}

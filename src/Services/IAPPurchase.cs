@@ -3,7 +3,7 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using System.Linq;
-using Zenmetor.ContractKiller3.Utils;
+using static Zenmetor.ContractKiller3.Utils;
 
 namespace Services
 {

@@ -372,7 +372,7 @@ namespace Services
 		public void PROG__MISSION_ENDED(bool win, bool pvp)
 		{
 			string st_1 = pvp ? "PVP" : string.Empty;
-			Env.kontagent.NAV__NAVIGATION("menu");
+			NAV__NAVIGATION("menu");
 			if(win)
 				LogEvent("PROG", "MISSION_COMPLETED", st_1, "MISSION_COMPLETED", null, pvp ? 200 : Calculator.GetLastPlayedMissionLevel(), pvp ? MergePVPDataForProgressionEvents(true) : MergeDataForProgressionEvents(true));
 			else
@@ -593,7 +593,7 @@ namespace Services
 					Calculator.SetSINK_GUID("hc", string.Empty);
 
 					AD__AD_CONVERSION(video.Value, context);
-					Env.kontagent.ECO__CURRENCY_ACQUIRED(amount/watched_videos.Count, CountableItem.Type.hc, CurrencySource.VIDEOADS);
+					ECO__CURRENCY_ACQUIRED(amount/watched_videos.Count, CountableItem.Type.hc, CurrencySource.VIDEOADS);
                 }
 
 				Calculator.ClearWatchVideoList();
@@ -652,8 +652,8 @@ namespace Services
 
 		string GetCVAType(CVAOfferRef offer)
 		{
-			if(offer.missionType != CVAOfferRef.MissionType.None)
-				return offer.missionType.ToString()+offer.missionResult.ToString();
+			if(offer.mapType != CVAOfferRef.MissionMapType.None)
+				return offer.mapType.ToString()+offer.missionResult.ToString();
 			else
 				return offer.energyEventType != CVAOfferRef.EnergyEventType.None ? 
 					offer.energyEventType.ToString() : "CVA_OFFER_NONE";

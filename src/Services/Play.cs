@@ -185,7 +185,7 @@ namespace Services
 
 			DialogWait.ShowModal();
 
-			PrototypeGame.ObjectiveController objectiveController = GameplayController.ObjectiveController;
+			ObjectiveController objectiveController = GameplayController.ObjectiveController;
 			var objectiveResult = objectiveController.Objective.Result;
 			PlayerPrefs.SetInt("LastMissionObjectiveResult", (int)objectiveResult);
 			bool didPlayerForfeit = objectiveResult == ObjectiveResult.Forfeit;
@@ -272,7 +272,7 @@ namespace Services
 		{
 			DialogWait.ShowModal();
 
-			PrototypeGame.ObjectiveController objectiveController = GameplayController.ObjectiveController;
+			ObjectiveController objectiveController = GameplayController.ObjectiveController;
 			bool didPlayerForfeit = objectiveController.Objective.Result == ObjectiveResult.Forfeit;
 
 			// CVA

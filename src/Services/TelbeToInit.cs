@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zenmetor.Localization;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Utils;
+using static Zenmetor.ContractKiller3.Utils;
 using Zenmetor.DynamicContentPipeline;
 using UnityEngine;
 

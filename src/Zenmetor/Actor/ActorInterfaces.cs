@@ -53,7 +53,7 @@ namespace Zenmetor.Actor
 	public interface INavigation
 	{
 		Vector3[] CalculatePath(Vector3[] cornerPoints, bool useNavMesh);
-		Vector3[] CalculatePath(Vector3[] cornerPoints, bool useNavMesh, float maxPointOffset);
+		Vector3[] CalculatePath(Vector3[] cornerPoints, bool useFineTuning, float customArcWidth);
 	}
 
 	public interface IShootingBehaviour

@@ -159,12 +159,12 @@ namespace Zenmetor.Actor
                 int arriveType = 0; // 0 - forward
                 if ((crouchType == PlayerNodeLink.CrouchTypesEnum.Flip
                 || crouchType == PlayerNodeLink.CrouchTypesEnum.Slide)
-                && crouchSide == PlayerNodeLink.CrouchingSideEnum.right)
+                && crouchSide == PlayerNodeLink.CrouchingSideEnum.Right)
                     arriveType = -1; // left
                 else
                 if ((crouchType == PlayerNodeLink.CrouchTypesEnum.Flip
                 || crouchType == PlayerNodeLink.CrouchTypesEnum.Slide)
-                && crouchSide != PlayerNodeLink.CrouchingSideEnum.right)
+                && crouchSide != PlayerNodeLink.CrouchingSideEnum.Right)
                     arriveType = 1; // right
 
                 // Не совсем понятно для чего это нам надо
@@ -256,7 +256,7 @@ namespace Zenmetor.Actor
 
                         case PlayerNodeLink.CrouchTypesEnum.Slide:
                         case PlayerNodeLink.CrouchTypesEnum.Flip:
-                            if (crouchSide != PlayerNodeLink.CrouchingSideEnum.right)
+                            if (crouchSide != PlayerNodeLink.CrouchingSideEnum.Right)
                                 resultCurveName = ARRIVE_STAND_R_T_R_CURVE;
                             else
                                 resultCurveName = ARRIVE_STAND_L_T_R_CURVE;
@@ -277,7 +277,7 @@ namespace Zenmetor.Actor
 
                         case PlayerNodeLink.CrouchTypesEnum.Slide:
                         case PlayerNodeLink.CrouchTypesEnum.Flip:
-                            if (crouchSide != PlayerNodeLink.CrouchingSideEnum.right)
+                            if (crouchSide != PlayerNodeLink.CrouchingSideEnum.Right)
                                 resultCurveName = ARRIVE_STAND_R_T_L_CURVE;
                             else
                                 resultCurveName = ARRIVE_STAND_L_T_L_CURVE;
@@ -303,7 +303,7 @@ namespace Zenmetor.Actor
 
                         case PlayerNodeLink.CrouchTypesEnum.Slide:
                         case PlayerNodeLink.CrouchTypesEnum.Flip:
-                            if (crouchSide != PlayerNodeLink.CrouchingSideEnum.right)
+                            if (crouchSide != PlayerNodeLink.CrouchingSideEnum.Right)
                                 resultCurveName = ARRIVE_SIT_R_T_R_CURVE;
                             else
                                 resultCurveName = ARRIVE_SIT_L_T_R_CURVE;
@@ -324,7 +324,7 @@ namespace Zenmetor.Actor
 
                         case PlayerNodeLink.CrouchTypesEnum.Slide:
                         case PlayerNodeLink.CrouchTypesEnum.Flip:
-                            if (crouchSide != PlayerNodeLink.CrouchingSideEnum.right)
+                            if (crouchSide != PlayerNodeLink.CrouchingSideEnum.Right)
                                 resultCurveName = ARRIVE_SIT_R_T_L_CURVE;
                             else
                                 resultCurveName = ARRIVE_SIT_L_T_L_CURVE;

@@ -54,7 +54,7 @@ namespace Zenmetor.ContractKiller3
 						{
 							for(int indx = 0; indx < visibleElements.Count; ++indx)
 							{
-								if (visibleElements[indx].ItemType != TutorialElements.ItemType.Nothing)
+								if (visibleElements[indx].ItemType != TutorialElements.ItemType.None)
 								{
 									visibleElements[indx].SetVisible(false);
 								}

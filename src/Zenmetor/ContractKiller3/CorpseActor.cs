@@ -56,6 +56,7 @@ namespace Zenmetor.ContractKiller3
 
 			StopAllCoroutines();
 			StartCoroutine(Disappear());
+			GameMessenger.Get<MessageUnitCorpseChanged>().Send(gameObject, MessageUnitCorpseChanged.CorpseState.Appeared);
 		}
 
 		private void ApplyImpact(Hitable hitable, DamageDescription damage)
@@ -82,6 +83,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				Disappearing();
 			}
+			GameMessenger.Get<MessageUnitCorpseChanged>().Send(gameObject, MessageUnitCorpseChanged.CorpseState.Disappeared);
 			gameObject.SetActive(false);
 		}
 	}

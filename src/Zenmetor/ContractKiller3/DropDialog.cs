@@ -27,7 +27,7 @@ namespace Zenmetor.ContractKiller3
 			return false;
 		}
 
-		public static DropDialog Create( IEnumerable<DropRef> dropItems, string title, Action onClose )
+		public static DropDialog Create( IEnumerable<DropRef> dropItems, string title, Action onClose = null )
 		{
             var items = dropItems.OrderByDescending(i => GetItemPriority(i)).Select(i => i.storeItem).GroupBy(i => i.item).Select(g => g.First());
             return Create(items, false, title, onClose);

@@ -18,6 +18,7 @@ namespace Zenmetor.ContractKiller3
 		Update = 3,
 		Close = 4,
 		NoButtons = 5,
+		InvalidPrices = 6,
 	}
 
 	public enum HUDState

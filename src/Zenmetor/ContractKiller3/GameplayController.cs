@@ -3,7 +3,7 @@ namespace Zenmetor.ContractKiller3
     using AJavaTools;
     using Analytics;
     using Zenmetor.ContractKiller3.Game.Server;
-    using Zenmetor.ContractKiller3.Inventory;
+    using static Zenmetor.ContractKiller3.Inventory;
     using Zenmetor.ContractKiller3.Model;
     using Zenmetor.Destructible;
     using Zenmetor.GameplayUtils;

@@ -76,7 +76,7 @@ namespace Zenmetor.ContractKiller3
                          UIScrollView scrollView, 
                          UIGrid uiGrid, 
                          int initialScrollViewBottomOffset, 
-                         Action<RankedLeaderboardEntry> onLeaderboardPlayerEntryReceived)
+                         Action<RankedLeaderboardEntry> onLeaderboardPlayerEntryReceived = null)
         {
             _id = id;
             _isEvent = id != "TopScoreVP";

@@ -23,7 +23,7 @@ namespace Zenmetor.ContractKiller3
             new LoadingScreenStrategyGame().Show(() =>
             {
                 PrototypeGame.RecordLevelLoadStart();
-                Application.LoadLevel(GAME_LEVEL);
+                Level.Create();
             });
         }
     }

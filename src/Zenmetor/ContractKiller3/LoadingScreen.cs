@@ -27,7 +27,7 @@ namespace Zenmetor.ContractKiller3
             Show("Loading/Prefabs/DefaultLoadingScreen", null);
         }
 
-        public static void ShowBootLoading(string startMessage)
+        public static void ShowBootLoading(string startMessage = null)
         {
             if (!AJavaTools.Properties.IsBuildAmazon() && CustomAndroidUtils.Instance != null && !CustomAndroidUtils.isGameLoaded)
             {

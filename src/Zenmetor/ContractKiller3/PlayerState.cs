@@ -101,6 +101,11 @@ namespace Zenmetor.ContractKiller3
 			_playerController.Rotate(delta);
 		}
 
+		protected void StateNeedToBeChangedTo(params Type[] states)
+		{
+			StateNeedToBeChangedTo((IEnumerable<Type>)states);
+		}
+
 		protected void StateNeedToBeChangedTo(IEnumerable<Type> queue)
 		{
 			if (_targetStatesQueue == null)

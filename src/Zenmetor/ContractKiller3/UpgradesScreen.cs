@@ -9,6 +9,7 @@ using Zenmetor.UIAnimation;
 
 namespace Zenmetor.ContractKiller3
 {
+	using UIAnimation = Zenmetor.UIAnimation.UIAnimation;
 	public class UpgradesScreen : TreeNodesScreen, ButtonBuy.IReceiver, Message.ISubscriber, MessageWatchdogItemExpired.ISubscriber
 	{
 		public float XOffset = 149f;

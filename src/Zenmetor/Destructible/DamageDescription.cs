@@ -95,7 +95,7 @@ namespace Zenmetor.Destructible
         public Vector3 ImpactPosition { get; private set; }
         public float PhysicalStrength { get; private set; }
 
-        public ProjectileDamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, float coverDamage, bool needStun, bool critical, Vector3 direction, Vector3 position, float strength) : base(dmg, hum_mlt, tur_mlt, expl_mlt, coverDamage, needStun, critical)
+        public ProjectileDamageDescription(float dmg, float hum_mlt, float tur_mlt, float expl_mlt, float coverDamage, bool needStun, bool critical, Vector3 direction, Vector3 position, float strength = 1f) : base(dmg, hum_mlt, tur_mlt, expl_mlt, coverDamage, needStun, critical)
         {
             ImpactDirection = direction;
             ImpactPosition = position;

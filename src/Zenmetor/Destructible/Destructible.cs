@@ -82,7 +82,7 @@ namespace Zenmetor.Destructible
 			return damage.damage;
 		}
 
-		public virtual DamageResult ReceiveDamage(IWeapon weapon, DamageDescription damage, Hitable hitable)
+		public virtual DamageResult ReceiveDamage(IWeapon weapon, DamageDescription damage, Hitable hitable = null)
 		{
 			if (!enabled || isDestructed || ignoreDamage || hp <= 0f)
 			{

@@ -28,7 +28,7 @@ namespace Zenmetor.UIAnimation
             return Setup (panel != null ? panel.alpha : from, to, delay, duration, easingType);
         }
 
-        public UIAnimationAlphaPanel Setup(float from, float to, float delay, float duration, Interpolators.EasingType easingType) {
+        public UIAnimationAlphaPanel Setup(float from, float to, float delay, float duration, Interpolators.EasingType easingType = Interpolators.EasingType.Linear) {
             this.from = from;
             this.to = to;
             return Setup (delay, duration, easingType) as UIAnimationAlphaPanel;

@@ -12,7 +12,7 @@ namespace Zenmetor.UIAnimation
 
 		private Vector3 _initialPosition;
 
-		public UIAnimationMoveAbsolute Setup(Vector2 from, Vector2 to, float delay, float duration, Interpolators.EasingType easingType)
+		public UIAnimationMoveAbsolute Setup(Vector2 from, Vector2 to, float delay, float duration, Interpolators.EasingType easingType = Interpolators.EasingType.Linear)
 		{
 			this.from = from;
 			this.to = to;

@@ -8,7 +8,7 @@ namespace Zenmetor.UIAnimation
 		[Compact]
 		public Vector2 delta;
 
-		public UIAnimationMoveHere Setup(float dx, float dy, float delay, float duration, Interpolators.EasingType easingType)
+		public UIAnimationMoveHere Setup(float dx, float dy, float delay, float duration, Interpolators.EasingType easingType = Interpolators.EasingType.Linear)
 		{
 			return Setup(new Vector2(dx, dy), delay, duration, easingType);
 		}

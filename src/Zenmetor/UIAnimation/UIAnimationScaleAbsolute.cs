@@ -15,7 +15,7 @@ namespace Zenmetor.UIAnimation
 			return Setup(1f, to, delay, duration, easingType);
 		}
 
-		public UIAnimationScaleAbsolute Setup(float from, float to, float delay, float duration, Interpolators.EasingType easingType)
+		public UIAnimationScaleAbsolute Setup(float from, float to, float delay, float duration, Interpolators.EasingType easingType = Interpolators.EasingType.Linear)
 		{
 			return Setup(new Vector2(from, from), new Vector2(to, to), delay, duration, easingType);
 		}

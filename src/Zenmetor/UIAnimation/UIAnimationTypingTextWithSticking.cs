@@ -20,7 +20,7 @@ namespace Zenmetor.UIAnimation
         private float _lastCharChangeFactor;
 
         public UIAnimationTypingTextWithSticking Setup(float typingPart, float stickingCharChangePeriod
-            , float delay, float duration, Interpolators.EasingType easingType)
+            , float delay, float duration, Interpolators.EasingType easingType = Interpolators.EasingType.Linear)
         {
             this.typingPart = typingPart;
             this.stickingCharChangePeriod = stickingCharChangePeriod;

@@ -52,7 +52,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 		void Init(Vector3 position, Vector3 direction, WeaponGrip grip, bool hipShooting);
 		void ReInit(WeaponGrip grip, bool hipShooting);
 		void Hit();
-		void ToIdle(IdlePoses pose, Action<IHumanoidIdleModel> onReady);
+		void ToIdle(IdlePoses pose, Action<IHumanoidIdleModel> onReady = null);
 		void ToCovered(CoveredPoses pose, Action<IHumanoidCoveredModel> onReady);
 		void ToShooting(ShootingPoses pose, Func<Vector3> targeter, Action<IHumanoidShootingModel> onReady);
 		void ToMotionShooting(Vector3[] trajectory, Func<Vector3> targeter, Action<IHumanoidMotionShootingModel> onMotionStarted, Action<IHumanoidShootingModel> onArrival);
@@ -83,14 +83,14 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 	{
 		Func<Vector3> rootRotationTargeter { set; }
 		void StartIdle();
-		void StartFiring(float shotInterval, Action onShot);
+		void StartFiring(float shotInterval, Action onShot = null);
 		void DoReload(float duration, Action onComplete);
 	}
 
 	public interface IHumanoidMotionShootingModel
 	{
 		void StartIdle();
-		void StartFiring(float shotInterval, Action onShot);
+		void StartFiring(float shotInterval, Action onShot = null);
 	}
 
 	public interface IHumanoidAction

@@ -1,0 +1,11 @@
+using System;
+
+namespace Zenmetor.DynamicContentPipeline
+{
+	public class BadInternetConnectionException : Exception
+	{
+		public BadInternetConnectionException(string message) : base(message)
+		{
+		}
+	}
+}
