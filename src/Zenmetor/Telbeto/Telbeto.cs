@@ -24,7 +24,7 @@ namespace zenmetor.Telbeto
 
 		public LoginType loginType;
 		public ErrorType loginError;
-		public PlayerInfo playerInfo;
+		public PlayerInfo playerInfo = new PlayerInfo();
 
 		readonly TelbetoGameServer server = TelbetoGameServer.Instance;
 		readonly List<TelbetoMessage> queue = new List<TelbetoMessage>();
@@ -64,7 +64,7 @@ namespace zenmetor.Telbeto
 
 		bool IsLoggedIn()
 		{
-			return playerInfo != null && TelbetoClient.Instance.IsConnected() && loginConnectionId == TelbetoClient.Instance.connectionId;
+			return TelbetoClient.Instance.IsConnected() && loginConnectionId == TelbetoClient.Instance.connectionId;
 		}
 
 		public LoginState Login(Action<bool> callback)

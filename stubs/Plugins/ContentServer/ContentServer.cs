@@ -1,10 +1,11 @@
-// Stand-in for the content (configs and asset bundles) server: answers a URL with the file at the same path under a local folder.
+// Stand-in for the content (configs and asset bundles) server: answers a URL with the file at the same path under a local
+// folder: ContentServer/Content/ beside this file, copied to the build output.
 using System;
 using System.IO;
 
 public static class ContentServer
 {
-	public static string root = Path.Combine(Directory.GetCurrentDirectory(), "ContentServer");
+	public static string root = Path.Combine(AppContext.BaseDirectory, "ContentServer", "Content");
 
 	public static string PathOf(string url)
 	{
