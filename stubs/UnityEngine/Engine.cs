@@ -7,7 +7,8 @@
 //   Engine.RunFrames(int count, float deltaTime = 1/60)
 //   Engine.Reset()                           destroys every object and clears time, input, levels and caches
 //   Engine.levels                            level names in build order (LoadLevel of an unknown name appends it)
-//   Engine.onLevelLoad(name, index, additive)  called by LoadLevel* after the old level is gone: builds the level
+//   Engine.onLevelLoad(name, index, additive)  called by LoadLevel* after the old level is gone and the level's
+//                                            prefab Resources/Levels/<name> (if any) is instantiated
 //   Engine.rethrowExceptions                 rethrow exceptions of script messages instead of logging them
 using System;
 using System.Collections;
@@ -502,7 +503,8 @@ namespace UnityEngine
 			}
 		}
 
-		// Levels (there are no scene files: a level is a name and an index; onLevelLoad builds its objects)
+		// Levels (there are no scene files: a level is a name and an index; its objects come from the prefab
+		// Resources/Levels/<name> where there is one, then from onLevelLoad)
 
 		internal static void LoadLevel(string name, int index, bool additive)
 		{
@@ -527,6 +529,9 @@ namespace UnityEngine
 					Application.loadedLevelName = name;
 					Time.levelLoadTime = Time.time;
 				}
+				var content = Resources.Load("Levels/" + name) as GameObject;
+				if (content != null)
+					Object.Instantiate(content).name = content.name;
 				onLevelLoad?.Invoke(name, index, additive);
 				if (!additive)
 					SendToAll(m => m.OnLevelWasLoaded, index);
