@@ -20,6 +20,10 @@ namespace Zenmetor.JSON
 			Converters = { new StringEnumConverter() },
 			ObjectCreationHandling = ObjectCreationHandling.Replace,
 			DateTimeZoneHandling = DateTimeZoneHandling.RoundtripKind,
+			// A derived object in a field declared as its base (CompletedRepeatableMissionData in
+			// PlayerData.CompletedMissions_02) keeps its class; only the game's own classes are read back.
+			TypeNameHandling = TypeNameHandling.Auto,
+			SerializationBinder = new GameTypesBinder(),
 		};
 
 		public static string Encode(object obj, bool pretty = false)
@@ -79,6 +83,17 @@ namespace Zenmetor.JSON
 			{
 				var objectTypeAttr = objectType.GetCustomAttribute<JSONObjectTypeAttribute>(true);
 				return objectTypeAttr != null ? new ObjectTypeConverter(objectTypeAttr) : base.ResolveContractConverter(objectType);
+			}
+		}
+
+		class GameTypesBinder : DefaultSerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = base.BindToType(assemblyName, typeName);
+				if (type.Assembly != typeof(JSONCodec).Assembly)
+					throw new JsonSerializationException("JSONCodec: type " + typeName + " is not a game type");
+				return type;
 			}
 		}
 

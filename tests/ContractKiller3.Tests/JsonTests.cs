@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using Services;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.JSON;
+
+public class JsonTests
+{
+	[Fact]
+	public void OfflineSaveAndLoadKeepTheGameState()
+	{
+		CGSOffline cgs = StartOfflinePlay();
+		GameState state = Env.play.rules.gameState;
+		DateTime unblock = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc);
+		state.nickname = "Agent";
+		state.Inventory.AddSoftCurrency(250);
+		state.Inventory.AddCountableItem("medkit", 3);
+		state.PlayerData.pvpUnBlockTime = unblock;
+		state.PlayerData.CompletedMissions_02.Add(new CompletedRepeatableMissionData("mission_2", unblock));
+		state.ActiveDuelData = new DuelData { opponentId = "42", resultSelf = new DuelResultData { tcVaultRewardWin = 18 } };
+
+		cgs.SaveOfflineGame();
+		GameState loaded = cgs.LoadOfflineGame();
+
+		Assert.Equal("Agent", loaded.nickname);
+		Assert.Equal(1250, loaded.Inventory.SoftCurrency);
+		Assert.Equal(3, loaded.Inventory.GetCountableItemCount("medkit"));
+		Assert.Equal(new[] { "weapon_pistol" }, loaded.Inventory.GetAllWeapons());
+		Assert.Equal(unblock, loaded.PlayerData.pvpUnBlockTime.ToUniversalTime());
+		Assert.Equal(TutorialData.Step.Completed, loaded.TutorialData.GetCurrentStep());
+		Assert.Equal(18, loaded.ActiveDuelData.resultSelf.tcVaultRewardWin);
+		CompletedRepeatableMissionData mission = Assert.IsType<CompletedRepeatableMissionData>(loaded.PlayerData.CompletedMissions_02[0]);
+		Assert.Equal(unblock, mission.CompletionTime.ToUniversalTime());
+	}
+
+	[Fact]
+	public void CommandRequestAndMarkedRefsKeepTheirDerivedClass()
+	{
+		StartOfflinePlay();
+		Env.props = ScriptableObject.CreateInstance<GameProperties>();
+		string request = new Cmd_startMission(new Cmd_startMission.Request.Parameters { missionID = "mission_1" }).GetRequestJSONed();
+		Assert.Contains("\"missionID\":\"mission_1\"", request);
+		Assert.Contains("\"command\":\"startMission\"", request);
+
+		var weapons = new List<WeaponRef> { new PlayerWeaponRef { id = "w", type = WeaponType.Sniper, damage_value = 25f } };
+		var vipEvent = new VIPEventRef { id = "vip", reward_ids = new List<string> { "r1", "r2" }, begin_date_utc = new DateTime(2026, 1, 2, 0, 0, 0, DateTimeKind.Utc) };
+
+		PlayerWeaponRef weapon = Assert.IsType<PlayerWeaponRef>(JSONCodec.Decode<List<WeaponRef>>(JSONCodec.Encode(weapons))[0]);
+		VIPEventRef decodedEvent = JSONCodec.Decode<VIPEventRef>(JSONCodec.Encode(vipEvent));
+
+		Assert.Equal(WeaponType.Sniper, weapon.type);
+		Assert.Equal(25f, weapon.damage_value);
+		Assert.Equal(new[] { "r1", "r2" }, decodedEvent.reward_ids);
+		Assert.Equal(vipEvent.begin_date_utc, decodedEvent.begin_date_utc.ToUniversalTime());
+	}
+
+	private static CGSOffline StartOfflinePlay()
+	{
+		Engine.Reset();
+		foreach (Service service in new Service[] { Env.play, Env.cgs })
+		{
+			if (service != null)
+			{
+				Env.ShutdownService(service);
+			}
+		}
+		Env.flags = new FlagsWrapper<EnvFlags>();
+		Env.props = null;
+		Env.play = Env.StartupService<Play>();
+		Env.cgs = Env.StartupService<CGSOffline>();
+		Env.play.AssignReference(ReferenceReader.Read());
+		Env.play.CacheAllReferences();
+		Env.play.rules = new PlayRules(Env.play.reference, GameStateFactory.CreateInitial(Env.play.reference), Env.play);
+		return (CGSOffline)Env.cgs;
+	}
+}
