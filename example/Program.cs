@@ -1,22 +1,40 @@
-// The host's part, as the Unity player does it on a phone: it opens the boot level, creates the boot object
-// with EnvComponent and runs frames.
+// The host's part, as the Unity player does it on a phone: it opens the boot level, creates the boot object with
+// EnvComponent and runs frames. The player's touches come from the command line: each argument names an object
+// that is tapped once the game has run, e.g. `Collect` (the landing screen's supply collector).
 using System;
 using UnityEngine;
 using Zenmetor.ContractKiller3;
 
 public static class Program
 {
+	const int FRAMES = 600;
+
 	public static int Main(string[] args)
 	{
-		int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
 		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
 		Application.LoadLevel(LevelLoader.BOOT_LEVEL);
 		new GameObject("Env").AddComponent<EnvComponent>();
-		for (int i = 0; i < frames; i++)
+		Engine.RunFrames(FRAMES);
+		ShowScreen();
+		foreach (string name in args)
 		{
-			Engine.RunFrame();
+			Console.WriteLine("Tap " + name + ": " + UICamera.Click(GameObject.Find(name)));
+			Engine.RunFrames(FRAMES);
+			ShowScreen();
 		}
-		Console.WriteLine("Ran " + frames + " frames; level: " + Application.loadedLevelName);
 		return 0;
+	}
+
+	static void ShowScreen()
+	{
+		ScreensManager screens = ScreensManager.Instance;
+		if (screens == null || screens.GetCurrentScreen() == null)
+		{
+			Console.WriteLine("Level " + Application.loadedLevelName + ", no screen");
+			return;
+		}
+		TopBoard top = screens.TopBoard;
+		Console.WriteLine("Screen {0}: {1}, SC {2}, HC {3}, TC {4}, energy {5}", screens.GetCurrentScreenName(), top.LvlLabel.label.text,
+			top.SoftCurrencyLabel.label.text, top.HardCurrencyLabel.label.text, top.ThirdCurrencyLabel.label.text, top.EnergyTimer.Label.label.text);
 	}
 }

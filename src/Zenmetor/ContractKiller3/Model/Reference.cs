@@ -71,6 +71,14 @@ namespace Zenmetor.ContractKiller3.Model
                     Convert(property.Value, memberType);
                 }
             }
+            foreach (EntityRef entity in _entities)
+            {
+                IOverridableRef overridable = entity as IOverridableRef;
+                if (overridable != null)
+                {
+                    overridable.Refresh();
+                }
+            }
         }
 
         public T Get<T>(string id) where T : class
