@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Services;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+
+public class StartTests
+{
+	[Fact]
+	public void StartShowsTheLandingScreenAndTheNextStartLoadsTheSave()
+	{
+		File.Delete(StorageManager.GetPath("offline_progress.json"));
+		TopBoard top = Start();
+		Assert.Equal(new[] { "LVL 1", "1,000", "10", "0" }, Labels(top));
+
+		Assert.True(UICamera.Click(GameObject.Find("Collect")));
+		Engine.RunFrames(300);
+		Assert.Equal("20", top.ThirdCurrencyLabel.label.text);
+
+		top = Start();
+		Assert.Equal(new[] { "LVL 1", "1,000", "10", "20" }, Labels(top));
+	}
+
+	static TopBoard Start()
+	{
+		Engine.Reset();
+		((List<Service>)typeof(Env).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		Env.OnUpdate = null;
+		Env.flags = new FlagsWrapper<EnvFlags>();
+		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
+		Application.LoadLevel(LevelLoader.BOOT_LEVEL);
+		new GameObject("Env").AddComponent<EnvComponent>();
+		for (int frame = 0; frame < 900 && !(ScreensManager.Instance != null && ScreensManager.Instance.GetCurrentScreen() is LandingScreen); frame++)
+		{
+			Engine.RunFrame();
+		}
+		Assert.IsType<LandingScreen>(ScreensManager.Instance.GetCurrentScreen());
+		Engine.RunFrames(120);
+		return ScreensManager.Instance.TopBoard;
+	}
+
+	static string[] Labels(TopBoard top)
+	{
+		return new[] { top.LvlLabel.label.text, top.SoftCurrencyLabel.label.text, top.HardCurrencyLabel.label.text, top.ThirdCurrencyLabel.label.text };
+	}
+}
