@@ -250,21 +250,6 @@ namespace zenmetor.Telbeto
 			}, callback, timeout);
 		}
 
-		public SetAttributesMessage SetAttributes(Dictionary<string, string> attributes, Action<SetAttributesMessage> callback, float timeout = 0)
-		{
-			return Send(new SetAttributesMessage(), () =>
-			{
-				foreach (KeyValuePair<string, string> attribute in attributes)
-					server.SetAttribute(playerInfo.playerId, attribute.Key, attribute.Value);
-				return new TelbetoStatusResponse();
-			}, callback, timeout);
-		}
-
-		public GetAttributesMessage GetAttributes(string playerId, Action<GetAttributesMessage> callback, float timeout = 0)
-		{
-			return Send(new GetAttributesMessage(), () => new GetAttributesResponse { attributes = server.GetAttributes(playerId) }, callback, timeout);
-		}
-
 		public DeleteAllAttributesMessage DeleteAllAttributes(string playerId, Action<DeleteAllAttributesMessage> callback, float timeout = 0)
 		{
 			return Send(new DeleteAllAttributesMessage(), () =>
@@ -295,11 +280,6 @@ namespace zenmetor.Telbeto
 					}).ToList()
 				};
 			}, callback, timeout);
-		}
-
-		public SendMailMessage SendMail(string toPlayerId, string subject, string body, Action<SendMailMessage> callback, float timeout = 0)
-		{
-			return Send(new SendMailMessage(), () => new SendMailResponse { mailId = server.SendMail(playerInfo.playerId, toPlayerId, subject, body).id }, callback, timeout);
 		}
 
 		public MarkMailAsReadMessage MarkMailAsRead(string mailId, Action<MarkMailAsReadMessage> callback, float timeout)

@@ -71,10 +71,7 @@ namespace zenmetor.Telbeto
 	public class GetLeaderboardEntriesByRankRangeMessage : TelbetoMessage<GetLeaderboardEntriesByRankRangeResponse> { }
 	public class GetLeaderboardEntriesMessage : TelbetoMessage<GetLeaderboardEntriesResponse> { }
 	public class SetLeaderboardEntryMessage : TelbetoMessage<TelbetoStatusResponse> { }
-	public class SetAttributesMessage : TelbetoMessage<TelbetoStatusResponse> { }
-	public class GetAttributesMessage : TelbetoMessage<GetAttributesResponse> { }
 	public class DeleteAllAttributesMessage : TelbetoMessage<TelbetoStatusResponse> { }
 	public class GetMailMessage : TelbetoMessage<GetMailResponse> { }
-	public class SendMailMessage : TelbetoMessage<SendMailResponse> { }
 	public class MarkMailAsReadMessage : TelbetoMessage<TelbetoStatusResponse> { }
 }

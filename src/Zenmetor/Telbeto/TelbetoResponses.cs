@@ -23,11 +23,6 @@ namespace zenmetor.Telbeto
 		public List<RankedLeaderboardEntry> entries { get; set; } = new List<RankedLeaderboardEntry>();
 	}
 
-	public class GetAttributesResponse : AbstractTelbetoResponseMessage
-	{
-		public Dictionary<string, string> attributes { get; set; } = new Dictionary<string, string>();
-	}
-
 	public class GetMailResponse : AbstractTelbetoResponseMessage
 	{
 		public int page { get; set; }
@@ -35,8 +30,4 @@ namespace zenmetor.Telbeto
 		public List<MailMessage> messages { get; set; } = new List<MailMessage>();
 	}
 
-	public class SendMailResponse : AbstractTelbetoResponseMessage
-	{
-		public string mailId { get; set; }
-	}
 }

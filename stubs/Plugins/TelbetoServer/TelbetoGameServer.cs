@@ -97,20 +97,6 @@ namespace TelbetoServer
 			return Ranked(leaderboard).Where(e => ownerIds.Contains(e.ownerId)).ToList();
 		}
 
-		public void SetAttribute(string playerId, string name, string value)
-		{
-			Dictionary<string, string> attrs;
-			if (!attributes.TryGetValue(playerId, out attrs))
-				attributes[playerId] = attrs = new Dictionary<string, string>();
-			attrs[name] = value;
-		}
-
-		public Dictionary<string, string> GetAttributes(string playerId)
-		{
-			Dictionary<string, string> attrs;
-			return attributes.TryGetValue(playerId, out attrs) ? new Dictionary<string, string>(attrs) : new Dictionary<string, string>();
-		}
-
 		public void DeleteAllAttributes(string playerId)
 		{
 			attributes.Remove(playerId);
