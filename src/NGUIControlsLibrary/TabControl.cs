@@ -7,6 +7,8 @@ namespace NGUIControlsLibrary
 	public class TabControl : MonoBehaviour
 	{
 		public List<TabButton> Items = new List<TabButton>();
+		// The item selected (and announced to OnSelected) when the control wakes; -1: none.
+		public int SelectedIndex = -1;
 
 		public event Action<TabButton> OnSelected;
 
@@ -20,6 +22,8 @@ namespace NGUIControlsLibrary
 				Items.AddRange(GetComponentsInChildren<TabButton>(true));
 			foreach (var item in Items)
 				item.Control = this;
+			if (SelectedIndex >= 0 && SelectedIndex < Items.Count)
+				SelectItem(Items[SelectedIndex], true);
 		}
 
 		public void AddButton(TabButton button)

@@ -10,6 +10,7 @@
 //             Every key but "name" is optional. "$type" is a full or plain type name; a component that a
 //             [RequireComponent] already added is reused.
 //   *.asset   a ScriptableObject (JSON): { "$type": "Namespace.TypeName", "someField": 3, ... }
+//   *.mat     a Material (JSON): { "shader": "Shader/Name" }
 //   other     a TextAsset (text and bytes of the file, any extension, e.g. .txt, .json, .xml, .bytes)
 //
 // Field values (public or [SerializeField] fields, set by name; for engine types also settable properties):
@@ -157,6 +158,8 @@ namespace UnityEngine
 					asset = new PrefabReader(file).Read();
 				else if (ext == ".asset")
 					asset = ReadScriptableObject(file);
+				else if (ext == ".mat")
+					asset = ReadMaterial(file);
 				else
 					asset = new TextAsset(name, File.ReadAllBytes(file));
 			}
@@ -169,6 +172,12 @@ namespace UnityEngine
 				asset.name = name;
 			cache[file] = asset;
 			return asset;
+		}
+
+		static Object ReadMaterial(string file)
+		{
+			using (var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
+				return new Material(doc.RootElement.TryGetProperty("shader", out var shader) ? Shader.Find(shader.GetString()) : null);
 		}
 
 		static Object ReadScriptableObject(string file)

@@ -83,7 +83,7 @@ namespace Zenmetor.ContractKiller3
 		private void InitEquipmentPlate()
 		{
 			EquipmentPlate.Init(
-				ScreensManager.Instance.SwitchTo<EquipmentStoreScreen>, 
+				() => ScreensManager.Instance.SwitchTo<EquipmentStoreScreen>(), 
 				_equipmentCategory.lid);
 			RefreshEquipmentBadge();
 			EquipmentPlate.PlayAppearAnimation();

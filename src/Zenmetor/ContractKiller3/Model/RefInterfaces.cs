@@ -10,6 +10,7 @@ namespace Zenmetor.ContractKiller3.Model
 
     public interface IOverridableRef
     {
+        void Refresh();
     }
 
     public interface ILocRef

@@ -71,6 +71,10 @@ namespace Zenmetor.ContractKiller3.Model
                     Convert(property.Value, memberType);
                 }
             }
+            foreach (IOverridableRef entity in _entities.OfType<IOverridableRef>())
+            {
+                entity.Refresh();
+            }
         }
 
         public T Get<T>(string id) where T : class
