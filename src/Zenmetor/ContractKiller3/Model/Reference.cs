@@ -71,13 +71,9 @@ namespace Zenmetor.ContractKiller3.Model
                     Convert(property.Value, memberType);
                 }
             }
-            foreach (EntityRef entity in _entities)
+            foreach (IOverridableRef entity in _entities.OfType<IOverridableRef>())
             {
-                IOverridableRef overridable = entity as IOverridableRef;
-                if (overridable != null)
-                {
-                    overridable.Refresh();
-                }
+                entity.Refresh();
             }
         }
 
