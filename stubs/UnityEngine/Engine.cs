@@ -102,6 +102,7 @@ namespace UnityEngine
 			pendingLevelLoads.Clear();
 			levels.Clear();
 			onLevelLoad = null;
+			rethrowExceptions = false;
 			Application.loadedLevel = 0;
 			Application.loadedLevelName = string.Empty;
 			Time.Reset();
@@ -337,7 +338,32 @@ namespace UnityEngine
 				if (type != null)
 					return type;
 			}
-			return null;
+			return LoadPlayerAssemblies() ? FindType(name) : null;
+		}
+
+		static bool playerAssembliesLoaded;
+
+		// As the Unity player does, every assembly beside the game's is loaded once a type is looked up by name.
+		static bool LoadPlayerAssemblies()
+		{
+			if (playerAssembliesLoaded)
+				return false;
+			playerAssembliesLoaded = true;
+			var loaded = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
+			foreach (var file in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+			{
+				if (!loaded.Contains(System.IO.Path.GetFileNameWithoutExtension(file)))
+				{
+					try
+					{
+						Assembly.LoadFrom(file);
+					}
+					catch (BadImageFormatException)
+					{
+					}
+				}
+			}
+			return true;
 		}
 
 		// Script calls

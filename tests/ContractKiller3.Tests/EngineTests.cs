@@ -78,7 +78,7 @@ public class EngineTests
 	{
 		Engine.Reset();
 		Engine.rethrowExceptions = true;
-		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL });
+		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.GAME_LEVEL });
 		GameProperties props = GameProperties.Load();
 		Assert.NotNull(props);
 		Assert.False(props.Online);
@@ -89,9 +89,9 @@ public class EngineTests
 		Assert.Equal(GraphicsQuality.Quality.High, service.Quality.quality);
 		Assert.NotSame(Resources.Load("Utils/Prefabs/QualitySettings"), service.Quality.gameObject);
 
-		Application.LoadLevel(LevelLoader.MENU_LEVEL);
+		Application.LoadLevel(LevelLoader.GAME_LEVEL);
 		Engine.RunFrame();
-		Assert.Equal(LevelLoader.MENU_LEVEL, Application.loadedLevelName);
+		Assert.Equal(LevelLoader.GAME_LEVEL, Application.loadedLevelName);
 		Assert.True(other == null);
 		Assert.False(service.Quality == null);
 	}
