@@ -21,12 +21,21 @@ public class StartTests
 
 		top = Start();
 		Assert.Equal(new[] { "LVL 1", "1,000", "10", "20" }, Labels(top));
+		StopServices();
+	}
+
+	static void StopServices()
+	{
+		foreach (Service service in ((List<Service>)typeof(Env).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToArray())
+		{
+			Env.ShutdownService(service);
+		}
 	}
 
 	static TopBoard Start()
 	{
+		StopServices();
 		Engine.Reset();
-		((List<Service>)typeof(Env).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		Env.OnUpdate = null;
 		Env.flags = new FlagsWrapper<EnvFlags>();
 		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
