@@ -5,7 +5,6 @@ namespace zenmetor.Telbeto
 		NONE,
 		UNKNOWN_ERROR,
 		TIMEOUT,
-		NOT_LOGGED_IN,
 		NOT_FOUND,
 		EMPTY_EDGELB_RESPONSE,
 		NON_UNIQUE,
@@ -68,14 +67,10 @@ namespace zenmetor.Telbeto
 
 	public enum DisconnectReason
 	{
-		CLIENT_DISCONNECT,
-		SERVER_DISCONNECT,
-		CONNECTION_LOST,
 	}
 
 	public enum EntityType
 	{
 		PLAYER,
-		GROUP,
 	}
 }

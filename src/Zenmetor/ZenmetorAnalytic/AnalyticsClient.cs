@@ -9,15 +9,7 @@ namespace Zenmetor.ZenmetorAnalytic
 	{
 		public enum AWSRegion
 		{
-			USEast1,
-			USWest1,
-			USWest2,
-			EUWest1,
-			EUCentral1,
-			APNortheast1,
-			APSoutheast1,
-			APSoutheast2,
-			SAEast1
+			USEast1
 		}
 
 		private const string USER_ID_KEY = "ZenmetorAnalytic.UserId";
