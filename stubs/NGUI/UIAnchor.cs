@@ -3,6 +3,5 @@ using UnityEngine;
 
 public class UIAnchor : MonoBehaviour
 {
-	public Vector2 relativeOffset = Vector2.zero;
 	public Vector2 pixelOffset = Vector2.zero;
 }

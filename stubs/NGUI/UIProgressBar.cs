@@ -20,5 +20,4 @@ public class UISlider : UIProgressBar
 
 public class UIScrollBar : UISlider
 {
-	public float barSize = 1f;
 }

@@ -10,8 +10,6 @@ public abstract class UIRect : MonoBehaviour
 		public int absolute;
 	}
 
-	public AnchorPoint leftAnchor = new AnchorPoint();
-	public AnchorPoint rightAnchor = new AnchorPoint();
 	public AnchorPoint bottomAnchor = new AnchorPoint();
 	public AnchorPoint topAnchor = new AnchorPoint();
 
@@ -20,8 +18,6 @@ public abstract class UIRect : MonoBehaviour
 	public abstract float finalAlpha { get; }
 
 	public Transform cachedTransform { get { return transform; } }
-
-	public GameObject cachedGameObject { get { return gameObject; } }
 
 	public virtual void UpdateAnchors()
 	{

@@ -30,8 +30,6 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	public bool isDragging { get { return mPressed; } }
-
 	public Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform, transform); } }
 
 	public bool canMoveHorizontally { get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; } }

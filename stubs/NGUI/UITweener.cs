@@ -31,12 +31,6 @@ public abstract class UITweener : MonoBehaviour
 	float mFactor;
 	float mDirection = 1f;
 
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
-
 	public float amountPerDelta { get { return duration > 0f ? mDirection / duration : mDirection * 1000f; } }
 
 	void Update()
@@ -99,13 +93,6 @@ public abstract class UITweener : MonoBehaviour
 		else if (mFactor <= 0f && !forward) mFactor = 1f;
 		mStarted = false;
 		enabled = true;
-	}
-
-	public void ResetToBeginning()
-	{
-		mStarted = false;
-		mFactor = mDirection < 0f ? 1f : 0f;
-		Sample(mFactor, false);
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);

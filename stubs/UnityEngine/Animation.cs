@@ -12,28 +12,11 @@ namespace UnityEngine
 		StopAll = 4
 	}
 
-	public enum QueueMode
-	{
-		CompleteOthers = 0,
-		PlayNow = 2
-	}
-
-	public enum AnimationBlendMode
-	{
-		Blend = 0,
-		Additive = 1
-	}
-
 	public sealed class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
 		public bool legacy { get; set; } = true;
-
-		public void SampleAnimation(GameObject go, float time)
-		{
-		}
 	}
 
 	public sealed class AnimationState
@@ -47,32 +30,16 @@ namespace UnityEngine
 		public string name { get; set; }
 		public AnimationClip clip { get; private set; }
 		public bool enabled { get; set; }
-		public float weight { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
 		public int layer { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
 		public float normalizedTime
 		{
 			get { return length > 0f ? time / length : 0f; }
 			set { time = value * length; }
-		}
-
-		public float normalizedSpeed
-		{
-			get { return length > 0f ? speed / length : 0f; }
-			set { speed = value * length; }
-		}
-
-		public void AddMixingTransform(Transform mix, bool recursive = true)
-		{
-		}
-
-		public void RemoveMixingTransform(Transform mix)
-		{
 		}
 	}
 
@@ -92,9 +59,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
-		public bool animatePhysics { get; set; }
 		public bool isPlaying { get { return false; } }
 
 		AnimationState GetState(string name)
@@ -142,17 +107,6 @@ namespace UnityEngine
 			m_States.RemoveAll(s => s.clip == clip);
 		}
 
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState state = GetState(name);
-			return state != null ? state.clip : null;
-		}
-
-		public int GetClipCount()
-		{
-			return m_States.Count;
-		}
-
 		public bool IsPlaying(string name)
 		{
 			return false;
@@ -180,23 +134,6 @@ namespace UnityEngine
 		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer)
 		{
 			Play(animation, mode);
-		}
-
-		public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f)
-		{
-			AnimationState state = this[animation];
-			if (state != null)
-				state.weight = targetWeight;
-		}
-
-		public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-		{
-			return this[animation];
-		}
-
-		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-		{
-			return this[animation];
 		}
 
 		public void Stop()
@@ -238,8 +175,6 @@ namespace UnityEngine
 		internal float m_NormalizedTime;
 
 		public int nameHash { get { return m_Name; } }
-		public int fullPathHash { get { return m_Name; } }
-		public int shortNameHash { get { return m_Name; } }
 		public int tagHash { get { return 0; } }
 		public float normalizedTime { get { return m_NormalizedTime; } }
 		public float length { get { return 0f; } }
@@ -263,32 +198,11 @@ namespace UnityEngine
 		public int nameHash { get { return 0; } }
 		public int userNameHash { get { return 0; } }
 		public float normalizedTime { get { return 0f; } }
-		public bool anyState { get { return false; } }
 
 		public bool IsName(string name)
 		{
 			return false;
 		}
-
-		public bool IsUserName(string name)
-		{
-			return false;
-		}
-	}
-
-	public enum AnimatorCullingMode
-	{
-		AlwaysAnimate = 0,
-		BasedOnRenderers = 1,
-		CullCompletely = 2
-	}
-
-	public class RuntimeAnimatorController : Object
-	{
-	}
-
-	public class Avatar : Object
-	{
 	}
 
 	public sealed class Animator : Behaviour
@@ -341,14 +255,8 @@ namespace UnityEngine
 		}
 
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public AnimatorCullingMode cullingMode { get; set; }
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public Avatar avatar { get; set; }
 		public Vector3 deltaPosition { get { return Vector3.zero; } }
 		public Quaternion deltaRotation { get { return Quaternion.identity; } }
-		public int layerCount { get { return 1; } }
-		public bool isHuman { get { return avatar != null; } }
 
 		static uint[] s_Crc;
 
@@ -425,11 +333,6 @@ namespace UnityEngine
 			return m_Layers[LayerIndex(layerIndex)].weight;
 		}
 
-		public string GetLayerName(int layerIndex)
-		{
-			return layerIndex == 0 ? "Base Layer" : "";
-		}
-
 		public bool IsInTransition(int layerIndex)
 		{
 			return false;
@@ -485,10 +388,6 @@ namespace UnityEngine
 		}
 
 		public void Update(float deltaTime)
-		{
-		}
-
-		public void Rebind()
 		{
 		}
 	}

@@ -86,23 +86,6 @@ namespace UnityEngine
 			return i;
 		}
 
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_Keys.RemoveAt(index);
-			int i = AddKey(key);
-			if (i < 0)
-			{
-				m_Keys.Insert(index, key);
-				return index;
-			}
-			return i;
-		}
-
-		public void RemoveKey(int index)
-		{
-			m_Keys.RemoveAt(index);
-		}
-
 		public void SmoothTangents(int index, float weight)
 		{
 			Keyframe k = m_Keys[index];

@@ -36,11 +36,6 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
 		public static bool isPlaying
 		{
 			get { return true; }
@@ -53,16 +48,6 @@ namespace UnityEngine
 		public static int loadedLevel { get; internal set; }
 
 		public static string loadedLevelName { get; internal set; } = string.Empty;
-
-		public static int levelCount
-		{
-			get { return Engine.levels.Count; }
-		}
-
-		public static bool isLoadingLevel
-		{
-			get { return false; }
-		}
 
 		public static void LoadLevel(string name)
 		{
@@ -94,11 +79,6 @@ namespace UnityEngine
 			Debug.Log("Application.Quit");
 			Engine.SendToAll(m => m.OnApplicationQuit, null);
 			PlayerPrefs.Save();
-		}
-
-		public static void SendPause(bool pause)
-		{
-			Engine.SendToAll(m => m.OnApplicationPause, pause);
 		}
 	}
 

@@ -5,8 +5,6 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
-		public int channels { get; set; } = 1;
 		public int frequency { get; set; } = 44100;
 	}
 
@@ -22,16 +20,10 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public bool ignoreListenerPause { get; set; }
-		public bool ignoreListenerVolume { get; set; }
 		public int priority { get; set; } = 128;
-		public float panStereo { get; set; }
-		public float spatialBlend { get; set; }
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
-		public float dopplerLevel { get; set; } = 1f;
 
 		public float time
 		{
@@ -62,16 +54,6 @@ namespace UnityEngine
 			m_Paused = false;
 		}
 
-		public void PlayDelayed(float delay)
-		{
-			m_StartTime = Time.time + delay;
-			m_Paused = false;
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-		{
-		}
-
 		public void Stop()
 		{
 			m_StartTime = -1f;
@@ -84,18 +66,6 @@ namespace UnityEngine
 				return;
 			m_PauseTime = Time.time;
 			m_Paused = true;
-		}
-
-		public void UnPause()
-		{
-			if (!m_Paused)
-				return;
-			m_StartTime += Time.time - m_PauseTime;
-			m_Paused = false;
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
-		{
 		}
 	}
 

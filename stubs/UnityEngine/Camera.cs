@@ -14,22 +14,6 @@ namespace UnityEngine
 		Nothing = 4
 	}
 
-	[Flags]
-	public enum DepthTextureMode
-	{
-		None = 0,
-		Depth = 1,
-		DepthNormals = 2
-	}
-
-	public enum RenderingPath
-	{
-		UsePlayerSettings = -1,
-		VertexLit = 0,
-		Forward = 1,
-		DeferredLighting = 2
-	}
-
 	public sealed class Camera : Behaviour
 	{
 		float m_Aspect = -1f;
@@ -42,18 +26,11 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public int eventMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture { get; set; }
 		public bool useOcclusionCulling { get; set; } = true;
-		public bool hdr { get; set; }
-		public DepthTextureMode depthTextureMode { get; set; }
-		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
-		public float[] layerCullDistances { get; set; } = new float[32];
-		public Shader replacementShader { get; private set; }
-		public string replacementTag { get; private set; }
 
 		public static Camera main
 		{
@@ -66,8 +43,6 @@ namespace UnityEngine
 		{
 			get { return Object.FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).OrderBy(c => c.depth).ToArray(); }
 		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		float TargetWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		float TargetHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
@@ -87,9 +62,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
-
 		public float aspect
 		{
 			get
@@ -100,11 +72,6 @@ namespace UnityEngine
 				return r.height > 0f ? r.width / r.height : 1f;
 			}
 			set { m_Aspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			m_Aspect = -1f;
 		}
 
 		public Vector3 velocity { get { return Vector3.zero; } }
@@ -135,11 +102,6 @@ namespace UnityEngine
 			set { m_Projection = value; }
 		}
 
-		public void ResetProjectionMatrix()
-		{
-			m_Projection = null;
-		}
-
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
 			Vector3 view = worldToCameraMatrix.MultiplyPoint3x4(position);
@@ -162,17 +124,6 @@ namespace UnityEngine
 			return new Vector3(r.width != 0f ? (position.x - r.x) / r.width : 0f, r.height != 0f ? (position.y - r.y) / r.height : 0f, position.z);
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			return ViewportToScreenPoint(WorldToViewportPoint(position));
-		}
-
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
 			return ViewportToWorldPoint(ScreenToViewportPoint(position));
@@ -192,41 +143,10 @@ namespace UnityEngine
 
 		public void SetReplacementShader(Shader shader, string replacementTag)
 		{
-			replacementShader = shader;
-			this.replacementTag = replacementTag;
-		}
-
-		public void ResetReplacementShader()
-		{
-			replacementShader = null;
-			replacementTag = null;
 		}
 
 		public void Render()
 		{
-		}
-
-		public void RenderWithShader(Shader shader, string replacementTag)
-		{
-		}
-
-		public void CopyFrom(Camera other)
-		{
-			fieldOfView = other.fieldOfView;
-			nearClipPlane = other.nearClipPlane;
-			farClipPlane = other.farClipPlane;
-			orthographic = other.orthographic;
-			orthographicSize = other.orthographicSize;
-			depth = other.depth;
-			cullingMask = other.cullingMask;
-			eventMask = other.eventMask;
-			clearFlags = other.clearFlags;
-			backgroundColor = other.backgroundColor;
-			rect = other.rect;
-			targetTexture = other.targetTexture;
-			m_Aspect = other.m_Aspect;
-			transform.position = other.transform.position;
-			transform.rotation = other.transform.rotation;
 		}
 	}
 }

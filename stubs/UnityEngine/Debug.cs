@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild { get; set; } = true;
 
-		public static bool developerConsoleVisible { get; set; }
-
 		static void Write(string kind, object message, Object context)
 		{
 			var text = (kind.Length > 0 ? kind + ": " : string.Empty) + (message ?? "Null");
@@ -43,11 +41,6 @@ namespace UnityEngine
 			Write("Warning", message, context);
 		}
 
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			Write("Warning", string.Format(format, args), null);
-		}
-
 		public static void LogError(object message)
 		{
 			Write("Error", message, null);
@@ -56,11 +49,6 @@ namespace UnityEngine
 		public static void LogError(object message, Object context)
 		{
 			Write("Error", message, context);
-		}
-
-		public static void LogErrorFormat(string format, params object[] args)
-		{
-			Write("Error", string.Format(format, args), null);
 		}
 
 		public static void LogException(Exception exception)
@@ -78,10 +66,6 @@ namespace UnityEngine
 		}
 
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true)
-		{
-		}
-
-		public static void Break()
 		{
 		}
 	}

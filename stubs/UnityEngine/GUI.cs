@@ -96,7 +96,6 @@ namespace UnityEngine
 		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
 		public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
 		public GUIStyle toggle { get; set; } = new GUIStyle { name = "toggle" };
-		public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
 		public GUIStyle window { get; set; } = new GUIStyle { name = "window" };
 	}
 
@@ -124,7 +123,6 @@ namespace UnityEngine
 
 		public static Color color { get; set; } = Color.white;
 		public static Color backgroundColor { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
 		public static int depth { get; set; }
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
@@ -154,24 +152,13 @@ namespace UnityEngine
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
 		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
-		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return selected; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 		public static void Space(float pixels) { }
-		public static void FlexibleSpace() { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
-
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
-		{
-			return scrollPosition;
-		}
-
-		public static void EndScrollView() { }
 	}
 
 	public class Gizmos
@@ -185,7 +172,5 @@ namespace UnityEngine
 		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawIcon(Vector3 center, string name) { }
 	}
 }

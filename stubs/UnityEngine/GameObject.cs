@@ -96,12 +96,6 @@ namespace UnityEngine
 			Engine.RefreshActive(this);
 		}
 
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (var t in transform.SelfAndDescendants())
-				t.gameObject.SetActive(state);
-		}
-
 		public bool CompareTag(string tag)
 		{
 			return this.tag == tag;
@@ -329,21 +323,6 @@ namespace UnityEngine
 					return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindGameObjectsWithTag(tag).FirstOrDefault();
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.objects.Where(go => !go.destroyed && go.activeInHierarchy && go.tag == tag).ToArray();
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)

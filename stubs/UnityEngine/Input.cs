@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: Input. There is no device: keys, mouse buttons, the mouse position, touches and
-// axes are what the host sets (SetKey, SetMouseButton, mousePosition, SetTouches, SetAxis) between frames;
+// Stand-in for the Unity engine: Input. There is no device: keys, mouse buttons, the mouse position and touches
+// are what the host sets (SetKey, SetMouseButton, mousePosition, SetTouches) between frames;
 // Engine.RunFrame turns changes since the last frame into GetKeyDown/GetKeyUp.
 using System;
 using System.Collections.Generic;
@@ -13,17 +13,9 @@ namespace UnityEngine
 		static HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
 		static HashSet<KeyCode> down = new HashSet<KeyCode>();
 		static HashSet<KeyCode> up = new HashSet<KeyCode>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Touch[] touchList = new Touch[0];
 
 		public static Vector3 mousePosition { get; set; }
-
-		public static bool multiTouchEnabled { get; set; } = true;
-
-		public static bool mousePresent
-		{
-			get { return true; }
-		}
 
 		public static Vector3 acceleration { get; set; }
 
@@ -47,11 +39,6 @@ namespace UnityEngine
 			touchList = touches ?? new Touch[0];
 		}
 
-		public static void SetAxis(string axisName, float value)
-		{
-			axes[axisName] = value;
-		}
-
 		internal static void BeginFrame()
 		{
 			down = new HashSet<KeyCode>(held.Except(heldLastFrame));
@@ -65,7 +52,6 @@ namespace UnityEngine
 			heldLastFrame.Clear();
 			down.Clear();
 			up.Clear();
-			axes.Clear();
 			touchList = new Touch[0];
 			mousePosition = Vector3.zero;
 			acceleration = Vector3.zero;
@@ -119,63 +105,19 @@ namespace UnityEngine
 			return GetKeyDown(KeyCode.Mouse0 + button);
 		}
 
-		public static bool GetMouseButtonUp(int button)
-		{
-			return GetKeyUp(KeyCode.Mouse0 + button);
-		}
-
-		public static bool anyKey
-		{
-			get { return heldLastFrame.Count > 0; }
-		}
-
-		public static bool anyKeyDown
-		{
-			get { return down.Count > 0; }
-		}
-
-		public static float GetAxis(string axisName)
-		{
-			return axes.TryGetValue(axisName, out var v) ? v : 0f;
-		}
-
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
-		}
-
-		public static bool GetButton(string buttonName)
-		{
-			return GetAxis(buttonName) != 0f;
-		}
-
-		public static int touchCount
-		{
-			get { return touchList.Length; }
-		}
-
 		public static Touch[] touches
 		{
 			get { return touchList.ToArray(); }
-		}
-
-		public static Touch GetTouch(int index)
-		{
-			return touchList[index];
 		}
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
-
 		public Vector2 position { get; set; }
 
 		public Vector2 deltaPosition { get; set; }
 
 		public float deltaTime { get; set; }
-
-		public int tapCount { get; set; }
 
 		public TouchPhase phase { get; set; }
 	}

@@ -39,28 +39,9 @@ namespace UnityEngine
 			return mask;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= layerNames.Length)
-				return "";
-			return layerNames[layer] ?? "";
-		}
-
 		public static int NameToLayer(string layerName)
 		{
 			return Array.IndexOf(layerNames, layerName);
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-					mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 }

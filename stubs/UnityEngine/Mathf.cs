@@ -134,21 +134,6 @@ namespace UnityEngine
 			return current + Sign(target - current) * maxDelta;
 		}
 
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta)
-				return target;
-			return MoveTowards(current, current + delta, maxDelta);
-		}
-
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
-
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
 			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
@@ -181,12 +166,6 @@ namespace UnityEngine
 			return output;
 		}
 
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime);
-		}
-
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - Floor(t / length) * length, 0f, length);
@@ -209,23 +188,6 @@ namespace UnityEngine
 		public static bool Approximately(float a, float b)
 		{
 			return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
-
-		public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-
-		public static int NextPowerOfTwo(int value)
-		{
-			int p = 1;
-			while (p < value)
-				p <<= 1;
-			return p;
-		}
-
-		public static int ClosestPowerOfTwo(int value)
-		{
-			int next = NextPowerOfTwo(value);
-			int prev = next >> 1;
-			return prev > 0 && value - prev < next - value ? prev : next;
 		}
 
 		static int[] perm;

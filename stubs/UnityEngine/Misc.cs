@@ -35,8 +35,6 @@ namespace UnityEngine
 
 	public static class NavMesh
 	{
-		public const int AllAreas = -1;
-
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
 			hit = new NavMeshHit { position = sourcePosition, distance = Mathf.Infinity };
@@ -70,10 +68,6 @@ namespace UnityEngine
 		}
 
 		public static void ShowAchievementsUI()
-		{
-		}
-
-		public static void ShowLeaderboardUI()
 		{
 		}
 

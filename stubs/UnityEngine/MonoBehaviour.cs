@@ -20,8 +20,6 @@ namespace UnityEngine
 			messages = Messages.For(GetType());
 		}
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null)
@@ -57,11 +55,6 @@ namespace UnityEngine
 			if (co != null)
 				co.methodName = methodName;
 			return co;
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
 		}
 
 		public void StopCoroutine(IEnumerator routine)
@@ -116,11 +109,6 @@ namespace UnityEngine
 		{
 			return Engine.invocations.Any(i => i.owner == this && i.methodName == methodName);
 		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
 	internal sealed class Invocation
@@ -137,7 +125,7 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
 
 		public readonly MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
-		public readonly MethodInfo OnLevelWasLoaded, OnApplicationPause, OnApplicationQuit, OnGUI;
+		public readonly MethodInfo OnLevelWasLoaded, OnApplicationQuit, OnGUI;
 
 		Messages(Type t)
 		{
@@ -150,7 +138,6 @@ namespace UnityEngine
 			OnDisable = FindMethod(t, "OnDisable");
 			OnDestroy = FindMethod(t, "OnDestroy");
 			OnLevelWasLoaded = FindMethod(t, "OnLevelWasLoaded");
-			OnApplicationPause = FindMethod(t, "OnApplicationPause");
 			OnApplicationQuit = FindMethod(t, "OnApplicationQuit");
 			OnGUI = FindMethod(t, "OnGUI");
 		}

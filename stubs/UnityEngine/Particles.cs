@@ -2,12 +2,6 @@
 // advances its time on Simulate; no particles are simulated or drawn.
 namespace UnityEngine
 {
-	public enum ParticleSystemSimulationSpace
-	{
-		Local = 0,
-		World = 1
-	}
-
 	public sealed class ParticleSystemRenderer : Renderer
 	{
 	}
@@ -46,22 +40,15 @@ namespace UnityEngine
 		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
 		public float playbackSpeed { get; set; } = 1f;
-		public float startDelay { get; set; }
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
-		public float startRotation { get; set; }
 		public Color startColor { get; set; } = Color.white;
-		public float gravityModifier { get; set; }
 		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
-		public int maxParticles { get; set; } = 1000;
-		public ParticleSystemSimulationSpace simulationSpace { get; set; }
 		public uint randomSeed { get; set; }
 		public int particleCount { get { return 0; } }
 		public bool isPlaying { get { return m_Playing && !m_Paused; } }
 		public bool isPaused { get { return m_Paused; } }
-		public bool isStopped { get { return !m_Playing && !m_Paused; } }
 
 		public void Play(bool withChildren = true)
 		{
@@ -91,11 +78,6 @@ namespace UnityEngine
 			ForChildren(withChildren, ps => ps.Clear(false));
 		}
 
-		public bool IsAlive(bool withChildren = true)
-		{
-			return m_Playing && (loop || time < duration);
-		}
-
 		public void Simulate(float t, bool withChildren = true, bool restart = true)
 		{
 			if (restart)
@@ -121,15 +103,6 @@ namespace UnityEngine
 		}
 
 		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
-		{
-		}
-
-		public int GetParticles(Particle[] particles)
-		{
-			return 0;
-		}
-
-		public void SetParticles(Particle[] particles, int size)
 		{
 		}
 

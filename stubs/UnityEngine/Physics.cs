@@ -1,8 +1,5 @@
 // Stand-in for the Unity engine: colliders, rigidbodies, joints and Physics queries.
 // Nothing is simulated: the components keep what the code sets and the queries hit nothing.
-using System;
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public enum ForceMode
@@ -27,32 +24,14 @@ namespace UnityEngine
 		Extrapolate = 2
 	}
 
-	[Flags]
-	public enum RigidbodyConstraints
-	{
-		None = 0,
-		FreezePositionX = 2,
-		FreezePositionY = 4,
-		FreezePositionZ = 8,
-		FreezeRotationX = 16,
-		FreezeRotationY = 32,
-		FreezeRotationZ = 64,
-		FreezePosition = 14,
-		FreezeRotation = 112,
-		FreezeAll = 126
-	}
-
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction { get; set; } = 0.6f;
-		public float staticFriction { get; set; } = 0.6f;
 		public float bounciness { get; set; }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 		public PhysicMaterial material { get; set; }
 		public PhysicMaterial sharedMaterial { get; set; }
 
@@ -84,11 +63,6 @@ namespace UnityEngine
 		{
 			hitInfo = new RaycastHit();
 			return false;
-		}
-
-		public Vector3 ClosestPointOnBounds(Vector3 position)
-		{
-			return bounds.ClosestPoint(position);
 		}
 	}
 
@@ -127,7 +101,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 
 		public override Bounds bounds
 		{
@@ -139,13 +112,10 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
 	}
 
 	public class Collision
 	{
-		public Vector3 relativeVelocity { get; set; }
 		public Rigidbody rigidbody { get; set; }
 		public Collider collider { get; set; }
 		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
@@ -159,18 +129,10 @@ namespace UnityEngine
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
-		public bool freezeRotation { get; set; }
-		public bool detectCollisions { get; set; } = true;
-		public RigidbodyConstraints constraints { get; set; }
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
-		public Vector3 centerOfMass { get; set; }
-		public float maxAngularVelocity { get; set; } = 7f;
-		public float sleepVelocity { get; set; } = 0.14f;
-		bool m_Sleeping;
 
 		public Vector3 position
 		{
@@ -201,7 +163,6 @@ namespace UnityEngine
 			if (isKinematic)
 				return;
 			velocity += Change(force, mode);
-			m_Sleeping = false;
 		}
 
 		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
@@ -219,7 +180,6 @@ namespace UnityEngine
 			if (isKinematic)
 				return;
 			angularVelocity += Change(torque, mode);
-			m_Sleeping = false;
 		}
 
 		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
@@ -233,41 +193,14 @@ namespace UnityEngine
 			AddTorque(Vector3.Cross(position - transform.position, force), mode);
 		}
 
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
-		{
-			Vector3 dir = transform.position - explosionPosition;
-			float dist = dir.magnitude;
-			if (explosionRadius > 0f && dist > explosionRadius)
-				return;
-			float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-			AddForce((dist > 0f ? dir / dist : Vector3.up) * (explosionForce * falloff), mode);
-		}
-
-		public void MovePosition(Vector3 position)
-		{
-			transform.position = position;
-		}
-
-		public void MoveRotation(Quaternion rot)
-		{
-			transform.rotation = rot;
-		}
-
 		public void Sleep()
 		{
-			m_Sleeping = true;
 			velocity = Vector3.zero;
 			angularVelocity = Vector3.zero;
 		}
 
 		public void WakeUp()
 		{
-			m_Sleeping = false;
-		}
-
-		public bool IsSleeping()
-		{
-			return m_Sleeping;
 		}
 	}
 
@@ -275,8 +208,6 @@ namespace UnityEngine
 	{
 		public float min { get; set; }
 		public float max { get; set; }
-		public float minBounce { get; set; }
-		public float maxBounce { get; set; }
 	}
 
 	public struct JointSpring
@@ -284,13 +215,6 @@ namespace UnityEngine
 		public float spring;
 		public float damper;
 		public float targetPosition;
-	}
-
-	public struct JointMotor
-	{
-		public float targetVelocity { get; set; }
-		public float force { get; set; }
-		public bool freeSpin { get; set; }
 	}
 
 	public struct SoftJointLimit
@@ -306,10 +230,8 @@ namespace UnityEngine
 		public Rigidbody connectedBody { get; set; }
 		public Vector3 axis { get; set; } = Vector3.right;
 		public Vector3 anchor { get; set; }
-		public Vector3 connectedAnchor { get; set; }
 		public float breakForce { get; set; } = Mathf.Infinity;
 		public float breakTorque { get; set; } = Mathf.Infinity;
-		public bool enableCollision { get; set; }
 	}
 
 	public class FixedJoint : Joint
@@ -319,32 +241,21 @@ namespace UnityEngine
 	public class HingeJoint : Joint
 	{
 		public JointLimits limits { get; set; }
-		public bool useLimits { get; set; }
 		public JointSpring spring { get; set; }
-		public bool useSpring { get; set; }
-		public JointMotor motor { get; set; }
-		public bool useMotor { get; set; }
 		public float angle { get { return 0f; } }
 		public float velocity { get { return 0f; } }
 	}
 
 	public class CharacterJoint : Joint
 	{
-		public Vector3 swingAxis { get; set; } = Vector3.up;
 		public SoftJointLimit lowTwistLimit { get; set; }
 		public SoftJointLimit highTwistLimit { get; set; }
-		public SoftJointLimit swing1Limit { get; set; }
-		public SoftJointLimit swing2Limit { get; set; }
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
-
-		static readonly HashSet<long> s_IgnoredPairs = new HashSet<long>();
-		static readonly bool[,] s_IgnoredLayers = new bool[32, 32];
 
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
@@ -391,12 +302,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			hitInfo = new RaycastHit();
-			return false;
-		}
-
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return new RaycastHit[0];
@@ -407,39 +312,8 @@ namespace UnityEngine
 			return new Collider[0];
 		}
 
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			return false;
-		}
-
-		static long PairKey(Collider a, Collider b)
-		{
-			long x = a.GetInstanceID(), y = b.GetInstanceID();
-			return x < y ? (x << 32) ^ (uint)y : (y << 32) ^ (uint)x;
-		}
-
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
 		{
-			if (ignore)
-				s_IgnoredPairs.Add(PairKey(collider1, collider2));
-			else
-				s_IgnoredPairs.Remove(PairKey(collider1, collider2));
-		}
-
-		public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
-		{
-			return s_IgnoredPairs.Contains(PairKey(collider1, collider2));
-		}
-
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-		{
-			s_IgnoredLayers[layer1, layer2] = ignore;
-			s_IgnoredLayers[layer2, layer1] = ignore;
-		}
-
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return s_IgnoredLayers[layer1, layer2];
 		}
 	}
 }

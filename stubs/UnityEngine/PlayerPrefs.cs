@@ -82,18 +82,6 @@ namespace UnityEngine
 			return Values().ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key)
-		{
-			if (Values().Remove(key))
-				Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values().Clear();
-			Save();
-		}
-
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);

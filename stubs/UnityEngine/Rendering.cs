@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: renderers, meshes, materials, shaders, textures and render settings.
-// They keep what the code sets and give it back; nothing is drawn.
+// They keep what the code reads back; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -11,19 +11,6 @@ namespace UnityEngine
 		int m_InstancedBy;
 
 		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return false; } }
-		public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode { get; set; } = UnityEngine.Rendering.ShadowCastingMode.On;
-		public bool castShadows
-		{
-			get { return shadowCastingMode != UnityEngine.Rendering.ShadowCastingMode.Off; }
-			set { shadowCastingMode = value ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off; }
-		}
-		public bool receiveShadows { get; set; } = true;
-		public bool useLightProbes { get; set; }
-		public int lightmapIndex { get; set; } = -1;
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 
 		public virtual Bounds bounds
 		{
@@ -121,34 +108,21 @@ namespace UnityEngine
 		public Transform[] bones { get; set; } = new Transform[0];
 		public Transform rootBone { get; set; }
 		public SkinQuality quality { get; set; }
-		public bool updateWhenOffscreen { get; set; }
-		public Bounds localBounds { get; set; }
 	}
 
 	public class LineRenderer : Renderer
 	{
-		Vector3[] m_Positions = new Vector3[2];
-
-		public bool useWorldSpace { get; set; } = true;
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
 		public Color endColor { get; set; } = Color.white;
-		public int positionCount { get { return m_Positions.Length; } set { SetVertexCount(value); } }
 
 		public void SetVertexCount(int count)
 		{
-			Array.Resize(ref m_Positions, Math.Max(0, count));
 		}
 
 		public void SetPosition(int index, Vector3 position)
 		{
-			m_Positions[index] = position;
-		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return m_Positions[index];
 		}
 
 		public void SetWidth(float start, float end)
@@ -207,8 +181,6 @@ namespace UnityEngine
 		Vector2[] m_UV = new Vector2[0];
 		Vector2[] m_UV2 = new Vector2[0];
 		Color[] m_Colors = new Color[0];
-		Color32[] m_Colors32 = new Color32[0];
-		Matrix4x4[] m_Bindposes = new Matrix4x4[0];
 
 		static T[] Copy<T>(T[] array)
 		{
@@ -222,11 +194,8 @@ namespace UnityEngine
 		public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
 		public Vector2[] uv2 { get { return Copy(m_UV2); } set { m_UV2 = Copy(value); } }
 		public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
-		public Color32[] colors32 { get { return Copy(m_Colors32); } set { m_Colors32 = Copy(value); } }
-		public Matrix4x4[] bindposes { get { return Copy(m_Bindposes); } set { m_Bindposes = Copy(value); } }
 		public Bounds bounds { get; set; }
 		public int vertexCount { get { return m_Vertices.Length; } }
-		public int subMeshCount { get { return 1; } set { } }
 
 		public void Clear()
 		{
@@ -242,65 +211,15 @@ namespace UnityEngine
 			m_UV = new Vector2[0];
 			m_UV2 = new Vector2[0];
 			m_Colors = new Color[0];
-			m_Colors32 = new Color32[0];
 			bounds = new Bounds();
-		}
-
-		public void SetTriangles(int[] triangles, int submesh)
-		{
-			this.triangles = triangles;
-		}
-
-		public int[] GetTriangles(int submesh)
-		{
-			return triangles;
-		}
-
-		public void RecalculateBounds()
-		{
-			if (m_Vertices.Length == 0)
-			{
-				bounds = new Bounds();
-				return;
-			}
-			Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
-			foreach (Vector3 v in m_Vertices)
-				b.Encapsulate(v);
-			bounds = b;
-		}
-
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
-			{
-				int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-				Vector3 face = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-				n[a] += face;
-				n[b] += face;
-				n[c] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			m_Normals = n;
-		}
-
-		public void MarkDynamic()
-		{
 		}
 	}
 
 	public class Material : Object
 	{
 		// Property tables are copied on each write, so a copy made by Instantiate never shares changes.
-		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
 		Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-		Dictionary<string, Matrix4x4> m_Matrices = new Dictionary<string, Matrix4x4>();
-		Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
-		Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
-		Dictionary<string, string> m_Tags = new Dictionary<string, string>();
 
 		public Material(Shader shader)
 		{
@@ -326,22 +245,14 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
 			shader = mat.shader;
 			shaderKeywords = (string[])mat.shaderKeywords.Clone();
 			m_RenderQueue = mat.m_RenderQueue;
-			m_Floats = mat.m_Floats;
 			m_Colors = mat.m_Colors;
-			m_Vectors = mat.m_Vectors;
 			m_Textures = mat.m_Textures;
-			m_Matrices = mat.m_Matrices;
-			m_Offsets = mat.m_Offsets;
-			m_Scales = mat.m_Scales;
-			m_Tags = mat.m_Tags;
 		}
 
 		static void Set<T>(ref Dictionary<string, T> dict, string name, T value)
@@ -356,16 +267,8 @@ namespace UnityEngine
 			return dict.TryGetValue(name, out value) ? value : fallback;
 		}
 
-		public void SetOverrideTag(string tag, string val)
-		{
-			Set(ref m_Tags, tag, val);
-		}
-
 		public string GetTag(string tag, bool searchFallbacks, string defaultValue = "")
 		{
-			string value;
-			if (m_Tags.TryGetValue(tag, out value))
-				return value;
 			if (tag == "Queue")
 				return renderQueue >= 4000 ? "Overlay" : renderQueue >= 3000 ? "Transparent" : renderQueue >= 2450 ? "AlphaTest" : renderQueue >= 2000 ? "Geometry" : "Background";
 			return defaultValue;
@@ -376,46 +279,18 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool HasProperty(string propertyName)
-		{
-			return m_Floats.ContainsKey(propertyName) || m_Colors.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName)
-				|| m_Textures.ContainsKey(propertyName) || m_Matrices.ContainsKey(propertyName);
-		}
-
-		public bool HasProperty(int nameID) { return HasProperty(Shader.IDToName(nameID)); }
-
-		public void SetFloat(string propertyName, float value) { Set(ref m_Floats, propertyName, value); }
-		public float GetFloat(string propertyName) { return Get(m_Floats, propertyName, 0f); }
-		public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToName(nameID), value); }
-		public float GetFloat(int nameID) { return GetFloat(Shader.IDToName(nameID)); }
-		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
+		public void SetFloat(string propertyName, float value) { }
 		public void SetColor(string propertyName, Color value) { Set(ref m_Colors, propertyName, value); }
 		public Color GetColor(string propertyName) { return Get(m_Colors, propertyName, Color.white); }
-		public void SetColor(int nameID, Color value) { SetColor(Shader.IDToName(nameID), value); }
-		public Color GetColor(int nameID) { return GetColor(Shader.IDToName(nameID)); }
-		public void SetVector(string propertyName, Vector4 value) { Set(ref m_Vectors, propertyName, value); }
-		public Vector4 GetVector(string propertyName) { return Get(m_Vectors, propertyName, Vector4.zero); }
-		public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IDToName(nameID), value); }
-		public Vector4 GetVector(int nameID) { return GetVector(Shader.IDToName(nameID)); }
+		public void SetVector(string propertyName, Vector4 value) { }
 		public void SetTexture(string propertyName, Texture value) { Set(ref m_Textures, propertyName, value); }
 		public Texture GetTexture(string propertyName) { return Get(m_Textures, propertyName, null); }
-		public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }
-		public Texture GetTexture(int nameID) { return GetTexture(Shader.IDToName(nameID)); }
-		public void SetMatrix(string propertyName, Matrix4x4 value) { Set(ref m_Matrices, propertyName, value); }
-		public Matrix4x4 GetMatrix(string propertyName) { return Get(m_Matrices, propertyName, Matrix4x4.identity); }
-		public void SetTextureOffset(string propertyName, Vector2 offset) { Set(ref m_Offsets, propertyName, offset); }
-		public Vector2 GetTextureOffset(string propertyName) { return Get(m_Offsets, propertyName, Vector2.zero); }
-		public void SetTextureScale(string propertyName, Vector2 scale) { Set(ref m_Scales, propertyName, scale); }
-		public Vector2 GetTextureScale(string propertyName) { return Get(m_Scales, propertyName, Vector2.one); }
+		public void SetMatrix(string propertyName, Matrix4x4 value) { }
 	}
 
 	public sealed class Shader : Object
 	{
 		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-		static readonly List<string> s_PropertyNames = new List<string>();
-		static readonly HashSet<string> s_GlobalKeywords = new HashSet<string>();
-		static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
 
 		Shader(string name)
 		{
@@ -424,7 +299,6 @@ namespace UnityEngine
 
 		public int maximumLOD { get; set; } = -1;
 		public int renderQueue { get; set; } = 2000;
-		public bool isSupported { get { return true; } }
 
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
@@ -438,43 +312,13 @@ namespace UnityEngine
 			return shader;
 		}
 
-		public static int PropertyToID(string name)
-		{
-			int id = s_PropertyNames.IndexOf(name);
-			if (id < 0)
-			{
-				id = s_PropertyNames.Count;
-				s_PropertyNames.Add(name);
-			}
-			return id;
-		}
-
-		internal static string IDToName(int id)
-		{
-			return id >= 0 && id < s_PropertyNames.Count ? s_PropertyNames[id] : "";
-		}
-
-		public static void EnableKeyword(string keyword) { s_GlobalKeywords.Add(keyword); }
-		public static void DisableKeyword(string keyword) { s_GlobalKeywords.Remove(keyword); }
-		public static bool IsKeywordEnabled(string keyword) { return s_GlobalKeywords.Contains(keyword); }
-
-		static T GetGlobal<T>(string name, T fallback)
-		{
-			object value;
-			return s_Globals.TryGetValue(name, out value) && value is T ? (T)value : fallback;
-		}
-
-		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
-		public static void SetGlobalInt(string propertyName, int value) { s_Globals[propertyName] = (float)value; }
-		public static void SetGlobalColor(string propertyName, Color value) { s_Globals[propertyName] = value; }
-		public static void SetGlobalVector(string propertyName, Vector4 value) { s_Globals[propertyName] = value; }
-		public static void SetGlobalTexture(string propertyName, Texture value) { s_Globals[propertyName] = value; }
-		public static void SetGlobalMatrix(string propertyName, Matrix4x4 value) { s_Globals[propertyName] = value; }
-		public static float GetGlobalFloat(string propertyName) { return GetGlobal(propertyName, 0f); }
-		public static Color GetGlobalColor(string propertyName) { return GetGlobal(propertyName, Color.clear); }
-		public static Vector4 GetGlobalVector(string propertyName) { return GetGlobal(propertyName, Vector4.zero); }
-		public static Texture GetGlobalTexture(string propertyName) { return GetGlobal<Texture>(propertyName, null); }
-		public static Matrix4x4 GetGlobalMatrix(string propertyName) { return GetGlobal(propertyName, Matrix4x4.identity); }
+		public static void EnableKeyword(string keyword) { }
+		public static void DisableKeyword(string keyword) { }
+		public static void SetGlobalFloat(string propertyName, float value) { }
+		public static void SetGlobalColor(string propertyName, Color value) { }
+		public static void SetGlobalVector(string propertyName, Vector4 value) { }
+		public static void SetGlobalTexture(string propertyName, Texture value) { }
+		public static void SetGlobalMatrix(string propertyName, Matrix4x4 value) { }
 	}
 
 	public sealed class Font : Object
@@ -489,7 +333,6 @@ namespace UnityEngine
 		}
 
 		public Material material { get; set; }
-		public string[] fontNames { get; set; } = new string[0];
 
 		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal)
 		{
@@ -549,8 +392,6 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
 	}
 
 	public sealed class Texture2D : Texture
@@ -579,23 +420,6 @@ namespace UnityEngine
 				m_Pixels[y * width + x] = color;
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, width - 1);
-			y = Mathf.Clamp(y, 0, height - 1);
-			return m_Pixels.Length > 0 ? m_Pixels[y * width + x] : Color.clear;
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])m_Pixels.Clone();
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
-		}
-
 		public void Apply()
 		{
 		}
@@ -619,8 +443,6 @@ namespace UnityEngine
 
 	public sealed class RenderTexture : Texture
 	{
-		bool m_Created;
-
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default, RenderTextureReadWrite.Default)
 		{
 		}
@@ -641,40 +463,15 @@ namespace UnityEngine
 
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public bool isPowerOfTwo { get; set; }
 		public bool useMipMap { get; set; }
-		public RenderBuffer colorBuffer { get { return new RenderBuffer(); } }
-		public RenderBuffer depthBuffer { get { return new RenderBuffer(); } }
 
 		public bool Create()
 		{
-			m_Created = true;
 			return true;
 		}
 
 		public void Release()
 		{
-			m_Created = false;
-		}
-
-		public bool IsCreated()
-		{
-			return m_Created;
-		}
-
-		public void DiscardContents()
-		{
-		}
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-		{
-			return new RenderTexture(width, height, depthBuffer, format);
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp)
-		{
-			if (temp != null)
-				temp.Release();
 		}
 	}
 
@@ -684,10 +481,8 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.1f;
 		public float farClipPlane { get; set; } = 100f;
 		public float fieldOfView { get; set; } = 60f;
-		public float aspectRatio { get; set; } = 1f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 10f;
-		public int ignoreLayers { get; set; }
 	}
 
 	public enum LightType
@@ -698,29 +493,14 @@ namespace UnityEngine
 		Area = 3
 	}
 
-	public enum LightShadows
-	{
-		None = 0,
-		Hard = 1,
-		Soft = 2
-	}
-
 	public sealed class Light : Behaviour
 	{
 		public LightType type { get; set; } = LightType.Point;
 		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
 		public float range { get; set; } = 10f;
-		public float spotAngle { get; set; } = 30f;
-		public LightShadows shadows { get; set; }
 		public float shadowStrength { get; set; } = 1f;
 		public int cullingMask { get; set; } = -1;
-		public Texture cookie { get; set; }
-		public Flare flare { get; set; }
-	}
-
-	public sealed class Flare : Object
-	{
 	}
 
 	public enum FogMode
@@ -754,10 +534,6 @@ namespace UnityEngine
 		public static int antiAliasing { get; set; }
 		public static int masterTextureLimit { get; set; }
 		public static BlendWeights blendWeights { get; set; } = BlendWeights.TwoBones;
-		public static int vSyncCount { get; set; }
-		public static int pixelLightCount { get; set; } = 1;
-		public static float shadowDistance { get; set; } = 40f;
-		public static float lodBias { get; set; } = 1f;
 	}
 
 	public sealed class StaticBatchingUtility
@@ -773,21 +549,15 @@ namespace UnityEngine
 
 	public sealed class GL
 	{
-		public const int TRIANGLES = 4;
 		public const int TRIANGLE_STRIP = 5;
-		public const int QUADS = 7;
-		public const int LINES = 1;
 
 		public static void PushMatrix() { }
 		public static void PopMatrix() { }
 		public static void LoadOrtho() { }
 		public static void LoadIdentity() { }
-		public static void LoadProjectionMatrix(Matrix4x4 mat) { }
-		public static void MultMatrix(Matrix4x4 mat) { }
 		public static void Begin(int mode) { }
 		public static void End() { }
 		public static void Vertex3(float x, float y, float z) { }
-		public static void Vertex(Vector3 v) { }
 		public static void TexCoord2(float x, float y) { }
 		public static void Color(Color c) { }
 		public static void Viewport(Rect pixelRect) { }

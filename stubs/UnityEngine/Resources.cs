@@ -127,10 +127,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static void UnloadAsset(Object assetToUnload)
-		{
-		}
-
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
 			var templates = cache.Values.OfType<GameObject>().Where(go => go != null)

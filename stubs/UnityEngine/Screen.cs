@@ -7,11 +7,7 @@ namespace UnityEngine
 
 		public static int height { get; set; } = 720;
 
-		public static float dpi { get; set; } = 160f;
-
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-		public static bool fullScreen { get; set; } = true;
 
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
@@ -23,13 +19,6 @@ namespace UnityEngine
 		public static Resolution[] resolutions
 		{
 			get { return new[] { currentResolution }; }
-		}
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			Screen.width = width;
-			Screen.height = height;
-			fullScreen = fullscreen;
 		}
 	}
 

@@ -189,36 +189,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void DetachChildren()
-		{
-			foreach (var child in children.ToList())
-				child.SetParent(null, true);
-		}
-
-		public int GetSiblingIndex()
-		{
-			return (object)parentValue == null ? 0 : parentValue.children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if ((object)parentValue == null)
-				return;
-			var list = parentValue.children;
-			list.Remove(this);
-			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return children.ToList().GetEnumerator();
@@ -273,16 +243,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(float x, float y, float z)
 		{
 			return InverseTransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return TransformPoint(vector) - TransformPoint(Vector3.zero);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			return InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
 		}
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
@@ -349,12 +309,6 @@ namespace UnityEngine
 			var dir = worldPosition - position;
 			if (dir.sqrMagnitude > 0f)
 				rotation = Quaternion.LookRotation(dir, worldUp);
-		}
-
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
 		}
 	}
 

@@ -88,7 +88,6 @@ namespace UnityEngine
 			return mag > kEpsilon ? value / mag : zero;
 		}
 
-		public static float Magnitude(Vector3 v) { return v.magnitude; }
 		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 
 		public static float Dot(Vector3 a, Vector3 b)
@@ -191,25 +190,6 @@ namespace UnityEngine
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
 		}
 
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			float angle = Angle(from, to);
-			return Dot(axis, Cross(from, to)) < 0f ? -angle : angle;
-		}
-
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqrMag = Dot(onNormal, onNormal);
-			if (sqrMag < Mathf.Epsilon)
-				return zero;
-			return onNormal * (Dot(vector, onNormal) / sqrMag);
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
-
 		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
 		{
 			return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
@@ -230,14 +210,6 @@ namespace UnityEngine
 		public static Vector3 Max(Vector3 a, Vector3 b)
 		{
 			return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
-		}
-
-		public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-		{
-			normal = Normalize(normal);
-			tangent = Normalize(ProjectOnPlane(tangent, normal));
-			if (tangent.sqrMagnitude < kEpsilon)
-				tangent = Normalize(Cross(normal, Mathf.Abs(normal.x) < 0.9f ? right : up));
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
