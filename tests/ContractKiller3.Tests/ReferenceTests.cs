@@ -48,6 +48,25 @@ public class ReferenceTests
 		Assert.Contains(reference.GetAll<WeaponRef>(), weapon => weapon.id == "weapon_pistol");
 	}
 
+	[Fact]
+	public void SupplyGrowsWithTimeUpToItsCapAndTheVaultLimitsCollecting()
+	{
+		Reference reference = LoadShippedReference();
+		PlayRules rules = new PlayRules(reference, GameStateFactory.CreateInitial(reference), Env.play);
+		DateTime start = rules.gameState.PlayerData.LastTimeOfCollectSupply;
+		rules.gameState.PlayerData.SupplyCount = 0;
+
+		Assert.Equal(0, rules.GetAvailableSupply(start.AddMinutes(5)));
+		Assert.Equal(10, rules.GetAvailableSupply(start.AddHours(1)));
+		Assert.Equal(100, rules.GetAvailableSupply(start.AddHours(30)));
+
+		rules.AddCurrency(995, CountableItem.Type.tc, CurrencySource.SUPPLY, false);
+		Assert.Equal(5, rules.GetCollectableSupplyCount(start.AddHours(30)));
+		rules.AddCurrency(50, CountableItem.Type.tc, CurrencySource.SUPPLY, false);
+		Assert.Equal(1000, rules.ThirdCurrency);
+		Assert.Equal(0, rules.GetCollectableSupplyCount(start.AddHours(30)));
+	}
+
 	private static Reference LoadShippedReference()
 	{
 		Engine.Reset();
