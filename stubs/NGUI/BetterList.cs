@@ -46,12 +46,6 @@ public class BetterList<T>
 		buffer[size] = default(T);
 	}
 
-	public void Clear()
-	{
-		System.Array.Clear(buffer, 0, buffer.Length);
-		size = 0;
-	}
-
 	public T[] ToArray()
 	{
 		var result = new T[size];

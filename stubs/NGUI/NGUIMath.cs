@@ -9,16 +9,6 @@ public static class NGUIMath
 		return 1f - Mathf.Exp(-strength * deltaTime);
 	}
 
-	public static float SpringLerp(float from, float to, float strength, float deltaTime)
-	{
-		return Mathf.Lerp(from, to, SpringLerp(strength, deltaTime));
-	}
-
-	public static Vector2 SpringLerp(Vector2 from, Vector2 to, float strength, float deltaTime)
-	{
-		return Vector2.Lerp(from, to, SpringLerp(strength, deltaTime));
-	}
-
 	public static Vector3 SpringLerp(Vector3 from, Vector3 to, float strength, float deltaTime)
 	{
 		return Vector3.Lerp(from, to, SpringLerp(strength, deltaTime));

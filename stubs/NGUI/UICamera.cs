@@ -1,5 +1,5 @@
 // Stand-in for NGUI: UICamera, the event camera. Nothing is ray-cast: the host delivers input to a GameObject with
-// Press/Click/Drag (or raw Notify), and the messages reach its components as in NGUI (OnPress, OnClick, OnDrag, OnSelect).
+// Press/Click (or raw Notify), and the messages reach its components as in NGUI (OnPress, OnClick, OnSelect).
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -9,9 +9,6 @@ public class UICamera : MonoBehaviour
 		public Vector2 pos;
 		public Vector2 lastPos;
 		public Vector2 delta;
-		public Vector2 totalDelta;
-		public GameObject current;
-		public GameObject pressed;
 	}
 
 	public static BetterList<UICamera> list = new BetterList<UICamera>();
@@ -65,7 +62,6 @@ public class UICamera : MonoBehaviour
 		currentTouch.lastPos = currentTouch.pos;
 		currentTouch.pos = pos ?? currentTouch.pos;
 		currentTouch.delta = currentTouch.pos - currentTouch.lastPos;
-		currentTouch.current = go;
 		lastTouchPosition = currentTouch.pos;
 		UICamera cam = FindCameraForLayer(go.layer);
 		if (cam == null && list.size > 0) cam = list[0];
@@ -78,8 +74,6 @@ public class UICamera : MonoBehaviour
 		SetTouch(go, pos, touchID);
 		if (pressed)
 		{
-			currentTouch.pressed = go;
-			currentTouch.totalDelta = Vector2.zero;
 			if (selectedObject != go)
 			{
 				GameObject old = selectedObject;
@@ -89,18 +83,6 @@ public class UICamera : MonoBehaviour
 			}
 		}
 		Notify(go, "OnPress", pressed);
-		if (!pressed) currentTouch.pressed = null;
-		return true;
-	}
-
-	public static bool Drag(GameObject go, Vector2 delta, int touchID = 0)
-	{
-		if (!IsInteractive(go)) return false;
-		Vector2 start = currentTouch != null && currentTouchID == touchID ? currentTouch.pos : Vector2.zero;
-		SetTouch(go, start + delta, touchID);
-		currentTouch.delta = delta;
-		currentTouch.totalDelta += delta;
-		Notify(go, "OnDrag", delta);
 		return true;
 	}
 

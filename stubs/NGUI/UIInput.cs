@@ -1,4 +1,4 @@
-// Stand-in for NGUI: UIInput, a text field; the host types with Insert and ends with Submit (sends OnSubmit).
+// Stand-in for NGUI: UIInput, a text field that keeps its value (saved under savedAs).
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
@@ -7,19 +7,13 @@ public class UIInput : MonoBehaviour
 	{
 		Default,
 		ASCIICapable,
-		NumbersAndPunctuation,
-		URL,
-		NumberPad,
-		PhonePad,
 		NamePhonePad,
-		EmailAddress,
 	}
 
 	public delegate char OnValidate(string text, int charIndex, char addedChar);
 
 	public KeyboardType keyboardType = KeyboardType.Default;
 	public OnValidate onValidate;
-	public int characterLimit;
 	public string savedAs;
 	public bool isSelected;
 
@@ -29,21 +23,6 @@ public class UIInput : MonoBehaviour
 	{
 		get { return mValue; }
 		set { mValue = value ?? ""; }
-	}
-
-	public void Insert(string text)
-	{
-		foreach (char ch in text)
-		{
-			if (characterLimit > 0 && mValue.Length >= characterLimit) break;
-			char c = onValidate != null ? onValidate(mValue, mValue.Length, ch) : ch;
-			if (c != '\0') mValue += c;
-		}
-	}
-
-	public void Submit()
-	{
-		UICamera.Notify(gameObject, "OnSubmit", null);
 	}
 
 	public void LoadValue()

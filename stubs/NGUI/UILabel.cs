@@ -6,9 +6,7 @@ public class UILabel : UIWidget
 	public enum Effect
 	{
 		None,
-		Shadow,
 		Outline,
-		Outline8,
 	}
 
 	public string text = "";

@@ -6,9 +6,6 @@ public class UIPanel : UIRect
 	public enum Clipping
 	{
 		None,
-		TextureMask,
-		SoftClip,
-		ConstrainButDontClip,
 	}
 
 	public int depth;
@@ -25,7 +22,7 @@ public class UIPanel : UIRect
 		set { mAlpha = Mathf.Clamp01(value); }
 	}
 
-	public override float finalAlpha
+	public float finalAlpha
 	{
 		get
 		{
@@ -43,8 +40,6 @@ public class UIPanel : UIRect
 	{
 		return clipping != Clipping.None ? new Vector2(baseClipRegion.z, baseClipRegion.w) : new Vector2(Screen.width, Screen.height);
 	}
-
-	public float width { get { return baseClipRegion.z; } }
 
 	public float height { get { return baseClipRegion.w; } }
 

@@ -5,7 +5,6 @@ public abstract class UIRect : MonoBehaviour
 {
 	public class AnchorPoint
 	{
-		public Transform target;
 		public float relative;
 		public int absolute;
 	}
@@ -14,8 +13,6 @@ public abstract class UIRect : MonoBehaviour
 	public AnchorPoint topAnchor = new AnchorPoint();
 
 	public abstract float alpha { get; set; }
-
-	public abstract float finalAlpha { get; }
 
 	public Transform cachedTransform { get { return transform; } }
 

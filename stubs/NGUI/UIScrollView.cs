@@ -8,7 +8,6 @@ public class UIScrollView : MonoBehaviour
 		Horizontal,
 		Vertical,
 		Unrestricted,
-		Custom,
 	}
 
 	public Movement movement = Movement.Horizontal;

@@ -6,8 +6,6 @@ using UnityEngine;
 public class UISpriteData
 {
 	public string name = "";
-	public int x;
-	public int y;
 	public int width;
 	public int height;
 	public int borderLeft;

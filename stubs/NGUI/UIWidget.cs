@@ -29,8 +29,6 @@ public class UIWidget : UIRect
 	Texture mTexture;
 	Shader mShader;
 
-	public bool hasChanged { get; set; }
-
 	public int width
 	{
 		get { return mWidth; }
@@ -59,7 +57,7 @@ public class UIWidget : UIRect
 		set { color.a = value; }
 	}
 
-	public override float finalAlpha
+	public float finalAlpha
 	{
 		get { return panel != null ? alpha * panel.finalAlpha : alpha; }
 	}
@@ -94,7 +92,6 @@ public class UIWidget : UIRect
 
 	public virtual void MarkAsChanged()
 	{
-		hasChanged = true;
 	}
 
 	public UIPanel CreatePanel()

@@ -9,14 +9,11 @@ namespace UnityEngine
 	public enum PlayMode
 	{
 		StopSameLayer = 0,
-		StopAll = 4
 	}
 
 	public sealed class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 	}
 
 	public sealed class AnimationState
@@ -30,10 +27,8 @@ namespace UnityEngine
 		public string name { get; set; }
 		public AnimationClip clip { get; private set; }
 		public bool enabled { get; set; }
-		public WrapMode wrapMode { get; set; }
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
-		public int layer { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
 		public float normalizedTime
@@ -59,7 +54,6 @@ namespace UnityEngine
 			}
 		}
 
-		public WrapMode wrapMode { get; set; }
 		public bool isPlaying { get { return false; } }
 
 		AnimationState GetState(string name)
@@ -82,7 +76,7 @@ namespace UnityEngine
 
 		AnimationState Add(string name, AnimationClip clip)
 		{
-			AnimationState state = new AnimationState(name, clip) { wrapMode = wrapMode };
+			AnimationState state = new AnimationState(name, clip);
 			m_States.Add(state);
 			return state;
 		}
@@ -95,18 +89,6 @@ namespace UnityEngine
 			Add(newName, clip);
 		}
 
-		public void RemoveClip(string clipName)
-		{
-			AnimationState state = GetState(clipName);
-			if (state != null)
-				m_States.Remove(state);
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			m_States.RemoveAll(s => s.clip == clip);
-		}
-
 		public bool IsPlaying(string name)
 		{
 			return false;
@@ -115,11 +97,6 @@ namespace UnityEngine
 		public bool Play()
 		{
 			return m_Clip != null && Play(m_Clip.name);
-		}
-
-		public bool Play(PlayMode mode)
-		{
-			return Play();
 		}
 
 		public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
@@ -149,16 +126,6 @@ namespace UnityEngine
 				state.time = 0f;
 		}
 
-		public void Rewind()
-		{
-			Stop();
-		}
-
-		public void Rewind(string name)
-		{
-			Stop(name);
-		}
-
 		public void Sample()
 		{
 		}
@@ -171,21 +138,10 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		internal int m_Name;
 		internal float m_NormalizedTime;
-
-		public int nameHash { get { return m_Name; } }
 		public int tagHash { get { return 0; } }
 		public float normalizedTime { get { return m_NormalizedTime; } }
 		public float length { get { return 0f; } }
-		public float speed { get { return 1f; } }
-		public bool loop { get { return false; } }
-
-		public bool IsName(string name)
-		{
-			int hash = Animator.StringToHash(name);
-			return hash == m_Name;
-		}
 
 		public bool IsTag(string tag)
 		{
@@ -195,14 +151,8 @@ namespace UnityEngine
 
 	public struct AnimatorTransitionInfo
 	{
-		public int nameHash { get { return 0; } }
 		public int userNameHash { get { return 0; } }
 		public float normalizedTime { get { return 0f; } }
-
-		public bool IsName(string name)
-		{
-			return false;
-		}
 	}
 
 	public sealed class Animator : Behaviour
@@ -279,45 +229,20 @@ namespace UnityEngine
 				crc = s_Crc[(crc ^ b) & 0xFF] ^ (crc >> 8);
 			return (int)(crc ^ 0xFFFFFFFFu);
 		}
-
-		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { Set(id, value); }
-
-		public void SetFloat(string name, float value, float dampTime, float deltaTime)
-		{
-			SetFloat(StringToHash(name), value, dampTime, deltaTime);
-		}
-
-		public void SetFloat(int id, float value, float dampTime, float deltaTime)
-		{
-			if (dampTime <= 0f)
-			{
-				SetFloat(id, value);
-				return;
-			}
-			float current = GetFloat(id);
-			SetFloat(id, Mathf.Lerp(current, value, deltaTime / dampTime));
-		}
-
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 
 		public float GetFloat(int id) { return Get(id); }
 
 		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
 		public void SetInteger(int id, int value) { Set(id, value); }
-		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 
 		public int GetInteger(int id) { return (int)Get(id); }
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { Set(id, value ? 1f : 0f); }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 
 		public bool GetBool(int id) { return Get(id) != 0f; }
-
-		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { Set(id, 1f); }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { Set(id, 0f); }
 
 		public void SetLayerWeight(int layerIndex, float weight)
@@ -351,32 +276,6 @@ namespace UnityEngine
 		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
 		{
 			return new AnimatorTransitionInfo();
-		}
-
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
-		{
-			Play(StringToHash(stateName), layer, normalizedTime);
-		}
-
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
-		{
-			AnimatorStateInfo info = new AnimatorStateInfo();
-			info.m_Name = stateNameHash;
-			info.m_NormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-			int i = LayerIndex(layer < 0 ? 0 : layer);
-			Layer l = m_Layers[i];
-			l.state = info;
-			m_Layers[i] = l;
-		}
-
-		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
-		{
-			Play(stateName, layer, normalizedTime);
-		}
-
-		public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
-		{
-			Play(stateNameHash, layer, normalizedTime);
 		}
 
 		public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f)

@@ -6,12 +6,8 @@ namespace UnityEngine
 {
 	public enum WrapMode
 	{
-		Once = 1,
 		Loop = 2,
 		PingPong = 4,
-		Default = 0,
-		ClampForever = 8,
-		Clamp = 1
 	}
 
 	public struct Keyframe
@@ -20,7 +16,6 @@ namespace UnityEngine
 		public float value;
 		public float inTangent;
 		public float outTangent;
-		public int tangentMode;
 
 		public Keyframe(float time, float value) : this(time, value, 0f, 0f)
 		{
@@ -32,7 +27,6 @@ namespace UnityEngine
 			this.value = value;
 			this.inTangent = inTangent;
 			this.outTangent = outTangent;
-			tangentMode = 0;
 		}
 	}
 
@@ -63,10 +57,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Keys.Count; } }
-
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
 		public int AddKey(Keyframe key)
 		{
 			int i = 0;
@@ -76,32 +66,6 @@ namespace UnityEngine
 				return -1;
 			m_Keys.Insert(i, key);
 			return i;
-		}
-
-		public int AddKey(float time, float value)
-		{
-			int i = AddKey(new Keyframe(time, value));
-			if (i >= 0)
-				SmoothTangents(i, 0f);
-			return i;
-		}
-
-		public void SmoothTangents(int index, float weight)
-		{
-			Keyframe k = m_Keys[index];
-			float slope = 0f;
-			if (index > 0 && index < m_Keys.Count - 1)
-			{
-				Keyframe p = m_Keys[index - 1], n = m_Keys[index + 1];
-				slope = (n.value - p.value) / (n.time - p.time);
-			}
-			else if (m_Keys.Count > 1)
-			{
-				Keyframe o = index > 0 ? m_Keys[index - 1] : m_Keys[index + 1];
-				slope = (o.value - k.value) / (o.time - k.time);
-			}
-			k.inTangent = k.outTangent = slope;
-			m_Keys[index] = k;
 		}
 
 		public float Evaluate(float time)
@@ -149,11 +113,6 @@ namespace UnityEngine
 		{
 			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

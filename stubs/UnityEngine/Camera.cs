@@ -8,7 +8,6 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		Color = 2,
 		SolidColor = 2,
 		Depth = 3,
 		Nothing = 4
@@ -27,7 +26,6 @@ namespace UnityEngine
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture { get; set; }
 		public bool useOcclusionCulling { get; set; } = true;
@@ -73,8 +71,6 @@ namespace UnityEngine
 			}
 			set { m_Aspect = value; }
 		}
-
-		public Vector3 velocity { get { return Vector3.zero; } }
 
 		public Matrix4x4 worldToCameraMatrix
 		{

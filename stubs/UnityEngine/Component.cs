@@ -13,12 +13,6 @@ namespace UnityEngine
 			get { return gameObject.transform; }
 		}
 
-		public string tag
-		{
-			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
-		}
-
 		public bool CompareTag(string tag)
 		{
 			return gameObject.tag == tag;
@@ -34,11 +28,6 @@ namespace UnityEngine
 			return gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(string type)
-		{
-			return gameObject.GetComponent(type);
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			return gameObject.GetComponents(type);
@@ -47,16 +36,6 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			return gameObject.GetComponents<T>();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			gameObject.GetComponents(results);
-		}
-
-		public Component GetComponentInChildren(Type t, bool includeInactive = false)
-		{
-			return gameObject.GetComponentInChildren(t, includeInactive);
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -72,71 +51,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			gameObject.GetComponentsInChildren(includeInactive, results);
-		}
-
-		public void GetComponentsInChildren<T>(List<T> results)
-		{
-			gameObject.GetComponentsInChildren(results);
-		}
-
-		public Component GetComponentInParent(Type t)
-		{
-			return gameObject.GetComponentInParent(t);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return gameObject.GetComponentInParent<T>();
-		}
-
-		public Component[] GetComponentsInParent(Type t, bool includeInactive = false)
-		{
-			return gameObject.GetComponentsInParent(t, includeInactive);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			return gameObject.GetComponentsInParent<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			gameObject.SendMessage(methodName, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObject.SendMessage(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			gameObject.BroadcastMessage(methodName);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			gameObject.BroadcastMessage(methodName, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObject.BroadcastMessage(methodName, parameter, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObject.SendMessageUpwards(methodName, value, options);
 		}
 
 		public Rigidbody rigidbody
@@ -167,11 +81,6 @@ namespace UnityEngine
 		public ParticleSystem particleSystem
 		{
 			get { return GetComponent<ParticleSystem>(); }
-		}
-
-		public Light light
-		{
-			get { return GetComponent<Light>(); }
 		}
 	}
 

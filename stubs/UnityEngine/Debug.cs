@@ -21,11 +21,6 @@ namespace UnityEngine
 			Write(string.Empty, message, null);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Write(string.Empty, message, context);
-		}
-
 		public static void LogFormat(string format, params object[] args)
 		{
 			Write(string.Empty, string.Format(format, args), null);
@@ -36,29 +31,14 @@ namespace UnityEngine
 			Write("Warning", message, null);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			Write("Warning", message, context);
-		}
-
 		public static void LogError(object message)
 		{
 			Write("Error", message, null);
 		}
 
-		public static void LogError(object message, Object context)
-		{
-			Write("Error", message, context);
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Write("Exception", exception, null);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			Write("Exception", exception, context);
 		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)

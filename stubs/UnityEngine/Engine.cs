@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine: the frame loop and the registry of live objects. This API is the stand-in's
 // own (Unity has no such class); the host calls it:
-//   Engine.RunFrame(float deltaTime = 1/60)  one frame: advance Time and Input, Start pending scripts, FixedUpdate
+//   Engine.RunFrame(float deltaTime = 1/60)  one frame: advance Time, Start pending scripts, FixedUpdate
 //                                            steps (+ WaitForFixedUpdate), Update, coroutines (null, WaitForSeconds,
-//                                            Coroutine), Invoke/InvokeRepeating, LateUpdate, OnGUI, WaitForEndOfFrame,
+//                                            Coroutine), Invoke, LateUpdate, OnGUI, WaitForEndOfFrame,
 //                                            pending Destroy, pending LoadLevel
 //   Engine.RunFrames(int count, float deltaTime = 1/60)
 //   Engine.Reset()                           destroys every object and clears time, input, levels and caches
@@ -46,7 +46,6 @@ namespace UnityEngine
 			try
 			{
 				Time.Advance(deltaTime);
-				Input.BeginFrame();
 				StartPending();
 				FixedSteps();
 				foreach (var mb in Live())
@@ -517,10 +516,7 @@ namespace UnityEngine
 					invocations.Remove(inv);
 					continue;
 				}
-				if (inv.repeatRate > 0f)
-					inv.due += inv.repeatRate;
-				else
-					invocations.Remove(inv);
+				invocations.Remove(inv);
 				var method = Messages.FindMethod(inv.owner.GetType(), inv.methodName);
 				if (method == null)
 					Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.methodName + " couldn't be called.");

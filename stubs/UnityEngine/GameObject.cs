@@ -82,23 +82,12 @@ namespace UnityEngine
 			}
 		}
 
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (activeSelfValue == value)
 				return;
 			activeSelfValue = value;
 			Engine.RefreshActive(this);
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
 		}
 
 		internal void AddComponentInternal(Component c)
@@ -129,12 +118,6 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		public Component AddComponent(string className)
-		{
-			var type = Engine.FindType(className);
-			return type != null ? AddComponent(type) : null;
-		}
-
 		public Component GetComponent(Type type)
 		{
 			foreach (var c in components)
@@ -151,14 +134,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (var c in components)
-				if (c.GetType().Name == type || c.GetType().FullName == type)
-					return c;
-			return null;
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			return components.Where(type.IsInstanceOfType).ToArray();
@@ -167,12 +142,6 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			return components.OfType<T>().ToArray();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(components.OfType<T>());
 		}
 
 		IEnumerable<GameObject> Descendants(bool includeInactive)
@@ -202,44 +171,6 @@ namespace UnityEngine
 			return Descendants(includeInactive).SelectMany(go => go.components).OfType<T>().ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-
-		public void GetComponentsInChildren<T>(List<T> results)
-		{
-			GetComponentsInChildren(false, results);
-		}
-
-		IEnumerable<GameObject> Ancestors(bool includeInactive)
-		{
-			for (var t = transform; (object)t != null; t = t.parentValue)
-				if (includeInactive || t.gameObject.activeInChain)
-					yield return t.gameObject;
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			return Ancestors(false).SelectMany(go => go.components).FirstOrDefault(type.IsInstanceOfType);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return Ancestors(false).SelectMany(go => go.components).OfType<T>().FirstOrDefault();
-		}
-
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-		{
-			return Ancestors(includeInactive).SelectMany(go => go.components).Where(type.IsInstanceOfType).ToArray();
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			return Ancestors(includeInactive).SelectMany(go => go.components).OfType<T>().ToArray();
-		}
-
 		public void SendMessage(string methodName)
 		{
 			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -254,34 +185,6 @@ namespace UnityEngine
 		{
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			foreach (var go in Descendants(false).ToList())
-				received |= go.Deliver(methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			foreach (var go in Ancestors(false).ToList())
-				received |= go.Deliver(methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		internal bool Deliver(string methodName, object value)
@@ -361,26 +264,13 @@ namespace UnityEngine
 		{
 			get { return GetComponent<Animation>(); }
 		}
-
-		public ParticleSystem particleSystem
-		{
-			get { return GetComponent<ParticleSystem>(); }
-		}
-
-		public Light light
-		{
-			get { return GetComponent<Light>(); }
-		}
 	}
 
 	public enum PrimitiveType
 	{
 		Sphere = 0,
-		Capsule = 1,
 		Cylinder = 2,
 		Cube = 3,
-		Plane = 4,
-		Quad = 5
 	}
 
 	public enum SendMessageOptions

@@ -9,23 +9,11 @@ namespace UnityEngine
 	public struct NavMeshHit
 	{
 		public Vector3 position { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public int mask { get; set; }
-		public bool hit { get; set; }
-	}
-
-	public enum NavMeshPathStatus
-	{
-		PathComplete = 0,
-		PathPartial = 1,
-		PathInvalid = 2
 	}
 
 	public sealed class NavMeshPath
 	{
 		public Vector3[] corners { get; internal set; } = new Vector3[0];
-		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
 
 		public void ClearCorners()
 		{
@@ -37,14 +25,13 @@ namespace UnityEngine
 	{
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, distance = Mathf.Infinity };
+			hit = new NavMeshHit { position = sourcePosition };
 			return false;
 		}
 
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
 		{
 			path.ClearCorners();
-			path.status = NavMeshPathStatus.PathInvalid;
 			return false;
 		}
 	}
@@ -74,9 +61,6 @@ namespace UnityEngine
 		sealed class LocalUser : ILocalUser
 		{
 			public bool authenticated { get { return false; } }
-			public string userName { get { return ""; } }
-			public string id { get { return "0"; } }
-			public bool underage { get { return false; } }
 
 			public void Authenticate(Action<bool> callback)
 			{
@@ -92,9 +76,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser
 	{
 		bool authenticated { get; }
-		string userName { get; }
-		string id { get; }
-		bool underage { get; }
 		void Authenticate(Action<bool> callback);
 	}
 }
@@ -117,21 +98,8 @@ namespace UnityEngine.SocialPlatforms.GameCenter
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode
-	{
-		Off = 0,
-		On = 1,
-		TwoSided = 2,
-		ShadowsOnly = 3
-	}
 }
 
 namespace UnityEngine.Assertions
 {
-	public class AssertionException : Exception
-	{
-		public AssertionException(string message, string userMessage) : base(message + (userMessage != null ? " " + userMessage : ""))
-		{
-		}
-	}
 }

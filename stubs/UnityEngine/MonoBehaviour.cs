@@ -57,18 +57,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var co in Engine.coroutines.Where(c => c.owner == this && c.routine == routine).ToList())
-				Engine.Stop(co);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && routine.owner == this)
-				Engine.Stop(routine);
-		}
-
 		public void StopCoroutine(string methodName)
 		{
 			foreach (var co in Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToList())
@@ -82,32 +70,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			Engine.invocations.Add(new Invocation { owner = this, methodName = methodName, due = Time.time + time, repeatRate = -1f });
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Engine.invocations.Add(new Invocation { owner = this, methodName = methodName, due = Time.time + time, repeatRate = repeatRate });
-		}
-
-		public void CancelInvoke()
-		{
-			Engine.invocations.RemoveAll(i => i.owner == this);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Engine.invocations.RemoveAll(i => i.owner == this && i.methodName == methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return Engine.invocations.Any(i => i.owner == this);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Engine.invocations.Any(i => i.owner == this && i.methodName == methodName);
+			Engine.invocations.Add(new Invocation { owner = this, methodName = methodName, due = Time.time + time });
 		}
 	}
 
@@ -116,7 +79,6 @@ namespace UnityEngine
 		public MonoBehaviour owner;
 		public string methodName;
 		public float due;
-		public float repeatRate;
 	}
 
 	// Script messages of one MonoBehaviour type, looked up once on private and public instance methods.
@@ -125,7 +87,7 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
 
 		public readonly MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
-		public readonly MethodInfo OnLevelWasLoaded, OnApplicationQuit, OnGUI;
+		public readonly MethodInfo OnLevelWasLoaded, OnGUI;
 
 		Messages(Type t)
 		{
@@ -138,7 +100,6 @@ namespace UnityEngine
 			OnDisable = FindMethod(t, "OnDisable");
 			OnDestroy = FindMethod(t, "OnDestroy");
 			OnLevelWasLoaded = FindMethod(t, "OnLevelWasLoaded");
-			OnApplicationQuit = FindMethod(t, "OnApplicationQuit");
 			OnGUI = FindMethod(t, "OnGUI");
 		}
 
@@ -181,7 +142,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator routine;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal string methodName;
 		internal object waitFor;
@@ -192,7 +152,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
 			this.owner = owner;
-			this.routine = routine;
 			this.methodName = methodName;
 			stack.Push(routine);
 		}
@@ -223,25 +182,6 @@ namespace UnityEngine
 		public WaitForSecondsRealtime(float time)
 		{
 			seconds = time;
-		}
-	}
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-
-		public object Current
-		{
-			get { return null; }
-		}
-
-		public bool MoveNext()
-		{
-			return keepWaiting;
-		}
-
-		public void Reset()
-		{
 		}
 	}
 }

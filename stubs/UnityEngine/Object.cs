@@ -82,26 +82,6 @@ namespace UnityEngine
 			return Cloner.Instantiate(original, null, false, null, null);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Cloner.Instantiate(original, null, false, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Instantiate(original, parent, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Instantiate(original, parent, false, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Cloner.Instantiate(original, null, false, null, null);
@@ -110,11 +90,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Cloner.Instantiate(original, null, false, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, parent, false, null, null);
 		}
 
 		public static void Destroy(Object obj)
@@ -132,16 +107,6 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj)
 		{
 			Engine.DestroyNow(obj);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			Engine.DestroyNow(obj);
-		}
-
-		public static void DestroyObject(Object obj, float t = 0f)
-		{
-			Destroy(obj, t);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
@@ -175,13 +140,6 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags
 	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
 		DontSave = 52,
 		HideAndDontSave = 61
 	}

@@ -2,10 +2,6 @@
 // advances its time on Simulate; no particles are simulated or drawn.
 namespace UnityEngine
 {
-	public sealed class ParticleSystemRenderer : Renderer
-	{
-	}
-
 	public sealed class ParticleSystem : Component
 	{
 		public struct Particle
@@ -14,7 +10,6 @@ namespace UnityEngine
 			Vector3 m_Velocity;
 			Vector3 m_AxisOfRotation;
 			float m_Rotation;
-			float m_AngularVelocity;
 			float m_Size;
 			Color32 m_Color;
 			uint m_RandomSeed;
@@ -24,7 +19,6 @@ namespace UnityEngine
 			public Vector3 position { get { return m_Position; } set { m_Position = value; } }
 			public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 			public float rotation { get { return m_Rotation; } set { m_Rotation = value; } }
-			public float angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
 			public float size { get { return m_Size; } set { m_Size = value; } }
 			public Color32 color { get { return m_Color; } set { m_Color = value; } }
 			public uint randomSeed { get { return m_RandomSeed; } set { m_RandomSeed = value; } }
@@ -38,17 +32,13 @@ namespace UnityEngine
 		public float time { get; set; }
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
 		public float playbackSpeed { get; set; } = 1f;
 		public float startLifetime { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
-		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
-		public uint randomSeed { get; set; }
 		public int particleCount { get { return 0; } }
 		public bool isPlaying { get { return m_Playing && !m_Paused; } }
-		public bool isPaused { get { return m_Paused; } }
 
 		public void Play(bool withChildren = true)
 		{
@@ -94,15 +84,7 @@ namespace UnityEngine
 			ForChildren(withChildren, ps => ps.Simulate(t, false, restart));
 		}
 
-		public void Emit(int count)
-		{
-		}
-
 		public void Emit(Particle particle)
-		{
-		}
-
-		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
 		{
 		}
 

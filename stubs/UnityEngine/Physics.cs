@@ -12,27 +12,16 @@ namespace UnityEngine
 
 	public enum CollisionDetectionMode
 	{
-		Discrete = 0,
-		Continuous = 1,
 		ContinuousDynamic = 2
-	}
-
-	public enum RigidbodyInterpolation
-	{
-		None = 0,
-		Interpolate = 1,
-		Extrapolate = 2
 	}
 
 	public class PhysicMaterial : Object
 	{
-		public float bounciness { get; set; }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public PhysicMaterial material { get; set; }
 		public PhysicMaterial sharedMaterial { get; set; }
 
 		public Rigidbody attachedRigidbody
@@ -58,12 +47,6 @@ namespace UnityEngine
 		{
 			return MeshRenderer.TransformBounds(new Bounds(center, size), transform);
 		}
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit();
-			return false;
-		}
 	}
 
 	public class BoxCollider : Collider
@@ -80,47 +63,14 @@ namespace UnityEngine
 		public override Bounds bounds { get { return LocalToWorld(center, Vector3.one * (radius * 2f)); } }
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		public int direction { get; set; } = 1;
-
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 size = Vector3.one * (radius * 2f);
-				size[direction] = Mathf.Max(height, radius * 2f);
-				return LocalToWorld(center, size);
-			}
-		}
-	}
-
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh { get; set; }
-
-		public override Bounds bounds
-		{
-			get { return sharedMesh != null ? LocalToWorld(sharedMesh.bounds.center, sharedMesh.bounds.size) : base.bounds; }
-		}
-	}
-
 	public struct ContactPoint
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 	}
 
 	public class Collision
 	{
-		public Rigidbody rigidbody { get; set; }
-		public Collider collider { get; set; }
 		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 	}
 
 	public class Rigidbody : Component
@@ -128,23 +78,9 @@ namespace UnityEngine
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
-		public RigidbodyInterpolation interpolation { get; set; }
-
-		public Vector3 position
-		{
-			get { return transform.position; }
-			set { transform.position = value; }
-		}
-
-		public Quaternion rotation
-		{
-			get { return transform.rotation; }
-			set { transform.rotation = value; }
-		}
 
 		Vector3 Change(Vector3 force, ForceMode mode)
 		{
@@ -163,11 +99,6 @@ namespace UnityEngine
 			if (isKinematic)
 				return;
 			velocity += Change(force, mode);
-		}
-
-		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
-		{
-			AddForce(new Vector3(x, y, z), mode);
 		}
 
 		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -192,16 +123,6 @@ namespace UnityEngine
 			AddForce(force, mode);
 			AddTorque(Vector3.Cross(position - transform.position, force), mode);
 		}
-
-		public void Sleep()
-		{
-			velocity = Vector3.zero;
-			angularVelocity = Vector3.zero;
-		}
-
-		public void WakeUp()
-		{
-		}
 	}
 
 	public struct JointLimits
@@ -210,26 +131,14 @@ namespace UnityEngine
 		public float max { get; set; }
 	}
 
-	public struct JointSpring
-	{
-		public float spring;
-		public float damper;
-		public float targetPosition;
-	}
-
 	public struct SoftJointLimit
 	{
 		public float limit { get; set; }
-		public float spring { get; set; }
-		public float damper { get; set; }
-		public float bounciness { get; set; }
 	}
 
 	public class Joint : Component
 	{
 		public Rigidbody connectedBody { get; set; }
-		public Vector3 axis { get; set; } = Vector3.right;
-		public Vector3 anchor { get; set; }
 		public float breakForce { get; set; } = Mathf.Infinity;
 		public float breakTorque { get; set; } = Mathf.Infinity;
 	}
@@ -241,9 +150,6 @@ namespace UnityEngine
 	public class HingeJoint : Joint
 	{
 		public JointLimits limits { get; set; }
-		public JointSpring spring { get; set; }
-		public float angle { get { return 0f; } }
-		public float velocity { get { return 0f; } }
 	}
 
 	public class CharacterJoint : Joint
@@ -259,19 +165,9 @@ namespace UnityEngine
 
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return false;
-		}
-
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			hitInfo = new RaycastHit();
-			return false;
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
 			return false;
 		}
 
@@ -284,22 +180,6 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return new RaycastHit[0];
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return new RaycastHit[0];
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-		{
-			return false;
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-		{
-			hitInfo = new RaycastHit();
-			return false;
 		}
 
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

@@ -94,29 +94,14 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SkinQuality
-	{
-		Auto = 0,
-		Bone1 = 1,
-		Bone2 = 2,
-		Bone4 = 4
-	}
-
 	public class SkinnedMeshRenderer : Renderer
 	{
-		public Mesh sharedMesh { get; set; }
 		public Transform[] bones { get; set; } = new Transform[0];
 		public Transform rootBone { get; set; }
-		public SkinQuality quality { get; set; }
 	}
 
 	public class LineRenderer : Renderer
 	{
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
-
 		public void SetVertexCount(int count)
 		{
 		}
@@ -125,16 +110,8 @@ namespace UnityEngine
 		{
 		}
 
-		public void SetWidth(float start, float end)
-		{
-			startWidth = start;
-			endWidth = end;
-		}
-
 		public void SetColors(Color start, Color end)
 		{
-			startColor = start;
-			endColor = end;
 		}
 	}
 
@@ -196,23 +173,6 @@ namespace UnityEngine
 		public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
 		public Bounds bounds { get; set; }
 		public int vertexCount { get { return m_Vertices.Length; } }
-
-		public void Clear()
-		{
-			Clear(true);
-		}
-
-		public void Clear(bool keepVertexLayout)
-		{
-			m_Vertices = new Vector3[0];
-			m_Triangles = new int[0];
-			m_Normals = new Vector3[0];
-			m_Tangents = new Vector4[0];
-			m_UV = new Vector2[0];
-			m_UV2 = new Vector2[0];
-			m_Colors = new Color[0];
-			bounds = new Bounds();
-		}
 	}
 
 	public class Material : Object
@@ -242,8 +202,6 @@ namespace UnityEngine
 			get { return m_RenderQueue >= 0 ? m_RenderQueue : shader != null ? shader.renderQueue : 2000; }
 			set { m_RenderQueue = value; }
 		}
-
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
 		public void CopyPropertiesFromMaterial(Material mat)
@@ -332,8 +290,6 @@ namespace UnityEngine
 			this.name = name;
 		}
 
-		public Material material { get; set; }
-
 		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal)
 		{
 		}
@@ -341,49 +297,29 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB4444 = 2,
-		RGB24 = 3,
 		RGBA32 = 4,
 		ARGB32 = 5,
-		RGB565 = 7,
-		DXT1 = 10,
-		DXT5 = 12,
-		RGBA4444 = 13,
-		BGRA32 = 14
 	}
 
 	public enum RenderTextureFormat
 	{
 		ARGB32 = 0,
-		Depth = 1,
-		ARGBHalf = 2,
-		Shadowmap = 3,
-		RGB565 = 4,
-		ARGB4444 = 5,
-		ARGB1555 = 6,
 		Default = 7,
-		DefaultHDR = 9
 	}
 
 	public enum RenderTextureReadWrite
 	{
 		Default = 0,
-		Linear = 1,
-		sRGB = 2
 	}
 
 	public enum TextureWrapMode
 	{
-		Repeat = 0,
 		Clamp = 1
 	}
 
 	public enum FilterMode
 	{
-		Point = 0,
 		Bilinear = 1,
-		Trilinear = 2
 	}
 
 	public class Texture : Object
@@ -396,7 +332,6 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		Color[] m_Pixels;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
 		{
@@ -406,18 +341,10 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
-			mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
-			m_Pixels = new Color[Math.Max(0, width * height)];
 		}
-
-		public TextureFormat format { get; private set; }
-		public int mipmapCount { get; private set; }
 
 		public void SetPixel(int x, int y, Color color)
 		{
-			if (x >= 0 && y >= 0 && x < width && y < height)
-				m_Pixels[y * width + x] = color;
 		}
 
 		public void Apply()
@@ -426,14 +353,6 @@ namespace UnityEngine
 
 		public void Apply(bool updateMipmaps)
 		{
-		}
-
-		public bool Resize(int width, int height)
-		{
-			this.width = width;
-			this.height = height;
-			m_Pixels = new Color[width * height];
-			return true;
 		}
 	}
 
@@ -455,14 +374,10 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
-			this.format = format;
 		}
 
 		public static RenderTexture active { get; set; }
 
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
 		public bool useMipMap { get; set; }
 
 		public bool Create()
@@ -478,35 +393,23 @@ namespace UnityEngine
 	public sealed class Projector : Behaviour
 	{
 		public Material material { get; set; }
-		public float nearClipPlane { get; set; } = 0.1f;
-		public float farClipPlane { get; set; } = 100f;
-		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 10f;
 	}
 
 	public enum LightType
 	{
-		Spot = 0,
 		Directional = 1,
 		Point = 2,
-		Area = 3
 	}
 
 	public sealed class Light : Behaviour
 	{
 		public LightType type { get; set; } = LightType.Point;
 		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
 		public float range { get; set; } = 10f;
-		public float shadowStrength { get; set; } = 1f;
-		public int cullingMask { get; set; } = -1;
 	}
 
 	public enum FogMode
 	{
-		Linear = 1,
-		Exponential = 2,
 		ExponentialSquared = 3
 	}
 
@@ -524,9 +427,7 @@ namespace UnityEngine
 
 	public enum BlendWeights
 	{
-		OneBone = 1,
 		TwoBones = 2,
-		FourBones = 4
 	}
 
 	public sealed class QualitySettings : Object
@@ -539,10 +440,6 @@ namespace UnityEngine
 	public sealed class StaticBatchingUtility
 	{
 		public static void Combine(GameObject staticBatchRoot)
-		{
-		}
-
-		public static void Combine(GameObject[] gos, GameObject staticBatchRoot)
 		{
 		}
 	}
@@ -559,7 +456,6 @@ namespace UnityEngine
 		public static void End() { }
 		public static void Vertex3(float x, float y, float z) { }
 		public static void TexCoord2(float x, float y) { }
-		public static void Color(Color c) { }
 		public static void Viewport(Rect pixelRect) { }
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 

@@ -103,26 +103,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			var prefix = path.Trim('/');
-			var dir = Path.Combine(root, prefix);
-			if (!Directory.Exists(dir))
-				return Engine.TypedArray(systemTypeInstance, new[] { Load(path, systemTypeInstance) }.Where(o => o != null));
-			return Engine.TypedArray(systemTypeInstance, Index().Where(p => prefix.Length == 0 || p.Key.StartsWith(prefix + "/", StringComparison.OrdinalIgnoreCase))
-				.SelectMany(p => p.Value).Select(f => Fit(LoadFile(f), systemTypeInstance)).Where(o => o != null));
-		}
-
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			return LoadAll(path, typeof(T)).Cast<T>().ToArray();
-		}
-
 		public static void UnloadUnusedAssets()
 		{
 		}

@@ -9,8 +9,6 @@ namespace UnityEngine
 
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-
 		public static Resolution currentResolution
 		{
 			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
@@ -40,16 +38,5 @@ namespace UnityEngine
 	{
 		public const int NeverSleep = -1;
 		public const int SystemSetting = -2;
-	}
-
-	public enum ScreenOrientation
-	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5,
-		Landscape = 3
 	}
 }

@@ -18,12 +18,6 @@ namespace UnityEngine
 			return (T)CreateInstance(typeof(T));
 		}
 
-		public static ScriptableObject CreateInstance(string className)
-		{
-			var type = Engine.FindType(className);
-			return type != null ? CreateInstance(type) : null;
-		}
-
 		internal static ScriptableObject Create(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);

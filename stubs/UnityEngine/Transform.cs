@@ -208,11 +208,6 @@ namespace UnityEngine
 			return (object)parentValue == null ? p : parentValue.TransformPoint(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			var p = (object)parentValue == null ? position : parentValue.InverseTransformPoint(position);
@@ -220,58 +215,9 @@ namespace UnityEngine
 			return new Vector3(Div(p.x, localScaleValue.x), Div(p.y, localScaleValue.y), Div(p.z, localScaleValue.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 TransformDirection(float x, float y, float z)
-		{
-			return TransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 InverseTransformDirection(float x, float y, float z)
-		{
-			return InverseTransformDirection(new Vector3(x, y, z));
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += (object)relativeTo == null ? translation : relativeTo.TransformDirection(translation);
-		}
-
-		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
-		{
-			var q = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self)
-				localRotation = localRotationValue * q;
-			else
-				rotation = q * rotation;
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
 		}
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
@@ -314,7 +260,6 @@ namespace UnityEngine
 
 	public enum Space
 	{
-		World = 0,
 		Self = 1
 	}
 

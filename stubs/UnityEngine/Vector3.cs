@@ -63,23 +63,9 @@ namespace UnityEngine
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
-		public void Set(float newX, float newY, float newZ)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-		}
-
 		public void Normalize()
 		{
 			this = Normalize(this);
-		}
-
-		public void Scale(Vector3 scale)
-		{
-			x *= scale.x;
-			y *= scale.y;
-			z *= scale.z;
 		}
 
 		public static Vector3 Normalize(Vector3 value)
@@ -87,8 +73,6 @@ namespace UnityEngine
 			float mag = value.magnitude;
 			return mag > kEpsilon ? value / mag : zero;
 		}
-
-		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
 
 		public static float Dot(Vector3 a, Vector3 b)
 		{
@@ -120,44 +104,9 @@ namespace UnityEngine
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
 
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float lenA = a.magnitude, lenB = b.magnitude;
-			if (lenA < kEpsilon || lenB < kEpsilon)
-				return LerpUnclamped(a, b, t);
-			Vector3 dir = Quaternion.SlerpUnclamped(Quaternion.identity, Quaternion.FromToRotation(a, b), t) * (a / lenA);
-			return dir * (lenA + (lenB - lenA) * t);
-		}
-
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 toVector = target - current;
-			float dist = toVector.magnitude;
-			if (dist <= maxDistanceDelta || dist == 0f)
-				return target;
-			return current + toVector / dist * maxDistanceDelta;
-		}
-
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float lenA = current.magnitude, lenB = target.magnitude;
-			if (lenA < kEpsilon || lenB < kEpsilon)
-				return MoveTowards(current, target, maxMagnitudeDelta);
-			float angle = Angle(current, target) * Mathf.Deg2Rad;
-			float t = angle > 0f ? Mathf.Min(1f, maxRadiansDelta / angle) : 1f;
-			Vector3 dir = Quaternion.SlerpUnclamped(Quaternion.identity, Quaternion.FromToRotation(current, target), t) * (current / lenA);
-			return dir * Mathf.MoveTowards(lenA, lenB, maxMagnitudeDelta);
-		}
-
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
 		{
 			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-		}
-
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
 		}
 
 		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
@@ -188,11 +137,6 @@ namespace UnityEngine
 				return 0f;
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
 		}
 
 		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using zenmetor.Telbeto;
-using UnityEngine.Assertions;
 
 namespace Zenmetor.ContractKiller3
 {

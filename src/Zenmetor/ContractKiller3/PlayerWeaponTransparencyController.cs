@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Zenmetor.GameplayUtils;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 namespace Zenmetor.ContractKiller3 
 {

@@ -44,10 +44,6 @@ public class ASocial_Wrapper
 		public void UpdateLeaderboardProgress(string leaderboardId, long score)
 		{
 		}
-
-		public void UserAlreadySignedInResolution()
-		{
-		}
 	}
 }
 
@@ -57,14 +53,7 @@ public static class ASocial
 	{
 		public enum ePaymentStatusCode
 		{
-			BILLING_RESPONSE_RESULT_OK = 0,
-			BILLING_RESPONSE_RESULT_USER_CANCELED = 1,
-			BILLING_RESPONSE_RESULT_BILLING_UNAVAILABLE = 3,
 			BILLING_RESPONSE_RESULT_ITEM_UNAVAILABLE = 4,
-			BILLING_RESPONSE_RESULT_DEVELOPER_ERROR = 5,
-			BILLING_RESPONSE_RESULT_ERROR = 6,
-			BILLING_RESPONSE_RESULT_ITEM_ALREADY_OWNED = 7,
-			BILLING_RESPONSE_RESULT_ITEM_NOT_OWNED = 8
 		}
 	}
 }

@@ -60,11 +60,8 @@ namespace Zenmetor.Plugins.AStats
 	{
 		public static class Kontagent
 		{
-			public static bool sessionStarted;
-
 			public static void StartSession()
 			{
-				sessionStarted = true;
 				UnityEngine.Debug.Log("Kontagent session started, user " + Zenmetor.Kontagent.Kontagent.GetUserID());
 			}
 
@@ -82,11 +79,8 @@ namespace Zenmetor.Kontagent
 	{
 		private static readonly string _userId = System.Guid.NewGuid().ToString("N");
 
-		public static string apiKey;
-
 		public static void StartSession(string key)
 		{
-			apiKey = key;
 			UnityEngine.Debug.Log("Kontagent session started, key " + key + ", user " + _userId);
 		}
 

@@ -4,8 +4,6 @@ public static class AndroidQualitySettings
 {
 	public enum QualityLevel
 	{
-		Low,
-		Medium,
 		High
 	}
 

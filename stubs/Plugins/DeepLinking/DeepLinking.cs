@@ -6,11 +6,6 @@ namespace Zenmetor
 	{
 		private static string _url;
 
-		public static void Open(string url)
-		{
-			_url = url;
-		}
-
 		public static string GetURL()
 		{
 			return _url;

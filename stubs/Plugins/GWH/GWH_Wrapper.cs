@@ -4,8 +4,6 @@ public class GWH_Wrapper
 {
 	private static GWH_Wrapper _instance;
 
-	public string playerId;
-
 	public static GWH_Wrapper Instance
 	{
 		get { return _instance ?? (_instance = new GWH_Wrapper()); }
@@ -13,7 +11,6 @@ public class GWH_Wrapper
 
 	public static void Init(string playerId)
 	{
-		Instance.playerId = playerId;
 	}
 
 	public bool IsRecommended(string sku)

@@ -4,11 +4,8 @@ namespace Zenmetor
 {
 	public static class Nanigans
 	{
-		public static string appId;
-
 		public static void Init(string facebookAppId)
 		{
-			appId = facebookAppId;
 		}
 
 		public static void TrackPurchase(string productId, uint priceInCents)

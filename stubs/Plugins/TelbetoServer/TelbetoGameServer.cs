@@ -51,7 +51,6 @@ namespace TelbetoServer
 		readonly Dictionary<string, Dictionary<string, ServerLeaderboardEntry>> leaderboards = new Dictionary<string, Dictionary<string, ServerLeaderboardEntry>>();
 		readonly Dictionary<string, Dictionary<string, string>> attributes = new Dictionary<string, Dictionary<string, string>>();
 		readonly List<ServerMail> mail = new List<ServerMail>();
-		int mailCounter;
 
 		public DateTime UtcNow { get { return DateTime.UtcNow; } }
 
@@ -100,24 +99,6 @@ namespace TelbetoServer
 		public void DeleteAllAttributes(string playerId)
 		{
 			attributes.Remove(playerId);
-		}
-
-		public ServerMail SendMail(string fromPlayerId, string toPlayerId, string subject, string body)
-		{
-			var m = new ServerMail
-			{
-				id = "mail-" + (++mailCounter),
-				fromPlayerId = fromPlayerId,
-				fromNickName = fromPlayerId,
-				toPlayerId = toPlayerId,
-				subject = subject,
-				body = body,
-				createDate = UtcNow,
-			};
-			mail.Add(m);
-			if (MailSent != null)
-				MailSent(m);
-			return m;
 		}
 
 		public List<ServerMail> GetMail(string playerId)
