@@ -41,10 +41,7 @@ public class GameAction
 		}
 		actionState = ActionState.Finished;
 		Release();
-		if (OnFinish != null)
-		{
-			OnFinish(this);
-		}
+		OnFinish.InvokeEvent(this);
 	}
 }
 
@@ -124,10 +121,7 @@ public class ActionCall : GameAction
 	public override void Start()
 	{
 		base.Start();
-		if (_action != null)
-		{
-			_action();
-		}
+		_action.InvokeEvent();
 		Finish();
 	}
 }

@@ -47,17 +47,13 @@ namespace NGUIControlsLibrary
 			Selected = button;
 			if (button != null)
 				button.IsSelected = true;
-			if (notify && OnSelected != null)
-				OnSelected(button);
+			if (notify)
+				OnSelected.InvokeEvent(button);
 		}
 
 		public void ResetSelection(bool notify)
 		{
-			if (Selected != null)
-				Selected.IsSelected = false;
-			Selected = null;
-			if (notify && OnSelected != null)
-				OnSelected(null);
+			SelectItem(null, notify, true);
 		}
 	}
 }

@@ -2,11 +2,8 @@ namespace Services
 {
 	public class AdX : Service
 	{
-		public bool tutorialCompleted;
-
 		public void TutorialComplete()
 		{
-			tutorialCompleted = true;
 		}
 	}
 }

@@ -36,10 +36,7 @@ namespace Services
 				return;
 			}
 			_lastCount = count;
-			if (onNotificationsChangeCount != null)
-			{
-				onNotificationsChangeCount(count);
-			}
+			onNotificationsChangeCount.InvokeEvent(count);
 		}
 	}
 }

@@ -15,10 +15,7 @@ namespace Services
 		{
 			Action action = _nextOnGUI;
 			_nextOnGUI = null;
-			if (action != null)
-			{
-				action();
-			}
+			action.InvokeEvent();
 		}
 
 		public void SendVgpResolutionRequest(PlayHaven.PurchaseResolution resolution)

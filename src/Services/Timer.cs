@@ -19,10 +19,7 @@ namespace Services
             while (periodMs > 0 && _elapsedMs >= periodMs)
             {
                 _elapsedMs -= periodMs;
-                if (OnTick != null)
-                {
-                    OnTick();
-                }
+                OnTick.InvokeEvent();
             }
         }
     }

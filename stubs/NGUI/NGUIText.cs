@@ -24,9 +24,7 @@ public static class NGUIText
 
 	public static string EncodeColor(Color c)
 	{
-		int r = Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255f);
-		int g = Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255f);
-		int b = Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255f);
-		return ((r << 16) | (g << 8) | b).ToString("X6");
+		Color32 c32 = c;
+		return ((c32.r << 16) | (c32.g << 8) | c32.b).ToString("X6");
 	}
 }

@@ -48,7 +48,7 @@ public static class NGUITools
 
 	public static bool GetActive(Behaviour mb)
 	{
-		return mb != null && mb.enabled && mb.gameObject.activeInHierarchy;
+		return mb != null && mb.isActiveAndEnabled;
 	}
 
 	public static void SetLayer(GameObject go, int layer)

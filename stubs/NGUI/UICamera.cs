@@ -43,7 +43,7 @@ public class UICamera : MonoBehaviour
 
 	public static bool IsInteractive(GameObject go)
 	{
-		if (go == null || !go.activeInHierarchy) return false;
+		if (!NGUITools.GetActive(go)) return false;
 		var c = go.GetComponent<Collider>();
 		if (c != null && !c.enabled) return false;
 		var b = go.GetComponent<UIButton>();
@@ -52,7 +52,7 @@ public class UICamera : MonoBehaviour
 
 	public static void Notify(GameObject go, string funcName, object obj)
 	{
-		if (go != null && go.activeInHierarchy) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+		if (NGUITools.GetActive(go)) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 	}
 
 	static void SetTouch(GameObject go, Vector2? pos, int touchID)
@@ -70,7 +70,7 @@ public class UICamera : MonoBehaviour
 
 	public static bool Press(GameObject go, bool pressed, Vector2? pos = null, int touchID = 0)
 	{
-		if (pressed ? !IsInteractive(go) : (go == null || !go.activeInHierarchy)) return false;
+		if (pressed ? !IsInteractive(go) : !NGUITools.GetActive(go)) return false;
 		SetTouch(go, pos, touchID);
 		if (pressed)
 		{

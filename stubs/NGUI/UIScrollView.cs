@@ -186,7 +186,7 @@ public class UIDragScrollView : MonoBehaviour
 
 	void OnPress(bool pressed)
 	{
-		if (scrollView != null && enabled && NGUITools.GetActive(gameObject)) scrollView.Press(pressed);
+		if (scrollView != null && NGUITools.GetActive(this)) scrollView.Press(pressed);
 	}
 
 	void OnDrag(Vector2 delta)

@@ -20,7 +20,7 @@ public abstract class UITweener : MonoBehaviour
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
-	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
+	public AnimationCurve animationCurve = DefaultCurve();
 	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
@@ -97,6 +97,19 @@ public abstract class UITweener : MonoBehaviour
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
+	static AnimationCurve DefaultCurve()
+	{
+		return new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
+	}
+
+	// A tween begun with no duration jumps to its end at once.
+	protected void FinishIfInstant()
+	{
+		if (duration > 0f) return;
+		Sample(1f, true);
+		enabled = false;
+	}
+
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
 		T comp = go.GetComponent<T>();
@@ -108,7 +121,7 @@ public abstract class UITweener : MonoBehaviour
 		comp.delay = 0f;
 		comp.style = Style.Once;
 		comp.method = Method.Linear;
-		comp.animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
+		comp.animationCurve = DefaultCurve();
 		comp.onFinished = null;
 		comp.enabled = true;
 		return comp;
@@ -144,11 +157,7 @@ public class TweenAlpha : UITweener
 		TweenAlpha comp = Begin<TweenAlpha>(go, duration);
 		comp.from = comp.value;
 		comp.to = alpha;
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
+		comp.FinishIfInstant();
 		return comp;
 	}
 }
@@ -174,11 +183,7 @@ public class TweenScale : UITweener
 		TweenScale comp = Begin<TweenScale>(go, duration);
 		comp.from = comp.value;
 		comp.to = scale;
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
+		comp.FinishIfInstant();
 		return comp;
 	}
 }

@@ -59,7 +59,7 @@ namespace UnityEngine
 			return t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
-		internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (original == null)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -106,28 +106,8 @@ namespace UnityEngine
 
 			var root = (GameObject)map[srcGo];
 			root.name = srcGo.name + "(Clone)";
-			var rt = root.transform;
-			if (parent != null)
-			{
-				rt.parentValue = parent;
-				parent.children.Add(rt);
-			}
-			if (position.HasValue)
-			{
-				rt.position = position.Value;
-				rt.rotation = rotation.Value;
-			}
-			else if (parent == null || worldSpace)
-			{
-				rt.position = srcGo.transform.position;
-				rt.rotation = srcGo.transform.rotation;
-				if (parent != null)
-				{
-					var ps = parent.lossyScale;
-					var s = srcGo.transform.lossyScale;
-					rt.localScale = new Vector3(ps.x == 0f ? 0f : s.x / ps.x, ps.y == 0f ? 0f : s.y / ps.y, ps.z == 0f ? 0f : s.z / ps.z);
-				}
-			}
+			root.transform.position = position ?? srcGo.transform.position;
+			root.transform.rotation = rotation ?? srcGo.transform.rotation;
 
 			bool inScene = !Engine.loadingTemplate;
 			foreach (var t in sources)

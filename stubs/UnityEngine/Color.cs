@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Color and Color32.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -55,11 +54,7 @@ namespace UnityEngine
 
 		public override string ToString() { return ToString("F3"); }
 
-		public string ToString(string format)
-		{
-			CultureInfo c = CultureInfo.InvariantCulture;
-			return "RGBA(" + r.ToString(format, c) + ", " + g.ToString(format, c) + ", " + b.ToString(format, c) + ", " + a.ToString(format, c) + ")";
-		}
+		public string ToString(string format) { return "RGBA" + Vector4.Format(format, r, g, b, a); }
 	}
 
 	public struct Color32

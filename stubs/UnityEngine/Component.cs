@@ -53,35 +53,12 @@ namespace UnityEngine
 			return gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public Rigidbody rigidbody
-		{
-			get { return GetComponent<Rigidbody>(); }
-		}
-
-		public Collider collider
-		{
-			get { return GetComponent<Collider>(); }
-		}
-
-		public Camera camera
-		{
-			get { return GetComponent<Camera>(); }
-		}
-
-		public Renderer renderer
-		{
-			get { return GetComponent<Renderer>(); }
-		}
-
-		public Animation animation
-		{
-			get { return GetComponent<Animation>(); }
-		}
-
-		public ParticleSystem particleSystem
-		{
-			get { return GetComponent<ParticleSystem>(); }
-		}
+		public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
+		public Collider collider { get { return gameObject.collider; } }
+		public Camera camera { get { return gameObject.camera; } }
+		public Renderer renderer { get { return gameObject.renderer; } }
+		public Animation animation { get { return gameObject.animation; } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	}
 
 	public class Behaviour : Component

@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild { get; set; } = true;
 
-		static void Write(string kind, object message, Object context)
+		static void Write(string kind, object message)
 		{
 			var text = (kind.Length > 0 ? kind + ": " : string.Empty) + (message ?? "Null");
 			if (kind == "Error" || kind == "Exception")
@@ -18,27 +18,27 @@ namespace UnityEngine
 
 		public static void Log(object message)
 		{
-			Write(string.Empty, message, null);
+			Write(string.Empty, message);
 		}
 
 		public static void LogFormat(string format, params object[] args)
 		{
-			Write(string.Empty, string.Format(format, args), null);
+			Write(string.Empty, string.Format(format, args));
 		}
 
 		public static void LogWarning(object message)
 		{
-			Write("Warning", message, null);
+			Write("Warning", message);
 		}
 
 		public static void LogError(object message)
 		{
-			Write("Error", message, null);
+			Write("Error", message);
 		}
 
 		public static void LogException(Exception exception)
 		{
-			Write("Exception", exception, null);
+			Write("Exception", exception);
 		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true)

@@ -57,12 +57,8 @@ namespace UnityEngine
 				}
 				ResumeCoroutines(co => co.waitFor == null || co.waitFor is WaitForSeconds || co.waitFor is WaitForSecondsRealtime || co.waitFor is Coroutine);
 				RunInvocations();
-				foreach (var mb in Live())
-					if (mb.started && mb.isActiveAndEnabled && !mb.destroyed)
-						Send(mb, mb.messages.LateUpdate);
-				foreach (var mb in Live())
-					if (mb.started && mb.isActiveAndEnabled && !mb.destroyed)
-						Send(mb, mb.messages.OnGUI);
+				SendToRunning(m => m.LateUpdate);
+				SendToRunning(m => m.OnGUI);
 				ResumeCoroutines(co => co.waitFor is WaitForEndOfFrame);
 				ProcessDestroys();
 				while (pendingLevelLoads.Count > 0)
@@ -115,6 +111,13 @@ namespace UnityEngine
 			return behaviours.ToList();
 		}
 
+		static void SendToRunning(Func<Messages, MethodInfo> message)
+		{
+			foreach (var mb in Live())
+				if (mb.started && mb.isActiveAndEnabled && !mb.destroyed)
+					Send(mb, message(mb.messages));
+		}
+
 		static void StartPending()
 		{
 			foreach (var mb in Live())
@@ -146,9 +149,7 @@ namespace UnityEngine
 				Time.inFixedStep = true;
 				try
 				{
-					foreach (var mb in Live())
-						if (mb.started && mb.isActiveAndEnabled && !mb.destroyed)
-							Send(mb, mb.messages.FixedUpdate);
+					SendToRunning(m => m.FixedUpdate);
 					ResumeCoroutines(co => co.waitFor is WaitForFixedUpdate);
 				}
 				finally
@@ -237,16 +238,7 @@ namespace UnityEngine
 			{
 				var all = go.transform.SelfAndDescendants().Select(t => t.gameObject).ToList();
 				var scripts = all.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
-				foreach (var mb in scripts)
-				{
-					StopCoroutines(mb);
-					invocations.RemoveAll(i => i.owner == mb);
-					if (mb.enabledState)
-					{
-						mb.enabledState = false;
-						Send(mb, mb.messages.OnDisable);
-					}
-				}
+				scripts.ForEach(Disable);
 				foreach (var mb in scripts)
 					if (mb.awoken && !mb.destroyed)
 						Send(mb, mb.messages.OnDestroy);
@@ -268,13 +260,7 @@ namespace UnityEngine
 			{
 				if (c is MonoBehaviour mb)
 				{
-					StopCoroutines(mb);
-					invocations.RemoveAll(i => i.owner == mb);
-					if (mb.enabledState)
-					{
-						mb.enabledState = false;
-						Send(mb, mb.messages.OnDisable);
-					}
+					Disable(mb);
 					if (mb.awoken)
 						Send(mb, mb.messages.OnDestroy);
 					behaviours.Remove(mb);
@@ -286,6 +272,17 @@ namespace UnityEngine
 			{
 				obj.destroyed = true;
 				assets.Remove(obj);
+			}
+		}
+
+		static void Disable(MonoBehaviour mb)
+		{
+			StopCoroutines(mb);
+			invocations.RemoveAll(i => i.owner == mb);
+			if (mb.enabledState)
+			{
+				mb.enabledState = false;
+				Send(mb, mb.messages.OnDisable);
 			}
 		}
 
@@ -372,7 +369,7 @@ namespace UnityEngine
 			return method == null ? null : Call(mb, method, null);
 		}
 
-		internal static object Call(MonoBehaviour mb, MethodInfo method, object value)
+		internal static object Call(object target, MethodInfo method, object value)
 		{
 			var ps = method.GetParameters();
 			object[] args = null;
@@ -380,7 +377,7 @@ namespace UnityEngine
 				args = new[] { value ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
 			try
 			{
-				return method.Invoke(mb, args);
+				return method.Invoke(target, args);
 			}
 			catch (TargetInvocationException e) when (!rethrowExceptions)
 			{

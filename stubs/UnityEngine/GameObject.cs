@@ -240,30 +240,11 @@ namespace UnityEngine
 			return go;
 		}
 
-		public Rigidbody rigidbody
-		{
-			get { return GetComponent<Rigidbody>(); }
-		}
-
-		public Collider collider
-		{
-			get { return GetComponent<Collider>(); }
-		}
-
-		public Camera camera
-		{
-			get { return GetComponent<Camera>(); }
-		}
-
-		public Renderer renderer
-		{
-			get { return GetComponent<Renderer>(); }
-		}
-
-		public Animation animation
-		{
-			get { return GetComponent<Animation>(); }
-		}
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
 	}
 
 	public enum PrimitiveType

@@ -79,17 +79,17 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return Cloner.Instantiate(original, null, false, null, null);
+			return Cloner.Instantiate(original, null, null);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Cloner.Instantiate(original, null, false, null, null);
+			return (T)Cloner.Instantiate(original, null, null);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Cloner.Instantiate(original, null, false, position, rotation);
+			return (T)Cloner.Instantiate(original, position, rotation);
 		}
 
 		public static void Destroy(Object obj)

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Quaternion (rotations, Euler angles in Unity's Z-X-Y order).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -241,14 +240,10 @@ namespace UnityEngine
 
 		public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
 		public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }
-		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+		public override int GetHashCode() { return new Vector4(x, y, z, w).GetHashCode(); }
 
 		public override string ToString() { return ToString("F1"); }
 
-		public string ToString(string format)
-		{
-			CultureInfo c = CultureInfo.InvariantCulture;
-			return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ", " + w.ToString(format, c) + ")";
-		}
+		public string ToString(string format) { return Vector4.Format(format, x, y, z, w); }
 	}
 }

@@ -150,15 +150,20 @@ namespace UnityEngine
 			return asset;
 		}
 
+		static JsonDocument ParseFile(string file)
+		{
+			return JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+		}
+
 		static Object ReadMaterial(string file)
 		{
-			using (var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
+			using (var doc = ParseFile(file))
 				return new Material(doc.RootElement.TryGetProperty("shader", out var shader) ? Shader.Find(shader.GetString()) : null);
 		}
 
 		static Object ReadScriptableObject(string file)
 		{
-			using (var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
+			using (var doc = ParseFile(file))
 			{
 				var json = doc.RootElement;
 				var type = Engine.FindType(json.GetProperty("$type").GetString());
@@ -186,8 +191,7 @@ namespace UnityEngine
 
 			public GameObject Read()
 			{
-				var text = File.ReadAllText(file);
-				using (var doc = JsonDocument.Parse(text, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
+				using (var doc = ParseFile(file))
 				{
 					bool was = Engine.loadingTemplate;
 					Engine.loadingTemplate = true;

@@ -30,16 +30,8 @@ namespace UnityEngine
 			foreach (var message in new[] { "Awake", "OnEnable" })
 			{
 				var method = Messages.FindMethod(so.GetType(), message);
-				if (method == null)
-					continue;
-				try
-				{
-					method.Invoke(so, null);
-				}
-				catch (System.Reflection.TargetInvocationException e) when (!Engine.rethrowExceptions)
-				{
-					Debug.LogException(e.InnerException ?? e);
-				}
+				if (method != null)
+					Engine.Call(so, method, null);
 			}
 		}
 	}

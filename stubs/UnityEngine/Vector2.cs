@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Vector2, with the engine's formulas.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -22,24 +21,9 @@ namespace UnityEngine
 		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
 		public float sqrMagnitude { get { return x * x + y * y; } }
-		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
+		public Vector2 normalized { get { return magnitude > kEpsilon ? this / magnitude : zero; } }
 
-		public Vector2 normalized
-		{
-			get
-			{
-				Vector2 v = this;
-				v.Normalize();
-				return v;
-			}
-		}
-
-		public void Normalize()
-		{
-			float mag = magnitude;
-			this = mag > kEpsilon ? this / mag : zero;
-		}
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
@@ -52,14 +36,7 @@ namespace UnityEngine
 			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 		}
 
-		public static float Angle(Vector2 from, Vector2 to)
-		{
-			float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-			if (denominator < 1e-15f)
-				return 0f;
-			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
+		public static float Angle(Vector2 from, Vector2 to) { return Vector3.Angle(from, to); }
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -78,9 +55,6 @@ namespace UnityEngine
 
 		public override string ToString() { return ToString("F1"); }
 
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ")";
-		}
+		public string ToString(string format) { return Vector4.Format(format, x, y); }
 	}
 }

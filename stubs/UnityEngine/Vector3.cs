@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Vector3, with the engine's formulas.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -60,7 +59,7 @@ namespace UnityEngine
 		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
-		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
 		public void Normalize()
@@ -171,9 +170,6 @@ namespace UnityEngine
 
 		public override string ToString() { return ToString("F1"); }
 
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ")";
-		}
+		public string ToString(string format) { return Vector4.Format(format, x, y, z); }
 	}
 }

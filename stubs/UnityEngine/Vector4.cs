@@ -48,10 +48,12 @@ namespace UnityEngine
 
 		public override string ToString() { return ToString("F1"); }
 
-		public string ToString(string format)
+		public string ToString(string format) { return Format(format, x, y, z, w); }
+
+		// "(a, b, ...)" in the invariant culture: the text of every vector-like engine struct.
+		internal static string Format(string format, params float[] values)
 		{
-			CultureInfo c = CultureInfo.InvariantCulture;
-			return "(" + x.ToString(format, c) + ", " + y.ToString(format, c) + ", " + z.ToString(format, c) + ", " + w.ToString(format, c) + ")";
+			return "(" + string.Join(", ", Array.ConvertAll(values, v => v.ToString(format, CultureInfo.InvariantCulture))) + ")";
 		}
 	}
 }

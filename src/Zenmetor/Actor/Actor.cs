@@ -65,8 +65,6 @@ namespace Zenmetor.Actor
 
 		private readonly List<UpdatableBehaviour> _updateQue = new List<UpdatableBehaviour>();
 
-		public bool isActive { get; private set; }
-
 		public virtual Vector3 aimPoint
 		{
 			get { return transform.position; }
@@ -78,12 +76,10 @@ namespace Zenmetor.Actor
 
 		public virtual void Activate()
 		{
-			isActive = true;
 		}
 
 		public virtual void Deactivate()
 		{
-			isActive = false;
 		}
 
 		protected virtual void Update()

@@ -42,10 +42,7 @@ namespace Zenmetor.Actor
 
 		public virtual void Destruct(IWeapon weapon, DamageDescription damage, Hitable hitable)
 		{
-			if (destructedEvent != null)
-			{
-				destructedEvent(this, weapon, damage, hitable);
-			}
+			destructedEvent.InvokeEvent(this, weapon, damage, hitable);
 		}
 	}
 }

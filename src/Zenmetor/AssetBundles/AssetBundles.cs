@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace Zenmetor.AssetBundles
@@ -24,14 +25,7 @@ namespace Zenmetor.AssetBundles
 
 		public static Object Load(string assetPath)
 		{
-			foreach (IndexInfo index in _indexes.Values)
-			{
-				if (index.isLoaded)
-				{
-					return Resources.Load(ResourcePath(assetPath));
-				}
-			}
-			return null;
+			return _indexes.Values.Any(index => index.isLoaded) ? Resources.Load(ResourcePath(assetPath)) : null;
 		}
 
 		private static string ResourcePath(string assetPath)

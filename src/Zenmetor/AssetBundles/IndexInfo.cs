@@ -218,18 +218,12 @@ namespace Zenmetor.AssetBundles
 			if (error != Error.None)
 			{
 				state = State.Failed;
-				if (onFail != null)
-				{
-					onFail(error);
-				}
+				onFail.InvokeEvent(error);
 				return;
 			}
 			state = State.Succeeded;
 			isLoaded = true;
-			if (onSuccess != null)
-			{
-				onSuccess(wasUpdated);
-			}
+			onSuccess.InvokeEvent(wasUpdated);
 		}
 
 		private void Parse(byte[] index)

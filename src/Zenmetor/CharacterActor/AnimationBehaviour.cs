@@ -106,19 +106,13 @@ namespace Zenmetor.CharacterActor
 			{
 				_inTransition = true;
 				_transitionTag = animator.GetNextAnimatorStateInfo(BASE_LAYER).tagHash;
-				if (baseLayerTransitionTagEventStart != null)
-				{
-					baseLayerTransitionTagEventStart(_transitionTag);
-				}
+				baseLayerTransitionTagEventStart.InvokeEvent(_transitionTag);
 			}
 			else if (!inTransition && _inTransition)
 			{
 				_inTransition = false;
 				_currentTag = animator.GetCurrentAnimatorStateInfo(BASE_LAYER).tagHash;
-				if (baseLayerTransitionTagEventEnd != null)
-				{
-					baseLayerTransitionTagEventEnd(_currentTag);
-				}
+				baseLayerTransitionTagEventEnd.InvokeEvent(_currentTag);
 			}
 		}
 

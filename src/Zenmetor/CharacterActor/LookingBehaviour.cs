@@ -5,8 +5,6 @@ namespace Zenmetor.CharacterActor
 {
 	public class LookingBehaviour : Zenmetor.Actor.Actor.Behaviour, ILookingBehaviour
 	{
-		private int _lookingRequests;
-
 		protected bool isInitialized { get; private set; }
 
 		public Quaternion lookOrientation { get; set; }
@@ -14,11 +12,6 @@ namespace Zenmetor.CharacterActor
 		public Vector3 lookDirection
 		{
 			get { return lookOrientation * Vector3.forward; }
-		}
-
-		public bool isLookingRequired
-		{
-			get { return _lookingRequests > 0; }
 		}
 
 		public override void Init(Zenmetor.Actor.Actor actor)
@@ -30,22 +23,16 @@ namespace Zenmetor.CharacterActor
 
 		public override void Cleanup()
 		{
-			_lookingRequests = 0;
 			isInitialized = false;
 			base.Cleanup();
 		}
 
 		public void RequireLooking()
 		{
-			_lookingRequests++;
 		}
 
 		public void UnrequireLooking()
 		{
-			if (_lookingRequests > 0)
-			{
-				_lookingRequests--;
-			}
 		}
 	}
 }

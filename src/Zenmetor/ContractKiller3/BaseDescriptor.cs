@@ -193,10 +193,7 @@ namespace Zenmetor.ContractKiller3
                     AddUpgrade(upgrade);
                     TryShowEndUpgradedScreen(upgrade);
                 }
-                if (finishBuyProcedure != null)
-                {
-                    finishBuyProcedure();
-                }
+                finishBuyProcedure.InvokeEvent();
             });
         }
 

@@ -101,12 +101,9 @@ namespace Zenmetor.ContractKiller3
 		private void Hit()
 		{
 			_arrived = true;
-			if (_onHit != null)
-			{
-				Action onHit = _onHit;
-				_onHit = null;
-				onHit();
-			}
+			Action onHit = _onHit;
+			_onHit = null;
+			onHit.InvokeEvent();
 		}
 	}
 }

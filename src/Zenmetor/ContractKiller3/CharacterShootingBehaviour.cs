@@ -32,10 +32,7 @@ namespace Zenmetor.ContractKiller3
 					return;
 				}
 				_isShooting = value;
-				if (shootingStateChangedEvent != null)
-				{
-					shootingStateChangedEvent(value, actor);
-				}
+				shootingStateChangedEvent.InvokeEvent(value, actor);
 			}
 		}
 
@@ -101,10 +98,7 @@ namespace Zenmetor.ContractKiller3
 				{
 					isReloading = false;
 					weapon.FinishReloading();
-					if (reloadedEvent != null)
-					{
-						reloadedEvent();
-					}
+					reloadedEvent.InvokeEvent();
 				}
 				return;
 			}

@@ -32,7 +32,6 @@ namespace Zenmetor.ContractKiller3
 		IShootingBehaviour IActorShooting.shootingBehaviour { get { return _shootingBehaviour; } }
 		public CoveringBehaviour coveringBehaviour { get { return _coveringBehaviour; } }
 		public ITravelingBehaviour travelingBehaviour { get { return _travelingBehaviour; } }
-		public CharacterAimingBehaviour aimingBehaviour { get { return _aimingBehaviour; } }
 		public ILookingBehaviour lookingBehaviour { get { return _aimingBehaviour; } }
 
 		protected override void Awake()

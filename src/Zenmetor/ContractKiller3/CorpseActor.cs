@@ -79,10 +79,7 @@ namespace Zenmetor.ContractKiller3
 		private IEnumerator Disappear()
 		{
 			yield return new WaitForSeconds(LifeTime);
-			if (Disappearing != null)
-			{
-				Disappearing();
-			}
+			Disappearing.InvokeEvent();
 			GameMessenger.Get<MessageUnitCorpseChanged>().Send(gameObject, MessageUnitCorpseChanged.CorpseState.Disappeared);
 			gameObject.SetActive(false);
 		}

@@ -60,10 +60,7 @@ namespace Zenmetor.ContractKiller3
 
 			var onLeft = _onLeft;
 			_onLeft = null;
-			if (onLeft != null)
-			{
-				onLeft();
-			}
+			onLeft.InvokeEvent();
 		}
 	}
 }

@@ -121,18 +121,12 @@ namespace Zenmetor.Destructible
 			}
 			hp = 0f;
 			isDestructed = true;
-			if (destructedEvent != null)
-			{
-				destructedEvent(this, weapon, damage, hitable);
-			}
+			destructedEvent.InvokeEvent(this, weapon, damage, hitable);
 		}
 
 		protected void CallReceiveDamageEvent(IWeapon weapon, DamageDescription damage, Hitable hitable)
 		{
-			if (receiveDamageEvent != null)
-			{
-				receiveDamageEvent(this, weapon, damage, hitable);
-			}
+			receiveDamageEvent.InvokeEvent(this, weapon, damage, hitable);
 		}
 	}
 }

@@ -13,7 +13,6 @@ namespace Zenmetor.DynamicContentPipeline
 			{
 				public enum OnlineState
 				{
-					Unknown,
 					Skipped,
 					Downloaded,
 					NotFound,

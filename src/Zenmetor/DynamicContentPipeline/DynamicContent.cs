@@ -62,15 +62,10 @@ namespace Zenmetor.DynamicContentPipeline
 			{ UpdateScope.AssetBundles, 0.5f }
 		};
 
-		public static ABTestingResolution ABTestingResolution { get; private set; }
+		public static ABTestingResolution ABTestingResolution { get; private set; } = new ABTestingResolution();
 		public static float Progress { get; private set; }
 		public static bool forcedUpdateConfirmedOnline { get; private set; }
 		public static string forcedUpdateURL { get; private set; }
-
-		static DynamicContent()
-		{
-			ABTestingResolution = new ABTestingResolution();
-		}
 
 		public static void Init(string url, IABTestingResolver abTestingResolver)
 		{
@@ -119,11 +114,8 @@ namespace Zenmetor.DynamicContentPipeline
 
 		private static bool Resolve(Action<ForcedUpdateResolver> handler)
 		{
-			var resolver = new ForcedUpdateResolver(forcedUpdateURL);
-			if (handler != null)
-			{
-				handler(resolver);
-			}
+			var resolver = new ForcedUpdateResolver();
+			handler.InvokeEvent(resolver);
 			return resolver.stopped;
 		}
 
@@ -173,10 +165,7 @@ namespace Zenmetor.DynamicContentPipeline
 				}
 			}
 			report.newCustomDynamicContent = changed.Count > 0 ? changed : null;
-			if (onCheckFinished != null)
-			{
-				onCheckFinished(report);
-			}
+			onCheckFinished.InvokeEvent(report);
 		}
 
 		private static void CheckForcedUpdate(out bool obsolete, out bool deprecated)
@@ -214,20 +203,14 @@ namespace Zenmetor.DynamicContentPipeline
 			_inProgress = false;
 			Progress = 1f;
 			Report("success", ABTestingResolution.VariantId);
-			if (OnSuccess != null)
-			{
-				OnSuccess();
-			}
+			OnSuccess.InvokeEvent();
 		}
 
 		private static void Fail(Exception error)
 		{
 			_inProgress = false;
 			Report("fail", error.Message);
-			if (OnFail != null)
-			{
-				OnFail(error);
-			}
+			OnFail.InvokeEvent(error);
 		}
 
 		private static void Report(string result, string detail)

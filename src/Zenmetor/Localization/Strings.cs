@@ -21,10 +21,7 @@ namespace Zenmetor.Localization
 			{
 				_locale = value;
 				_table = null;
-				if (OnLocaleChanged != null)
-				{
-					OnLocaleChanged(Locale);
-				}
+				OnLocaleChanged.InvokeEvent(Locale);
 			}
 		}
 

@@ -135,10 +135,7 @@ namespace zenmetor.Telbeto
 				MailMessageNotification[] notifications = mailNotifications.ToArray();
 				mailNotifications.Clear();
 				foreach (MailMessageNotification notification in notifications)
-				{
-					if (mailCallbacks != null)
-						mailCallbacks(notification);
-				}
+					mailCallbacks.InvokeEvent(notification);
 			}
 		}
 
@@ -151,8 +148,7 @@ namespace zenmetor.Telbeto
 			catch (Exception ex)
 			{
 				Log(LogLevel.LOG_LEVEL_ERROR, "Exchange failed: " + ex.Message);
-				if (onException != null)
-					onException(ex, (new StackTrace(ex, true).GetFrames() ?? new StackFrame[0]).ToList());
+				onException.InvokeEvent(ex, (new StackTrace(ex, true).GetFrames() ?? new StackFrame[0]).ToList());
 				return Failure(message, ErrorType.UNKNOWN_ERROR, ex.Message);
 			}
 		}
@@ -167,8 +163,7 @@ namespace zenmetor.Telbeto
 
 		void Log(LogLevel level, string text)
 		{
-			if (onLog != null)
-				onLog(text, level, 0);
+			onLog.InvokeEvent(text, level, 0);
 		}
 
 		internal void Enqueue(TelbetoMessage message)
@@ -182,11 +177,7 @@ namespace zenmetor.Telbeto
 		{
 			message.exchange = exchange;
 			message.timeout = timeout > 0 ? timeout : defaultTimeoutS;
-			message.onComplete = () =>
-			{
-				if (callback != null)
-					callback(message);
-			};
+			message.onComplete = () => callback.InvokeEvent(message);
 			Enqueue(message);
 			return message;
 		}

@@ -34,8 +34,7 @@ namespace zenmetor.Telbeto
 
 		internal void Heartbeat(DateTime serverUtcTime)
 		{
-			if (OnUtcHeartbeat != null)
-				OnUtcHeartbeat(serverUtcTime);
+			OnUtcHeartbeat.InvokeEvent(serverUtcTime);
 		}
 	}
 }

@@ -40,8 +40,7 @@ namespace zenmetor.Telbeto
 		{
 			SetResponse(answer);
 			complete = true;
-			if (onComplete != null)
-				onComplete();
+			onComplete.InvokeEvent();
 		}
 
 		protected abstract void SetResponse(AbstractTelbetoResponseMessage answer);

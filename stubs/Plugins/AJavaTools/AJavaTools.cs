@@ -42,17 +42,22 @@ namespace AJavaTools
 
 		public static bool IsBuildGoogle()
 		{
-			return string.Equals(buildType, "Google", StringComparison.OrdinalIgnoreCase);
+			return IsBuild("Google");
 		}
 
 		public static bool IsBuildAmazon()
 		{
-			return string.Equals(buildType, "Amazon", StringComparison.OrdinalIgnoreCase);
+			return IsBuild("Amazon");
 		}
 
 		public static bool IsBuildTStore()
 		{
-			return string.Equals(buildType, "TStore", StringComparison.OrdinalIgnoreCase);
+			return IsBuild("TStore");
+		}
+
+		private static bool IsBuild(string type)
+		{
+			return string.Equals(buildType, type, StringComparison.OrdinalIgnoreCase);
 		}
 	}
 

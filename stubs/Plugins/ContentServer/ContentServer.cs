@@ -29,7 +29,8 @@ public static class ContentServer
 	public static byte[] Get(string url)
 	{
 		string path = PathOf(url);
-		UnityEngine.Debug.Log("ContentServer GET " + url + (File.Exists(path) ? " -> " + path : " -> 404"));
-		return File.Exists(path) ? File.ReadAllBytes(path) : null;
+		bool found = File.Exists(path);
+		UnityEngine.Debug.Log("ContentServer GET " + url + (found ? " -> " + path : " -> 404"));
+		return found ? File.ReadAllBytes(path) : null;
 	}
 }

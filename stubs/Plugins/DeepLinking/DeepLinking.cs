@@ -1,19 +1,16 @@
-// Stand-in for the deep-link plug-in: holds the URL the host hands in (none by default).
+// Stand-in for the deep-link plug-in: the game is never opened through a link, so there is no URL.
 
 namespace Zenmetor
 {
 	public static class DeepLinking
 	{
-		private static string _url;
-
 		public static string GetURL()
 		{
-			return _url;
+			return null;
 		}
 
 		public static void Clear()
 		{
-			_url = null;
 		}
 	}
 }

@@ -145,10 +145,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 		{
 			var onFinished = _onFinished;
 			_onFinished = null;
-			if (onFinished != null)
-			{
-				onFinished(false);
-			}
+			onFinished.InvokeEvent(false);
 		}
 
 		private void Finish()
@@ -194,10 +191,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 				var onFinished = _onFinished;
 				_onFinished = null;
 				Finish();
-				if (onFinished != null)
-				{
-					onFinished(true);
-				}
+				onFinished.InvokeEvent(true);
 			}
 		}
 
@@ -275,10 +269,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
 				_segment = _points.Length;
 				transform.position = pos;
 				Finish();
-				if (onFinished != null)
-				{
-					onFinished(true);
-				}
+				onFinished.InvokeEvent(true);
 			}
 			return pos;
 		}
