@@ -2,6 +2,8 @@ using Services;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
 
 public class EngineTests
 {
@@ -94,5 +96,21 @@ public class EngineTests
 		Assert.Equal(LevelLoader.GAME_LEVEL, Application.loadedLevelName);
 		Assert.True(other == null);
 		Assert.False(service.Quality == null);
+	}
+
+	[Fact]
+	public void AchievementProgressKeptInPlayerPrefsOutlivesAnEngineReset()
+	{
+		Engine.Reset();
+		new AchievementsModel_PlayerPrefs().Reset();
+		var model = new AchievementsModel_PlayerPrefs();
+		model.Store(AchievementRef.Type.WinPVP, "2");
+		model.Store(AchievementRef.Type.WinPVP, "3");
+
+		Engine.Reset();
+		AchievementProgress progress = new AchievementsModel_PlayerPrefs().GetProgress(AchievementRef.Type.WinPVP);
+		Assert.IsType<AchievementProgress_Countable>(progress);
+		Assert.Equal(50f, progress.GetPercentage("10"));
+		Assert.Null(new AchievementsModel_PlayerPrefs().GetProgress(AchievementRef.Type.KillWithHeadshot));
 	}
 }
