@@ -24,6 +24,27 @@ public class StartTests
 		StopServices();
 	}
 
+	[Fact]
+	public void OnlineStartShowsTheLandingScreenWithTheServersState()
+	{
+		string asset = Path.Combine(Resources.root, "Config", "GameProperties.asset");
+		string offline = File.ReadAllText(asset);
+		try
+		{
+			File.WriteAllText(asset, offline.Replace("\"Online\": false", "\"Online\": true"));
+			TopBoard top = Start();
+			Assert.Equal(new[] { "LVL 1", "1,000", "10", "0" }, Labels(top));
+			Assert.True(Env.props.Online);
+			Assert.Equal("A", Env.ab_group);
+			Assert.Equal("telbeto-stand-in", Env.ids.cgsBuildTag);
+		}
+		finally
+		{
+			File.WriteAllText(asset, offline);
+			StopServices();
+		}
+	}
+
 	static void StopServices()
 	{
 		foreach (Service service in ((List<Service>)typeof(Env).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToArray())
