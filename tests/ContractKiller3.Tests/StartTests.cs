@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -27,16 +28,43 @@ public class StartTests
 	[Fact]
 	public void OnlineStartShowsTheLandingScreenWithTheServersState()
 	{
+		TopBoard top = StartOnline(() => Start());
+		Assert.Equal(new[] { "LVL 1", "1,000", "10", "0" }, Labels(top));
+		Assert.True(Env.props.Online);
+		Assert.Equal("A", Env.ab_group);
+		Assert.Equal("telbeto-stand-in", Env.ids.cgsBuildTag);
+	}
+
+	[Fact]
+	public void OnlineStartWithoutTheEnvironmentOffersARestart()
+	{
+		string environment = Path.Combine(AppContext.BaseDirectory, "ContentServer", "Content", "Environment.config");
+		File.Move(environment, environment + ".off");
+		try
+		{
+			NetworkErrorDialog dialog = StartOnline(() =>
+			{
+				Boot();
+				return UnityEngine.Object.FindObjectOfType<NetworkErrorDialog>();
+			});
+			Assert.True(dialog.RestartButton.activeSelf);
+			Assert.False(dialog.RetryButton.activeSelf);
+			Assert.Null(ScreensManager.Instance);
+		}
+		finally
+		{
+			File.Move(environment + ".off", environment);
+		}
+	}
+
+	static T StartOnline<T>(Func<T> start)
+	{
 		string asset = Path.Combine(Resources.root, "Config", "GameProperties.asset");
 		string offline = File.ReadAllText(asset);
 		try
 		{
 			File.WriteAllText(asset, offline.Replace("\"Online\": false", "\"Online\": true"));
-			TopBoard top = Start();
-			Assert.Equal(new[] { "LVL 1", "1,000", "10", "0" }, Labels(top));
-			Assert.True(Env.props.Online);
-			Assert.Equal("A", Env.ab_group);
-			Assert.Equal("telbeto-stand-in", Env.ids.cgsBuildTag);
+			return start();
 		}
 		finally
 		{
@@ -53,7 +81,7 @@ public class StartTests
 		}
 	}
 
-	static TopBoard Start()
+	static void Boot()
 	{
 		StopServices();
 		Engine.Reset();
@@ -66,6 +94,11 @@ public class StartTests
 		{
 			Engine.RunFrame();
 		}
+	}
+
+	static TopBoard Start()
+	{
+		Boot();
 		Assert.IsType<LandingScreen>(ScreensManager.Instance.GetCurrentScreen());
 		Engine.RunFrames(120);
 		return ScreensManager.Instance.TopBoard;
