@@ -18,6 +18,7 @@ namespace Services
         {
             base.StartUp();
 
+            ANM_Wrapper.Init();
             ClearAllDeviceLocalNotifications();
         }
 

@@ -10,7 +10,8 @@
 //             Every key but "name" is optional. "$type" is a full or plain type name; a component that a
 //             [RequireComponent] already added is reused.
 //   *.asset   a ScriptableObject (JSON): { "$type": "Namespace.TypeName", "someField": 3, ... }
-//   *.mat     a Material (JSON): { "shader": "Shader/Name" }
+//   *.mat     a Material (JSON): { "shader": "Shader/Name", "textures": { "_Name": [width, height] } } (textures are
+//             blank placeholders of that size; "textures" is optional)
 //   other     a TextAsset (text and bytes of the file, any extension, e.g. .txt, .json, .xml, .bytes)
 //
 // Field values (public or [SerializeField] fields, set by name; for engine types also settable properties):
@@ -158,7 +159,13 @@ namespace UnityEngine
 		static Object ReadMaterial(string file)
 		{
 			using (var doc = ParseFile(file))
-				return new Material(doc.RootElement.TryGetProperty("shader", out var shader) ? Shader.Find(shader.GetString()) : null);
+			{
+				var material = new Material(doc.RootElement.TryGetProperty("shader", out var shader) ? Shader.Find(shader.GetString()) : null);
+				if (doc.RootElement.TryGetProperty("textures", out var textures))
+					foreach (var texture in textures.EnumerateObject())
+						material.SetTexture(texture.Name, new Texture2D(texture.Value[0].GetInt32(), texture.Value[1].GetInt32()));
+				return material;
+			}
 		}
 
 		static Object ReadScriptableObject(string file)

@@ -33,7 +33,7 @@ public class JsonTests
 		Assert.Equal(unblock, loaded.PlayerData.pvpUnBlockTime.ToUniversalTime());
 		Assert.Equal(TutorialData.Step.Completed, loaded.TutorialData.GetCurrentStep());
 		Assert.Equal(18, loaded.ActiveDuelData.resultSelf.tcVaultRewardWin);
-		CompletedRepeatableMissionData mission = Assert.IsType<CompletedRepeatableMissionData>(loaded.PlayerData.CompletedMissions_02[0]);
+		CompletedRepeatableMissionData mission = Assert.IsType<CompletedRepeatableMissionData>(loaded.PlayerData.CompletedMissions_02.Find(m => m.Id == "mission_2"));
 		Assert.Equal(unblock, mission.CompletionTime.ToUniversalTime());
 	}
 

@@ -26,6 +26,27 @@ public class StartTests
 	}
 
 	[Fact]
+	public void BottomBoardTabsSwitchTheScreens()
+	{
+		File.Delete(StorageManager.GetPath("offline_progress.json"));
+		File.Delete(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
+		Start();
+		Engine.rethrowExceptions = true;
+		foreach ((string tab, Type screen) in new[] { ("Store", typeof(StoreCategoriesScreen)), ("Campaign", typeof(PVECampaignScreen)),
+			("Base", typeof(Zenmetor.ContractKiller3.GUI.BaseCategoriesScreen)), ("Home", typeof(LandingScreen)) })
+		{
+			Assert.True(UICamera.Click(GameObject.Find(tab)));
+			Engine.RunFrames(60);
+			Assert.IsType(screen, ScreensManager.Instance.GetCurrentScreen());
+			if (tab == "Campaign")
+			{
+				Assert.False(((PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen()).IsReorganizing);
+			}
+		}
+		StopServices();
+	}
+
+	[Fact]
 	public void OnlineStartShowsTheLandingScreenWithTheServersState()
 	{
 		TopBoard top = StartOnline(() => Start());
