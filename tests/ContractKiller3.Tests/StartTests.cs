@@ -6,6 +6,7 @@ using Services;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
 
 public class StartTests
 {
@@ -43,6 +44,37 @@ public class StartTests
 				Assert.False(((PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen()).IsReorganizing);
 			}
 		}
+		StopServices();
+	}
+
+	[Fact]
+	public void StoreSellsAWeaponForSoftCurrencyAndTheNextStartLoadsIt()
+	{
+		File.Delete(StorageManager.GetPath("offline_progress.json"));
+		File.Delete(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
+		TopBoard top = Start();
+		Engine.rethrowExceptions = true;
+		StoreItemRef rifle = Env.play.reference.Get<StoreItemRef>("store_weapon_assault_rifle");
+		Assert.True(UICamera.Click(GameObject.Find("Store")));
+		Engine.RunFrames(60);
+		Assert.True(UICamera.Click(GameObject.Find("AssaultRifles")));
+		Engine.RunFrames(60);
+		Assert.IsType<StoreScreen>(ScreensManager.Instance.GetCurrentScreen());
+		WeaponItemPlate plate = Array.Find(UnityEngine.Object.FindObjectsOfType<WeaponItemPlate>(), p => p.Item == rifle);
+		Assert.True(UICamera.Click(plate.gameObject));
+		Engine.RunFrames(10);
+		Assert.False(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_rifle"));
+
+		Assert.True(UICamera.Click(GameObject.Find("StoreButtonBuy(Clone)")));
+		Engine.RunFrames(60);
+		Assert.Equal(1000 - rifle.price_SC, Env.play.rules.SoftCurrency);
+		Assert.Equal("500", top.SoftCurrencyLabel.label.text);
+		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_rifle"));
+		Assert.True(plate.Equipped.activeSelf);
+
+		Start();
+		Assert.Equal(500, Env.play.rules.SoftCurrency);
+		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_rifle"));
 		StopServices();
 	}
 
