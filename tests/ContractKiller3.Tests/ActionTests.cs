@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using Services;
 using UnityEngine;
 using Xunit;
@@ -57,12 +59,9 @@ public class ActionTests
 	private static CGSOffline StartOfflineEnv()
 	{
 		Engine.Reset();
-		foreach (Service service in new Service[] { Env.play, Env.cgs })
+		foreach (Service service in ((List<Service>)typeof(Env).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToArray())
 		{
-			if (service != null)
-			{
-				Env.ShutdownService(service);
-			}
+			Env.ShutdownService(service);
 		}
 		Env.OnUpdate = null;
 		Env.flags = new FlagsWrapper<EnvFlags>();
