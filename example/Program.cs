@@ -1,7 +1,9 @@
 // The host's part, as the Unity player does it on a phone: it opens the boot level, creates the boot object with
 // EnvComponent and runs frames. The player's touches come from the command line: each argument names an object
-// that is tapped once the game has run, e.g. `Collect` (the landing screen's supply collector).
+// that is tapped once the game has run, e.g. `Collect` (the landing screen's supply collector); `Name#k` taps the k-th
+// active object of that name, e.g. `WeaponItemPlate(Clone)#2` (the second plate of a list).
 using System;
+using System.Linq;
 using UnityEngine;
 using Zenmetor.ContractKiller3;
 
@@ -18,11 +20,20 @@ public static class Program
 		ShowScreen();
 		foreach (string name in args)
 		{
-			Console.WriteLine("Tap " + name + ": " + UICamera.Click(GameObject.Find(name)));
+			Console.WriteLine("Tap " + name + ": " + UICamera.Click(Find(name)));
 			Engine.RunFrames(FRAMES);
 			ShowScreen();
 		}
 		return 0;
+	}
+
+	static GameObject Find(string name)
+	{
+		int hash = name.LastIndexOf('#');
+		if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out int k))
+			return GameObject.Find(name);
+		name = name.Substring(0, hash);
+		return Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == name).Select(t => t.gameObject).ElementAtOrDefault(k - 1);
 	}
 
 	static void ShowScreen()

@@ -113,7 +113,7 @@ namespace Services
             if (vipEvent != null &&
                 Utils.TryUpdatePlayerPrefs("last_vip_event_announced", vipEvent.id))
             {
-                GameObject campaignButton = GameObject.Find("6. ButtonCampaign");
+                GameObject campaignButton = GameObject.Find("7. ButtonCampaign");
                 GameObject tutorialArrow = GameObject.Find("TutorialArrow(Clone)");
 
                 if ((campaignButton != null && campaignButton.gameObject.GetComponent<LockableButton>().IsLocked() == false) ||

@@ -14,48 +14,44 @@ public class StartTests
 	public void StartShowsTheLandingScreenAndTheNextStartLoadsTheSave()
 	{
 		File.Delete(StorageManager.GetPath("offline_progress.json"));
-		TopBoard top = Start();
+		TopBoard top = Game.Start();
 		Assert.Equal(new[] { "LVL 1", "1,000", "10", "0" }, Labels(top));
 
 		Assert.True(UICamera.Click(GameObject.Find("Collect")));
 		Engine.RunFrames(300);
 		Assert.Equal("20", top.ThirdCurrencyLabel.label.text);
 
-		top = Start();
+		top = Game.Start();
 		Assert.Equal(new[] { "LVL 1", "1,000", "10", "20" }, Labels(top));
-		StopServices();
+		Game.StopServices();
 	}
 
 	[Fact]
 	public void BottomBoardTabsSwitchTheScreens()
 	{
-		File.Delete(StorageManager.GetPath("offline_progress.json"));
-		File.Delete(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
-		Start();
-		Engine.rethrowExceptions = true;
-		foreach ((string tab, Type screen) in new[] { ("Store", typeof(StoreCategoriesScreen)), ("Campaign", typeof(PVECampaignScreen)),
-			("Base", typeof(Zenmetor.ContractKiller3.GUI.BaseCategoriesScreen)), ("Home", typeof(LandingScreen)) })
+		Game.NewPlayer();
+		Game.Start();
+		foreach ((string tab, Type screen) in new[] { ("1. ButtonStore", typeof(StoreCategoriesScreen)), ("7. ButtonCampaign", typeof(PVECampaignScreen)),
+			("3. ButtonBaseManagment", typeof(Zenmetor.ContractKiller3.GUI.BaseCategoriesScreen)), ("0. ButtonHome", typeof(LandingScreen)) })
 		{
 			Assert.True(UICamera.Click(GameObject.Find(tab)));
 			Engine.RunFrames(60);
 			Assert.IsType(screen, ScreensManager.Instance.GetCurrentScreen());
-			if (tab == "Campaign")
+			if (tab == "7. ButtonCampaign")
 			{
 				Assert.False(((PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen()).IsReorganizing);
 			}
 		}
-		StopServices();
+		Game.StopServices();
 	}
 
 	[Fact]
 	public void StoreSellsAWeaponForSoftCurrencyAndTheNextStartLoadsIt()
 	{
-		File.Delete(StorageManager.GetPath("offline_progress.json"));
-		File.Delete(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
-		TopBoard top = Start();
-		Engine.rethrowExceptions = true;
+		Game.NewPlayer();
+		TopBoard top = Game.Start();
 		StoreItemRef rifle = Env.play.reference.Get<StoreItemRef>("store_weapon_assault_rifle");
-		Assert.True(UICamera.Click(GameObject.Find("Store")));
+		Assert.True(UICamera.Click(GameObject.Find("1. ButtonStore")));
 		Engine.RunFrames(60);
 		Assert.True(UICamera.Click(GameObject.Find("AssaultRifles")));
 		Engine.RunFrames(60);
@@ -72,16 +68,16 @@ public class StartTests
 		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_rifle"));
 		Assert.True(plate.Equipped.activeSelf);
 
-		Start();
+		Game.Start();
 		Assert.Equal(500, Env.play.rules.SoftCurrency);
 		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_rifle"));
-		StopServices();
+		Game.StopServices();
 	}
 
 	[Fact]
 	public void OnlineStartShowsTheLandingScreenWithTheServersState()
 	{
-		TopBoard top = StartOnline(() => Start());
+		TopBoard top = StartOnline(() => Game.Start());
 		Assert.Equal(new[] { "LVL 1", "1,000", "10", "0" }, Labels(top));
 		Assert.True(Env.props.Online);
 		Assert.Equal("A", Env.ab_group);
@@ -97,7 +93,7 @@ public class StartTests
 		{
 			NetworkErrorDialog dialog = StartOnline(() =>
 			{
-				Boot();
+				Game.Boot();
 				return UnityEngine.Object.FindObjectOfType<NetworkErrorDialog>();
 			});
 			Assert.True(dialog.RestartButton.activeSelf);
@@ -122,39 +118,8 @@ public class StartTests
 		finally
 		{
 			File.WriteAllText(asset, offline);
-			StopServices();
+			Game.StopServices();
 		}
-	}
-
-	static void StopServices()
-	{
-		foreach (Service service in ((List<Service>)typeof(Env).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToArray())
-		{
-			Env.ShutdownService(service);
-		}
-	}
-
-	static void Boot()
-	{
-		StopServices();
-		Engine.Reset();
-		Env.OnUpdate = null;
-		Env.flags = new FlagsWrapper<EnvFlags>();
-		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
-		Application.LoadLevel(LevelLoader.BOOT_LEVEL);
-		new GameObject("Env").AddComponent<EnvComponent>();
-		for (int frame = 0; frame < 900 && !(ScreensManager.Instance != null && ScreensManager.Instance.GetCurrentScreen() is LandingScreen); frame++)
-		{
-			Engine.RunFrame();
-		}
-	}
-
-	static TopBoard Start()
-	{
-		Boot();
-		Assert.IsType<LandingScreen>(ScreensManager.Instance.GetCurrentScreen());
-		Engine.RunFrames(120);
-		return ScreensManager.Instance.TopBoard;
 	}
 
 	static string[] Labels(TopBoard top)

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Services;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+
+// Starts the game as the example does and taps its objects, for the tests of the game's jobs.
+public static class Game
+{
+	// A new player: no save, no PlayerPrefs.
+	public static void NewPlayer()
+	{
+		File.Delete(StorageManager.GetPath("offline_progress.json"));
+		File.Delete(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
+	}
+
+	public static void StopServices()
+	{
+		foreach (Service service in ((List<Service>)typeof(Env).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToArray())
+		{
+			Env.ShutdownService(service);
+		}
+	}
+
+	public static void Boot()
+	{
+		StopServices();
+		Engine.Reset();
+		Env.OnUpdate = null;
+		Env.flags = new FlagsWrapper<EnvFlags>();
+		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
+		Application.LoadLevel(LevelLoader.BOOT_LEVEL);
+		new GameObject("Env").AddComponent<EnvComponent>();
+		for (int frame = 0; frame < 900 && !(ScreensManager.Instance != null && ScreensManager.Instance.GetCurrentScreen() is LandingScreen); frame++)
+		{
+			Engine.RunFrame();
+		}
+	}
+
+	// Starts the game up to the landing screen; a test's exceptions are rethrown from then on.
+	public static TopBoard Start()
+	{
+		Boot();
+		Assert.IsType<LandingScreen>(ScreensManager.Instance.GetCurrentScreen());
+		Engine.RunFrames(120);
+		Engine.rethrowExceptions = true;
+		return ScreensManager.Instance.TopBoard;
+	}
+
+	// Taps the object of that name ("Name#k": the k-th active one) and runs the frames that follow.
+	public static void Tap(string name, int frames = 60)
+	{
+		int hash = name.LastIndexOf('#');
+		GameObject go = hash < 0 ? GameObject.Find(name)
+			: UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name.Substring(0, hash)).Select(t => t.gameObject).ElementAtOrDefault(int.Parse(name.Substring(hash + 1)) - 1);
+		Assert.True(go != null && UICamera.Click(go), "Can't tap " + name);
+		Engine.RunFrames(frames);
+	}
+
+	public static T Screen<T>() where T : class
+	{
+		return Assert.IsType<T>(ScreensManager.Instance.GetCurrentScreen());
+	}
+}
