@@ -1,7 +1,8 @@
 // The host's part, as the Unity player does it on a phone: it opens the boot level, creates the boot object with
 // EnvComponent and runs frames. The player's touches come from the command line: each argument names an object
 // that is tapped once the game has run, e.g. `Collect` (the landing screen's supply collector); `Name#k` taps the k-th
-// active object of that name, e.g. `WeaponItemPlate(Clone)#2` (the second plate of a list).
+// active object of that name, e.g. `WeaponItemPlate(Clone)#2` (the second plate of a list). Once the taps are done,
+// the player leaves the game: it is paused.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -24,6 +25,9 @@ public static class Program
 			Engine.RunFrames(FRAMES);
 			ShowScreen();
 		}
+		Console.WriteLine("Pause: the player leaves the game");
+		Engine.Pause(true);
+		Engine.RunFrames(FRAMES);
 		return 0;
 	}
 

@@ -9,6 +9,8 @@
 //   Engine.levels                            level names in build order (LoadLevel of an unknown name appends it)
 //   Engine.onLevelLoad(name, index, additive)  called by LoadLevel* after the old level is gone and the level's
 //                                            prefab Resources/Levels/<name> (if any) is instantiated
+//   Engine.Pause(bool paused)                the player leaves the game (true) or comes back to it (false):
+//                                            OnApplicationPause(paused) to every active script
 //   Engine.rethrowExceptions                 rethrow exceptions of script messages instead of logging them
 using System;
 using System.Collections;
@@ -72,6 +74,11 @@ namespace UnityEngine
 			{
 				inFrame = false;
 			}
+		}
+
+		public static void Pause(bool paused)
+		{
+			SendToAll(m => m.OnApplicationPause, paused);
 		}
 
 		public static void Reset()

@@ -87,7 +87,7 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
 
 		public readonly MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
-		public readonly MethodInfo OnLevelWasLoaded, OnGUI;
+		public readonly MethodInfo OnLevelWasLoaded, OnGUI, OnApplicationPause;
 
 		Messages(Type t)
 		{
@@ -101,6 +101,7 @@ namespace UnityEngine
 			OnDestroy = FindMethod(t, "OnDestroy");
 			OnLevelWasLoaded = FindMethod(t, "OnLevelWasLoaded");
 			OnGUI = FindMethod(t, "OnGUI");
+			OnApplicationPause = FindMethod(t, "OnApplicationPause");
 		}
 
 		public static Messages For(Type type)
