@@ -51,5 +51,14 @@ public static class Program
 		TopBoard top = screens.TopBoard;
 		Console.WriteLine("Screen {0}: {1}, SC {2}, HC {3}, TC {4}, energy {5}", screens.GetCurrentScreenName(), top.LvlLabel.label.text,
 			top.SoftCurrencyLabel.label.text, top.HardCurrencyLabel.label.text, top.ThirdCurrencyLabel.label.text, top.EnergyTimer.Label.label.text);
+		Console.WriteLine("  shows: " + string.Join(", ", Names(screens.GetCurrentScreen().gameObject)));
+		foreach (ModalDialogContent dialog in UnityEngine.Object.FindObjectsOfType<ModalDialogContent>())
+			Console.WriteLine("  dialog {0}: {1}", dialog.GetType().Name, string.Join(", ", dialog.GetComponentsInChildren<UILabel>().Select(l => l.text).Where(t => !string.IsNullOrEmpty(t))));
+	}
+
+	// The texts of the active labels named "Name" or "Title": what the screen names.
+	static string[] Names(GameObject screen)
+	{
+		return screen.GetComponentsInChildren<UILabel>().Where(l => l.name == "Name" || l.name == "Title").Select(l => l.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
 	}
 }
