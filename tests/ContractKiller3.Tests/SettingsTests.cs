@@ -1,7 +1,9 @@
+using System;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
 using Zenmetor.SoundManager;
 
 public class SettingsTests
@@ -28,6 +30,38 @@ public class SettingsTests
 		Game.Tap("Settings");
 		Assert.Equal(1f, GameObject.Find("Sensitivity/High/Selected").GetComponent<UISprite>().alpha);
 		Assert.Equal(0f, GameObject.Find("Sensitivity/Medium/Selected").GetComponent<UISprite>().alpha);
+		Game.StopServices();
+	}
+
+	[Fact]
+	public void VIPEventRewardLevelIsClaimedOnceItsHardCurrencyIsSpent()
+	{
+		Game.NewPlayer();
+		TopBoard top = Game.Start();
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<VIPEventStartedDialog>());
+		Game.Tap("ViewEvent");
+		VIPEventScreen screen = Game.Screen<VIPEventScreen>();
+		Assert.Equal("(5", screen.Lack.label.text);
+
+		Game.Tap("1. ButtonStore");
+		Game.Tap("AssaultRifles");
+		StoreItemRef carbine = Env.play.reference.Get<StoreItemRef>("store_weapon_carbine");
+		Assert.True(UICamera.Click(Array.Find(UnityEngine.Object.FindObjectsOfType<WeaponItemPlate>(), p => p.Item == carbine).gameObject));
+		Engine.RunFrames(10);
+		Game.Tap("StoreButtonBuy(Clone)", 120);
+		Assert.Equal("5", top.HardCurrencyLabel.label.text);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<VIPEventRewardDialog>());
+		Game.Tap("Claim");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<VIPEventRewardDialog>());
+		InventoryData inventory = Env.play.rules.gameState.Inventory;
+		Assert.True(inventory.HasWeapon("weapon_vip_famas"));
+		Assert.False(inventory.HasWeapon("weapon_vip_golden_ak"));
+		Assert.Empty(Env.play.rules.gameState.PlayerData.PendingVIPEventRewards);
+
+		Game.Start();
+		Game.Tap("6. ButtonVIP");
+		Assert.Equal("(5", Game.Screen<VIPEventScreen>().Lack.label.text);
+		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_vip_famas"));
 		Game.StopServices();
 	}
 }
