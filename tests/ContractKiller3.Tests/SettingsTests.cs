@@ -64,4 +64,21 @@ public class SettingsTests
 		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_vip_famas"));
 		Game.StopServices();
 	}
+
+	[Fact]
+	public void NotificationsTurnedOnAreScheduledOnPauseOnceAndClearedOnResume()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Game.Tap("Settings");
+		Game.Tap("Notifications/On");
+		Engine.Pause(true);
+		Assert.Equal(5, ANotificationManager.scheduled.Count);
+		Assert.Contains("THE STREETS ARE UNSAFE. THE CITY NEEDS YOU, AGENT.", ANotificationManager.scheduled);
+		Engine.Pause(true);
+		Assert.Equal(5, ANotificationManager.scheduled.Count);
+		Engine.Pause(false);
+		Assert.Empty(ANotificationManager.scheduled);
+		Game.StopServices();
+	}
 }
