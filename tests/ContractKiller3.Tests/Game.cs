@@ -30,6 +30,8 @@ public static class Game
 	{
 		StopServices();
 		Engine.Reset();
+		// What the last game's objects subscribed to dies with them, as with the process on a phone.
+		((System.Collections.IList)typeof(GameMessenger).GetField("_messages", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		Env.OnUpdate = null;
 		Env.flags = new FlagsWrapper<EnvFlags>();
 		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
