@@ -2,7 +2,8 @@
 // EnvComponent and runs frames. The player's touches come from the command line: each argument names an object
 // that is tapped once the game has run, e.g. `Collect` (the landing screen's supply collector); `Name#k` taps the k-th
 // active object of that name, e.g. `WeaponItemPlate(Clone)#2` (the second plate of a list). Once the taps are done,
-// the player leaves the game: it is paused.
+// the player leaves the game: it is paused. An argument with "://" is the link that the game was opened with, e.g.
+// `ck3://open?screen=weapon&select=store_weapon_assault_rifle`.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -17,9 +18,10 @@ public static class Program
 		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
 		Application.LoadLevel(LevelLoader.BOOT_LEVEL);
 		new GameObject("Env").AddComponent<EnvComponent>();
+		Zenmetor.DeepLinking.OpenWith(args.FirstOrDefault(a => a.Contains("://")));
 		Engine.RunFrames(FRAMES);
 		ShowScreen();
-		foreach (string name in args)
+		foreach (string name in args.Where(a => !a.Contains("://")))
 		{
 			Console.WriteLine("Tap " + name + ": " + UICamera.Click(Find(name)));
 			Engine.RunFrames(FRAMES);

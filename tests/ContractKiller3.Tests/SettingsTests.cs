@@ -81,4 +81,17 @@ public class SettingsTests
 		Assert.Empty(ANotificationManager.scheduled);
 		Game.StopServices();
 	}
+
+	[Fact]
+	public void GameOpenedFromAWeaponLinkShowsThatWeaponInTheStore()
+	{
+		Game.NewPlayer();
+		Zenmetor.DeepLinking.OpenWith("ck3://open?screen=weapon&select=store_weapon_carbine");
+		Game.Boot();
+		Engine.RunFrames(120);
+		Game.Screen<StoreScreen>();
+		Assert.Equal("M4 CARBINE", UnityEngine.Object.FindObjectOfType<StoreScreenContentWeapon>().ItemName.label.text);
+		Assert.Null(Zenmetor.DeepLinking.GetURL());
+		Game.StopServices();
+	}
 }
