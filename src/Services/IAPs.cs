@@ -18,6 +18,11 @@ namespace Services
 			OPENED
 		}
 
+		class Product : IIAPProduct
+		{
+			public string productIdentifier { get; set; }
+		}
+
 		public class IAPStore
 		{
 			private List<IIAPProduct> validatedProducts;
@@ -54,11 +59,13 @@ namespace Services
 			base.StartUp();
 			AIAP_Wrapper.Init();
 			AInAppPurchase.ReceiptReceived += OnReceiptReceived;
+			AInAppPurchase.StoreItemsReceived += OnStoreItemsReceived;
 		}
 
 		public override void ShutDown()
 		{
 			AInAppPurchase.ReceiptReceived -= OnReceiptReceived;
+			AInAppPurchase.StoreItemsReceived -= OnStoreItemsReceived;
 			EndIAPs();
 			base.ShutDown();
 		}
@@ -160,6 +167,11 @@ namespace Services
 			}
 		}
 
+		private void OnStoreItemsReceived(object sender, StoreItemsReceivedEventArgs e)
+		{
+			IAP.SetValidatedProducts(e.skus.Select(sku => (IIAPProduct)new Product { productIdentifier = sku }));
+		}
+
 		private void OnReceiptReceived(object sender, ReceiptReceivedEventArgs e)
 		{
 			bool pending = e.sku == pendingSku;
@@ -186,7 +198,14 @@ namespace Services
 		private void QueueValidation(ReceiptReceivedEventArgs receipt)
 		{
 			var args = new Cmd_validateIAP.Request.Parameters { ticket = receipt.payload, productId = receipt.sku };
-			Env.cgs.SendCmd_validateIAP(receipt.sku, receipt.payload, args, null);
+			Env.cgs.SendCmd_validateIAP(receipt.sku, receipt.payload, args, response => OnValidated(receipt.sku));
+		}
+
+		private void OnValidated(string sku)
+		{
+			IAPRef iap = Env.play.reference.GetAll<IAPRef>().Find(i => i.Get_product_id() == sku);
+			Env.play.AddPurchaisedIAP(iap);
+			Env.play.EndValidationIAP(iap, new Analytics.IAPContext { iap = iap, origin = Analytics.IAPContext.Origin.STORE });
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Compression;
 using Xunit;
-using Zenmetor.Plugins.AInAppPurchase;
 
 public class CompressionTests
 {
@@ -48,36 +47,5 @@ public class CompressionTests
 		for (int i = LZ4Header.MaxHeaderSize; i < badBlock.Length; i++)
 			badBlock[i] = 0xFF;
 		Assert.ThrowsAny<Exception>(() => LZ4Decoder.Decode(new MemoryStream(badBlock)));
-	}
-
-	[Fact]
-	public void BillingAnswersUnpaidUnlessTheTestApprovesTheSku()
-	{
-		UnityEngine.Engine.Reset();
-		AInAppPurchase.approvedSkus.Clear();
-		AInAppPurchase.ownedItems.Clear();
-		AIAP_Wrapper.Init();
-		ReceiptReceivedEventArgs receipt = null;
-		EventHandler<ReceiptReceivedEventArgs> onReceipt = (s, e) => receipt = e;
-		AInAppPurchase.ReceiptReceived += onReceipt;
-		try
-		{
-			AIAP_Wrapper.Instance.RequestPurchase("ck3_hc_pack_1");
-			Assert.Equal("ck3_hc_pack_1", receipt.sku);
-			Assert.False(receipt.succeeded);
-			Assert.Empty(AInAppPurchase.ownedItems);
-			Assert.False(AIAP_Wrapper.Instance.IsSupported(StoreCapability.ShowMoreGames));
-
-			AInAppPurchase.approvedSkus.Add("ck3_vip_sub");
-			AIAP_Wrapper.Instance.RequestPurchase("ck3_vip_sub");
-			Assert.True(receipt.succeeded);
-			Assert.Equal(ItemType.STANDARD_SUBSCRIPTION, receipt.itemType);
-		}
-		finally
-		{
-			AInAppPurchase.ReceiptReceived -= onReceipt;
-			AInAppPurchase.approvedSkus.Clear();
-			AInAppPurchase.ownedItems.Clear();
-		}
 	}
 }

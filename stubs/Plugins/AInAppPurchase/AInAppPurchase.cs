@@ -1,4 +1,5 @@
-// Stand-in for the Zenmetor.Plugins.AInAppPurchase Android billing plug-in: answers unpaid; a purchase succeeds only for a sku a test has approved.
+// Stand-in for the Zenmetor.Plugins.AInAppPurchase Android billing plug-in: lists every product the game queries, as the
+// store lists the products registered for the game; answers unpaid: a purchase succeeds only for a sku a test has approved.
 using System;
 using System.Collections.Generic;
 
@@ -26,13 +27,17 @@ namespace Zenmetor.Plugins.AInAppPurchase
 		public bool succeeded;
 	}
 
+	public class StoreItemsReceivedEventArgs : EventArgs
+	{
+		public List<string> skus;
+	}
+
 	public static class AInAppPurchase
 	{
 		public static readonly HashSet<string> approvedSkus = new HashSet<string>();
-		public static readonly List<string> storeItems = new List<string>();
-		public static readonly List<string> ownedItems = new List<string>();
 
 		public static event EventHandler<ReceiptReceivedEventArgs> ReceiptReceived;
+		public static event EventHandler<StoreItemsReceivedEventArgs> StoreItemsReceived;
 
 		public static void Init()
 		{
@@ -44,17 +49,15 @@ namespace Zenmetor.Plugins.AInAppPurchase
 
 		public static void QueryStoreItems(List<string> skus)
 		{
-			storeItems.Clear();
-			storeItems.AddRange(skus);
+			if (StoreItemsReceived != null)
+			{
+				StoreItemsReceived(null, new StoreItemsReceivedEventArgs { skus = new List<string>(skus) });
+			}
 		}
 
 		public static void RequestPurchase(string sku, ItemType itemType, string payload)
 		{
 			bool succeeded = approvedSkus.Contains(sku);
-			if (succeeded)
-			{
-				ownedItems.Add(sku);
-			}
 			if (ReceiptReceived != null)
 			{
 				ReceiptReceived(null, new ReceiptReceivedEventArgs { sku = sku, itemType = itemType, payload = payload, succeeded = succeeded });

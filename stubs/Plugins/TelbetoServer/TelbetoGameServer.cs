@@ -1,5 +1,6 @@
 // Stand-in for the maker's Telbeto game backend (log-in, leaderboards, attributes, mail and the
 // game's custom game server), kept in process. The Telbeto client in src reaches it only through this class.
+// Like the billing stand-in, it validates no purchase (IAPValidate) unless a test has approved the product.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,6 +47,7 @@ namespace TelbetoServer
 		// Replaces the built-in answers to custom game server messages: (playerId, request body) -> answer.
 		public Func<string, string, ServerAnswer> cgsHandler;
 		public event Action<ServerMail> MailSent;
+		public readonly HashSet<string> approvedProducts = new HashSet<string>();
 
 		readonly Dictionary<string, string> players = new Dictionary<string, string>();
 		readonly Dictionary<string, Dictionary<string, ServerLeaderboardEntry>> leaderboards = new Dictionary<string, Dictionary<string, ServerLeaderboardEntry>>();
@@ -160,6 +162,8 @@ namespace TelbetoServer
 						MarkMailAsRead(playerId, (string)id);
 					break;
 				case "IAPValidate":
+					if (!approvedProducts.Contains((string)parameters?["productId"]))
+						return ServerAnswer.Error("NOT_VALID", "Receipt not valid");
 					answer["shouldFinalize"] = true;
 					break;
 			}
