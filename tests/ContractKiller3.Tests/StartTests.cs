@@ -87,7 +87,7 @@ public class StartTests
 	[Fact]
 	public void OnlineStartWithoutTheEnvironmentOffersARestart()
 	{
-		string environment = Path.Combine(AppContext.BaseDirectory, "ContentServer", "Content", "Environment.config");
+		string environment = Path.Combine(AppContext.BaseDirectory, "ContentServer", "Content", "contractkiller3-stage", "contractkiller3", "ios", "editor", "dev", "Environment.config");
 		File.Move(environment, environment + ".off");
 		try
 		{

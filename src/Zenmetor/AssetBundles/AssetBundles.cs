@@ -23,8 +23,15 @@ namespace Zenmetor.AssetBundles
 			return index;
 		}
 
+		// A loaded bundle named as the asset's file holds that asset as text (a string table); other assets of the loaded
+		// packs are read from Resources under their path.
 		public static Object Load(string assetPath)
 		{
+			string bundle = _indexes.Values.Select(index => index.LoadedBundlePath(Path.GetFileName(assetPath))).FirstOrDefault(path => path != null);
+			if (bundle != null)
+			{
+				return new TextAsset(File.ReadAllText(bundle));
+			}
 			return _indexes.Values.Any(index => index.isLoaded) ? Resources.Load(ResourcePath(assetPath)) : null;
 		}
 

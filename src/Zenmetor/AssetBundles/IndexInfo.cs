@@ -7,7 +7,8 @@ using System.Text;
 
 namespace Zenmetor.AssetBundles
 {
-	// Index file (".version"): lines "buildTag=<tag>" and "<bundle name> <size> <sha1>"; bundles lie beside it.
+	// Index file (".version"): lines "buildTag=<tag>" and "<bundle name> [<size> [<sha1>]]"; bundles lie beside it. A bundle
+	// given without its size is not versioned: a download fetches it again, a load from the cache takes the cached one.
 	public class IndexInfo
 	{
 		public enum Error
@@ -62,7 +63,7 @@ namespace Zenmetor.AssetBundles
 		}
 
 		private readonly string[] _urls;
-		private List<AssetBundleInfo> _bundles;
+		private List<AssetBundleInfo> _bundles = new List<AssetBundleInfo>();
 
 		public event Action<bool> onSuccess;
 		public event Action<Error> onFail;
@@ -113,6 +114,12 @@ namespace Zenmetor.AssetBundles
 			DownloadManager.Enqueue(Download);
 		}
 
+		// The cached file of a bundle of this loaded index, or null.
+		internal string LoadedBundlePath(string name)
+		{
+			return isLoaded && _bundles.Any(bundle => bundle.name == name) ? Path.Combine(CacheFolder, name) : null;
+		}
+
 		public void UnloadAll(bool unloadAllLoadedObjects)
 		{
 			isLoaded = false;
@@ -130,7 +137,7 @@ namespace Zenmetor.AssetBundles
 			foreach (AssetBundleInfo bundle in _bundles)
 			{
 				string path = Path.Combine(CacheFolder, bundle.name);
-				if (!File.Exists(path) || new FileInfo(path).Length != bundle.Size)
+				if (!File.Exists(path) || (bundle.Size >= 0 && new FileInfo(path).Length != bundle.Size))
 				{
 					Finish(Error.BundleNotFound);
 					return;
@@ -240,9 +247,9 @@ namespace Zenmetor.AssetBundles
 					continue;
 				}
 				string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-				if (parts.Length >= 2)
+				if (parts.Length >= 1)
 				{
-					_bundles.Add(new AssetBundleInfo { name = parts[0], Size = long.Parse(parts[1]), hash = parts.Length > 2 ? parts[2].ToLowerInvariant() : null });
+					_bundles.Add(new AssetBundleInfo { name = parts[0], Size = parts.Length > 1 ? long.Parse(parts[1]) : -1, hash = parts.Length > 2 ? parts[2].ToLowerInvariant() : null });
 				}
 			}
 		}

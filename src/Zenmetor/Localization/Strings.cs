@@ -8,6 +8,7 @@ namespace Zenmetor.Localization
 	{
 		private const string DefaultLocale = "en";
 		private const string TablePath = "Strings/";
+		private const string PackTablePath = "Assets/AssetBundles/Localization/";
 
 		private static string _locale;
 		private static Dictionary<string, string> _table;
@@ -65,15 +66,30 @@ namespace Zenmetor.Localization
 			{
 				if (_table == null)
 				{
-					TextAsset asset = Resources.Load<TextAsset>(TablePath + Locale);
-					if (asset == null)
-					{
-						asset = Resources.Load<TextAsset>(TablePath + DefaultLocale);
-					}
-					_table = Parse(asset != null ? asset.text : string.Empty);
+					_table = LoadTable(Locale) ?? LoadTable(DefaultLocale) ?? new Dictionary<string, string>();
 				}
 				return _table;
 			}
+		}
+
+		// The built-in table of the locale, under the table of the loaded localization pack.
+		private static Dictionary<string, string> LoadTable(string locale)
+		{
+			TextAsset builtIn = Resources.Load<TextAsset>(TablePath + locale);
+			TextAsset packed = Zenmetor.AssetBundles.AssetBundles.Load(PackTablePath + locale + ".txt") as TextAsset;
+			if (builtIn == null && packed == null)
+			{
+				return null;
+			}
+			Dictionary<string, string> table = Parse(builtIn != null ? builtIn.text : string.Empty);
+			if (packed != null)
+			{
+				foreach (KeyValuePair<string, string> entry in Parse(packed.text))
+				{
+					table[entry.Key] = entry.Value;
+				}
+			}
+			return table;
 		}
 
 		private static Dictionary<string, string> Parse(string content)

@@ -1,5 +1,8 @@
 // Stand-in for the content (configs and asset bundles) server: answers a URL with the file at the same path under a local
-// folder: ContentServer/Content/ beside this file, copied to the build output.
+// folder: ContentServer/Content/ beside this file, copied to the build output (a URL without scheme is a path from there).
+// The configs lie under the DEV endpoint's path (EndPointData), the packs at the top, where the offline build names them
+// ("<pack>.version") and ABTesting.xml's bundles points: a pack is its index "<pack>.version" (lines as IndexInfo reads them)
+// and the bundles it lists; super_pack.xml gives each pack's index SHA-1 as its Hash.
 using System;
 using System.IO;
 
@@ -22,8 +25,7 @@ public static class ContentServer
 		{
 			path = path.Substring(0, query);
 		}
-		string full = Path.Combine(root, path.Replace('/', Path.DirectorySeparatorChar));
-		return File.Exists(full) ? full : Path.Combine(root, Path.GetFileName(path));
+		return Path.Combine(root, path.Replace('/', Path.DirectorySeparatorChar));
 	}
 
 	public static byte[] Get(string url)
