@@ -12,9 +12,9 @@ namespace Services
     {
         public CGSOffline() { }
 
-        public void SaveOfflineGame()
+        public void SaveOfflineGame(GameState state = null)
         {
-            var serializedState = JSONCodec.Encode(Env.play.rules.gameState, true);
+            var serializedState = JSONCodec.Encode(state ?? Env.play.rules.gameState, true);
             var bytes = System.Text.Encoding.UTF8.GetBytes(serializedState);
             StorageManager.Write("offline_progress.json", bytes);
         }
@@ -253,7 +253,6 @@ namespace Services
 
         public override void SendCmd_buyAndOpenMysteryBox(Zenmetor.ContractKiller3.Game.Server.Cmd_buyAndOpenMysteryBox.Request.Parameters args, Action<Zenmetor.ContractKiller3.Game.Server.Cmd_buyAndOpenMysteryBox.Response> onResponse)
         {
-            SaveOfflineGame();
             var box = Env.play.reference.Get<MysteryBoxRef>(args.itemId);
             var drop = new List<string>();
             for (int i = 0; i < box.Get_amount(); i++)
@@ -262,6 +261,10 @@ namespace Services
                 var result = LangUtils.GetRandomByWeights(resultBoxConfig.ToDictionary(x => x.storeItemId, x => x.weight));
                 drop.Add(result);
             }
+            // the server's state has the drop at once; the client's gets it when the player claims it
+            var serverRules = new PlayRules(Env.play.reference, Env.play.CloneState(), new ServerCallbacks());
+            drop.ForEach(serverRules.GiveRewardForMysteryBox);
+            SaveOfflineGame(serverRules.gameState);
 
             SimulateDelay(1f, () =>
             {
@@ -560,5 +563,15 @@ namespace Services
         private const string OPPONENT_NAME = "trololosha";
 
         private List<LockData> _locks = new List<LockData>();
+
+        // The offline server's rules tell the client nothing.
+        class ServerCallbacks : IPlayRulesCallbackReceiver
+        {
+            public void OnAddWeapon(string itemId) { }
+            public void OnAddCountable(string itemId) { }
+            public void OnEquipItem(string itemId) { }
+            public void OnCurrencyAmountChanged(CountableItem.Type currency, int newAmount) { }
+            public void OnAddWatchdogItem(string itemId) { }
+        }
     }
 }

@@ -313,7 +313,9 @@ namespace UnityEngine
 						list.Add(ReadValue(type.GetGenericArguments()[0], e));
 					return list;
 				}
-				object value = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
+				// a class without a parameterless constructor is created uninitialized, as Unity's serializer does
+				object value = type.IsValueType ? Activator.CreateInstance(type) : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				if (json.ValueKind == JsonValueKind.Array)
 				{
 					var fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral).ToArray();
