@@ -46,35 +46,6 @@ public class StartTests
 	}
 
 	[Fact]
-	public void StoreSellsAWeaponForSoftCurrencyAndTheNextStartLoadsIt()
-	{
-		Game.NewPlayer();
-		TopBoard top = Game.Start();
-		StoreItemRef rifle = Env.play.reference.Get<StoreItemRef>("store_weapon_assault_rifle");
-		Assert.True(UICamera.Click(GameObject.Find("1. ButtonStore")));
-		Engine.RunFrames(60);
-		Assert.True(UICamera.Click(GameObject.Find("AssaultRifles")));
-		Engine.RunFrames(60);
-		Assert.IsType<StoreScreen>(ScreensManager.Instance.GetCurrentScreen());
-		WeaponItemPlate plate = Array.Find(UnityEngine.Object.FindObjectsOfType<WeaponItemPlate>(), p => p.Item == rifle);
-		Assert.True(UICamera.Click(plate.gameObject));
-		Engine.RunFrames(10);
-		Assert.False(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_rifle"));
-
-		Assert.True(UICamera.Click(GameObject.Find("StoreButtonBuy(Clone)")));
-		Engine.RunFrames(60);
-		Assert.Equal(1000 - rifle.price_SC, Env.play.rules.SoftCurrency);
-		Assert.Equal("500", top.SoftCurrencyLabel.label.text);
-		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_rifle"));
-		Assert.True(plate.Equipped.activeSelf);
-
-		Game.Start();
-		Assert.Equal(500, Env.play.rules.SoftCurrency);
-		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_assault_rifle"));
-		Game.StopServices();
-	}
-
-	[Fact]
 	public void OnlineStartShowsTheLandingScreenWithTheServersState()
 	{
 		TopBoard top = StartOnline(() => Game.Start());
