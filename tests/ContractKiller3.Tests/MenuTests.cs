@@ -9,6 +9,7 @@ public class MenuTests
 	{
 		Game.NewPlayer();
 		Game.Start();
+		int shown = Object.FindObjectsOfType<ModalDialog>().Length; // a new player is told of the VIP event running now
 		Game.Tap("TopBoard/Bank");
 		StandardDialog dialog = Object.FindObjectOfType<StandardDialog>();
 		Assert.Same(GameObject.Find("GUI/ModalDialogs").transform, dialog.Parent.transform.parent);
@@ -16,7 +17,8 @@ public class MenuTests
 
 		Game.Tap("ButtonOk");
 		Assert.Null(Object.FindObjectOfType<StandardDialog>());
-		Assert.False(Singleton.Instance.AreAnyDialogs());
+		Assert.Equal(shown, Object.FindObjectsOfType<ModalDialog>().Length);
+		Assert.Equal(shown > 0, Singleton.Instance.AreAnyDialogs());
 		Game.StopServices();
 	}
 

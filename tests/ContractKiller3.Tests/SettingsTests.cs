@@ -44,24 +44,22 @@ public class SettingsTests
 		Assert.Equal("(5", screen.Lack.label.text);
 
 		Game.Tap("1. ButtonStore");
-		Game.Tap("AssaultRifles");
-		StoreItemRef carbine = Env.play.reference.Get<StoreItemRef>("store_weapon_carbine");
-		Assert.True(UICamera.Click(Array.Find(UnityEngine.Object.FindObjectsOfType<WeaponItemPlate>(), p => p.Item == carbine).gameObject));
-		Engine.RunFrames(10);
+		Game.Tap("SniperRifles");
+		Game.Tap("WeaponItemPlate(Clone)#2");
 		Game.Tap("StoreButtonBuy(Clone)", 120);
 		Assert.Equal("5", top.HardCurrencyLabel.label.text);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<VIPEventRewardDialog>());
 		Game.Tap("Claim");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<VIPEventRewardDialog>());
 		InventoryData inventory = Env.play.rules.gameState.Inventory;
-		Assert.True(inventory.HasWeapon("weapon_vip_famas"));
+		Assert.True(inventory.HasWeapon("weapon_vip_scar"));
 		Assert.False(inventory.HasWeapon("weapon_vip_golden_ak"));
 		Assert.Empty(Env.play.rules.gameState.PlayerData.PendingVIPEventRewards);
 
 		Game.Start();
 		Game.Tap("6. ButtonVIP");
 		Assert.Equal("(5", Game.Screen<VIPEventScreen>().Lack.label.text);
-		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_vip_famas"));
+		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_vip_scar"));
 		Game.StopServices();
 	}
 
@@ -86,11 +84,11 @@ public class SettingsTests
 	public void GameOpenedFromAWeaponLinkShowsThatWeaponInTheStore()
 	{
 		Game.NewPlayer();
-		Zenmetor.DeepLinking.OpenWith("ck3://open?screen=weapon&select=store_weapon_carbine");
+		Zenmetor.DeepLinking.OpenWith("ck3://open?screen=weapon&select=store_weapon_sniper_m82");
 		Game.Boot();
 		Engine.RunFrames(120);
 		Game.Screen<StoreScreen>();
-		Assert.Equal("M4 CARBINE", UnityEngine.Object.FindObjectOfType<StoreScreenContentWeapon>().ItemName.label.text);
+		Assert.Equal("M82 BARRETT", UnityEngine.Object.FindObjectOfType<StoreScreenContentWeapon>().ItemName.label.text);
 		Assert.Null(Zenmetor.DeepLinking.GetURL());
 		Game.StopServices();
 	}
