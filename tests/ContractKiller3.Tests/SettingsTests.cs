@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -90,6 +91,31 @@ public class SettingsTests
 		Game.Screen<StoreScreen>();
 		Assert.Equal("M82 BARRETT", UnityEngine.Object.FindObjectOfType<StoreScreenContentWeapon>().ItemName.label.text);
 		Assert.Null(Zenmetor.DeepLinking.GetURL());
+		Game.StopServices();
+	}
+
+	[Fact]
+	public void LimitedTimeOfferOfTheFirstMissionIsAnnouncedOnceAndOpensFromTheLandingScreensPlate()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Assert.False(Game.Screen<LandingScreen>().LTOPlate.gameObject.activeSelf);
+		DateTime now = Env.serverTime.UtcNow;
+		Env.play.rules.StartMission("mission_1", now);
+		Env.play.rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
+		Game.Tap("7. ButtonCampaign");
+		Game.Tap("0. ButtonHome");
+		LimitedTimeOfferDialog dialog = UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>();
+		Assert.Equal("LIMITED TIME OFFER", dialog.Title.label.text);
+		Assert.Equal("SNIPER PACK", dialog.Pack1Container.GetComponentInChildren<ItemPackContentPlate>().NameLabel.label.text);
+		Game.Tap("LimitedTimeOfferDialog(Clone)/Close");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>());
+
+		Game.Tap("7. ButtonCampaign");
+		Game.Tap("0. ButtonHome");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>());
+		Game.Tap("LimitedTimeOffer");
+		Assert.StartsWith("TIME LEFT: 47:59:", UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>().TimeLeft.label.text);
 		Game.StopServices();
 	}
 }
