@@ -196,14 +196,14 @@ namespace Services
 
         public override void SendCmd_buyWeaponUpgrade(Zenmetor.ContractKiller3.Game.Server.Cmd_buyWeaponUpgrade.Request.Parameters args, Action<Zenmetor.ContractKiller3.Game.Server.Cmd_buyWeaponUpgrade.Response> onResponse)
         {
-            SaveOfflineGame();
             LangUtils.InvokeEvent(onResponse, new Zenmetor.ContractKiller3.Game.Server.Cmd_buyWeaponUpgrade.Response(){serverTime = DateTime.UtcNow} );
+            SaveOfflineGame();
         }
 
         public override void SendCmd_buyBaseUpgrade(Zenmetor.ContractKiller3.Game.Server.Cmd_buyBaseUpgrade.Request.Parameters args, Action<Zenmetor.ContractKiller3.Game.Server.Cmd_buyBaseUpgrade.Response> onResponse)
         {
-            SaveOfflineGame();
             LangUtils.InvokeEvent(onResponse, new Zenmetor.ContractKiller3.Game.Server.Cmd_buyBaseUpgrade.Response(){serverTime = DateTime.UtcNow} );
+            SaveOfflineGame();
         }
 
         public override void SendCmd_buyWeapon(Zenmetor.ContractKiller3.Game.Server.Cmd_buyWeapon.Request.Parameters args, Action<Zenmetor.ContractKiller3.Game.Server.Cmd_buyWeapon.Response> onResponse)
