@@ -32,6 +32,7 @@ public static class Game
 		Engine.Reset();
 		Env.OnUpdate = null;
 		Env.flags = new FlagsWrapper<EnvFlags>();
+		typeof(GameMessenger).GetField("_messages", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<Message>());
 		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
 		Application.LoadLevel(LevelLoader.BOOT_LEVEL);
 		new GameObject("Env").AddComponent<EnvComponent>();
