@@ -50,7 +50,7 @@ public class UpgradeTests
 		Assert.NotNull(Env.watchdog.GetItem("store_wu_pistol_fire_rate_1"));
 		Game.Tap("StoreButtonBuy(Clone)", 180);
 		Assert.Null(Env.watchdog.GetItem("store_wu_pistol_fire_rate_1"));
-		Assert.Equal(7, Env.play.rules.HardCurrency);
+		Assert.Equal(6, Env.play.rules.HardCurrency);
 		Assert.Equal("16", Game.Screen<UpgradesScreen>().PowerLabel.label.text.Substring(0, 2));
 
 		Game.Start();
@@ -68,11 +68,13 @@ public class UpgradeTests
 		UpgradeNodePlate reload = Array.Find(UnityEngine.Object.FindObjectsOfType<UpgradeNodePlate>(), p => p.Ref.id == "wu_pistol_reload_time_1");
 		Assert.True(UICamera.Click(reload.gameObject));
 		Engine.RunFrames(60);
-		Assert.Equal("2,000", GameObject.Find("StoreButtonBuy(Clone)/Amount").GetComponent<UILabel>().text);
+		Assert.Equal("5,000", GameObject.Find("StoreButtonBuy(Clone)/PriceBlock/Amount").GetComponent<UILabel>().text);
 
-		Engine.rethrowExceptions = false; // the bank that a lack of currency opens is issue 20's view
 		Game.Tap("StoreButtonBuy(Clone)", 180);
-		Assert.Equal(1000, Env.play.rules.SoftCurrency);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<CurrencyConversionDialog>());
+		Game.Tap("Close");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<CurrencyConversionDialog>());
+		Assert.Equal(new[] { 1000, 10 }, new[] { Env.play.rules.SoftCurrency, Env.play.rules.HardCurrency });
 		Assert.Null(Env.watchdog.GetItem("store_wu_pistol_reload_time_1"));
 		Assert.False(Env.play.rules.IsUpgradePurchaised("wu_pistol_reload_time_1"));
 		Game.StopServices();
@@ -98,7 +100,7 @@ public class UpgradeTests
 
 		Game.Tap("StoreButtonBuy(Clone)", 180);
 		Assert.Equal(2, Env.play.GetEquippedBaseDescriptor().UpgradeTier);
-		Assert.Equal(new[] { 550, 6 }, new[] { Env.play.rules.SoftCurrency, Env.play.rules.HardCurrency });
+		Assert.Equal(new[] { 550, 5 }, new[] { Env.play.rules.SoftCurrency, Env.play.rules.HardCurrency });
 
 		Game.Start();
 		Assert.Equal(2, Env.play.GetEquippedBaseDescriptor().UpgradeTier);
