@@ -42,13 +42,19 @@ public class SettingsTests
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<VIPEventStartedDialog>());
 		Game.Tap("ViewEvent");
 		VIPEventScreen screen = Game.Screen<VIPEventScreen>();
-		Assert.Equal("(5", screen.Lack.label.text);
+		Assert.Equal("(10", screen.Lack.label.text);
 
 		Game.Tap("1. ButtonStore");
 		Game.Tap("SniperRifles");
 		Game.Tap("WeaponItemPlate(Clone)#2");
 		Game.Tap("StoreButtonBuy(Clone)", 120);
 		Assert.Equal("5", top.HardCurrencyLabel.label.text);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<VIPEventRewardDialog>());
+		Game.Tap("TopBoard/Back");
+		Game.Tap("EquipmentPlate");
+		Assert.True(UICamera.Click(Array.Find(UnityEngine.Object.FindObjectsOfType<BigItemPlate>(), p => p.Item.id == "store_armor_heavy").BuyButton.gameObject));
+		Engine.RunFrames(120);
+		Assert.Equal("0", top.HardCurrencyLabel.label.text);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<VIPEventRewardDialog>());
 		Game.Tap("Claim");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<VIPEventRewardDialog>());
@@ -59,7 +65,7 @@ public class SettingsTests
 
 		Game.Start();
 		Game.Tap("6. ButtonVIP");
-		Assert.Equal("(5", Game.Screen<VIPEventScreen>().Lack.label.text);
+		Assert.Equal("(10", Game.Screen<VIPEventScreen>().Lack.label.text);
 		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_vip_scar"));
 		Game.StopServices();
 	}

@@ -11,6 +11,7 @@ public class UpgradeTests
 	{
 		Game.NewPlayer();
 		Game.Start();
+		Game.Tap("ViewEvent"); // a new player is first told of the VIP event running now
 		Assert.Equal(5, Env.play.rules.gameState.Inventory.GetCountableItemCount("part_m4a1"));
 		Game.Tap("2. ButtonCraft");
 		Assert.Equal("weapon_m4a1", Game.Screen<StoreScreen>().GetComponentInChildren<StoreScreenContentWeapon>().ItemRef.Get_item_id());
