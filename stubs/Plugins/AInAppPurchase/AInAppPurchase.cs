@@ -1,5 +1,6 @@
 // Stand-in for the Zenmetor.Plugins.AInAppPurchase Android billing plug-in: lists every product the game queries, as the
 // store lists the products registered for the game; answers unpaid: a purchase succeeds only for a sku a test has approved.
+// The store can rate the game: its rating page is written to the log.
 using System;
 using System.Collections.Generic;
 
@@ -67,9 +68,10 @@ namespace Zenmetor.Plugins.AInAppPurchase
 
 	public static class Marketplace
 	{
+		// A phone's store can rate the game; more games are not offered.
 		public static bool IsSupported(StoreCapability capability)
 		{
-			return false;
+			return capability == StoreCapability.RATE || capability == StoreCapability.CanLaunchRateTheGame;
 		}
 
 		public static void LaunchGetMoreGames()
@@ -78,6 +80,7 @@ namespace Zenmetor.Plugins.AInAppPurchase
 
 		public static void LaunchRateTheGame()
 		{
+			UnityEngine.Debug.Log("Marketplace: rate the game at market://details?id=com.zenmetor.contractkiller3");
 		}
 	}
 }
