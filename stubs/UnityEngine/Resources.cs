@@ -12,6 +12,7 @@
 //   *.asset   a ScriptableObject (JSON): { "$type": "Namespace.TypeName", "someField": 3, ... }
 //   *.mat     a Material (JSON): { "shader": "Shader/Name", "textures": { "_Name": [width, height] } } (textures are
 //             blank placeholders of that size; "textures" is optional)
+//   *.tex     a Texture2D (JSON): [width, height] (a blank placeholder of that size)
 //   other     a TextAsset (text and bytes of the file, any extension, e.g. .txt, .json, .xml, .bytes)
 //
 // Field values (public or [SerializeField] fields, set by name; for engine types also settable properties):
@@ -137,6 +138,9 @@ namespace UnityEngine
 					asset = ReadScriptableObject(file);
 				else if (ext == ".mat")
 					asset = ReadMaterial(file);
+				else if (ext == ".tex")
+					using (var doc = ParseFile(file))
+						asset = new Texture2D(doc.RootElement[0].GetInt32(), doc.RootElement[1].GetInt32());
 				else
 					asset = new TextAsset(name, File.ReadAllBytes(file));
 			}

@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Services;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Localization;
+
+public class CampaignTests
+{
+	static void TapPlateOf(string missionId)
+	{
+		MissionNodePlate plate = UnityEngine.Object.FindObjectsOfType<MissionNodePlate>().First(p => p.CurrentMission != null && p.CurrentMission.id == missionId);
+		Assert.True(UICamera.Click(plate.gameObject));
+		Engine.RunFrames(60);
+	}
+
+	static string Amount(Transform position)
+	{
+		return position.GetComponentInChildren<RewardPlate>().rewardAmountLabel.label.text;
+	}
+
+	[Fact]
+	public void MissionPlateOpensTheBriefingWithTheMissionsRewardsAndWeapons()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Game.Tap("7. ButtonCampaign");
+		Game.Tap("Continue");
+		MissionRef mission = Env.play.reference.Get<MissionRef>("mission_1_1");
+		RewardRef reward = Env.play.reference.Get<RewardRef>(mission.reward_id_win);
+		TapPlateOf(mission.id);
+
+		var briefing = UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>();
+		Assert.True(Game.Screen<PVECampaignScreen>().HasSidePanel);
+		Assert.Equal(Strings.GetString(mission.lid_name), briefing.MissionDescriptionTitleRegular.label.text);
+		Assert.Equal(new[] { reward.xp.ToString(), reward.sc.ToString(), mission.intel.ToString() }, briefing.RewardPlatesPositions.Take(3).Select(Amount));
+		Assert.Equal("weapon_pistol", briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().Ref.id);
+		Assert.Equal(WeaponType.Sniper, briefing.RightWeaponParent.GetComponentInChildren<WeaponPlateEmpty>().WeaponType);
+		Game.StopServices();
+	}
+
+	// The mission's scenes are not written: the level stops after asking for the first one (its nav mesh).
+	[Fact]
+	public void PlayOnTheBriefingShowsTheGameplayLoadingScreenAndAsksForTheMissionsFirstScene()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Game.Tap("7. ButtonCampaign");
+		Game.Tap("Continue");
+		TapPlateOf("mission_1_1");
+		Engine.rethrowExceptions = false;
+		Game.Tap("ButtonFight", 120);
+
+		Assert.Equal("mission_1_1", Env.play.rules.gameState.ActiveMissionID);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameplayLoadingScreen>());
+		Assert.NotNull(Level.Instance);
+		Assert.Equal("downtown", Application.loadedLevelName);
+		Game.StopServices();
+	}
+
+	[Fact]
+	public void FinishedMissionsRewardsAreAppliedAndSaved()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Env.play.StartMission("mission_1_1");
+		Engine.RunFrames(10);
+		MethodInfo onComplete = typeof(Play).GetMethod("OnFinishMissionCommandComplete", BindingFlags.NonPublic | BindingFlags.Instance);
+		Env.cgs.SendCmd_finishMission(new Cmd_finishMission.Request.Parameters { result = new MissionResult { win = true } },
+			response => { response.win = true; onComplete.Invoke(Env.play, new object[] { response, false, 0f }); });
+		Engine.RunFrames(60);
+		Assert.Equal(Strings.GetString("LID_VICTORY"), Assert.Single(UnityEngine.Object.FindObjectsOfType<ResultDialog>()).Title.label.text);
+		Game.Tap("Claim");
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelUpDialog>());
+		Game.Tap("Continue");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<ModalDialogContent>());
+
+		// 1000 SC + 300 for the mission + 500 for level 2; 10 HC + 5 for level 2
+		GameState saved = ((CGSOffline)Env.cgs).LoadOfflineGame();
+		foreach (GameState state in new[] { Env.play.rules.gameState, saved })
+		{
+			Assert.Equal(1800, state.Inventory.SoftCurrency);
+			Assert.Equal(15, state.Inventory.HardCurrency);
+			Assert.Equal(500, state.PlayerData.Experience);
+			Assert.Contains(state.PlayerData.CompletedMissions_02, m => m.Id == "mission_1_1");
+		}
+		Assert.Equal(2, Env.play.rules.GetPlayerLevel());
+		Game.StopServices();
+	}
+}
