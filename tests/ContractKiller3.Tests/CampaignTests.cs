@@ -11,6 +11,14 @@ using Zenmetor.Localization;
 
 public class CampaignTests
 {
+	// The map remembers the last selected mission and side panel in static fields: each test starts as a new program does.
+	public CampaignTests()
+	{
+		PVECampaignScreen.LastTimeSidePanelWasShown = false;
+		typeof(PVECampaignScreen).GetField("_lastSelectedMissionId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		((System.Collections.IDictionary)typeof(PVECampaignScreen).GetField("_lastSelectedPlateInChapter", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+	}
+
 	static void TapPlateOf(string missionId)
 	{
 		MissionNodePlate plate = UnityEngine.Object.FindObjectsOfType<MissionNodePlate>().First(p => p.CurrentMission != null && p.CurrentMission.id == missionId);
@@ -40,6 +48,48 @@ public class CampaignTests
 		Assert.Equal(new[] { reward.xp.ToString(), reward.sc.ToString(), mission.intel.ToString() }, briefing.RewardPlatesPositions.Take(3).Select(Amount));
 		Assert.Equal("weapon_pistol", briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().Ref.id);
 		Assert.Equal(WeaponType.Sniper, briefing.RightWeaponParent.GetComponentInChildren<WeaponPlateEmpty>().WeaponType);
+		Game.StopServices();
+	}
+
+	[Fact]
+	public void MissionBeyondTheWeaponsPowerAndChapterBeforeItsUnlockShowTheirLockPanels()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Game.Tap("7. ButtonCampaign");
+		Game.Tap("Continue");
+		TapPlateOf("mission_1_3");
+		var weaponLock = UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelWeaponLock>();
+		Assert.Equal("15", weaponLock.RequiredPowerLabel.label.text);
+		Assert.True(weaponLock.StoreButton.activeSelf);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>());
+
+		Game.Tap("TopBoard/Back");
+		Game.Tap("ChapterSelectionPlate(Clone)#3");
+		PVECampaignScreen map = Game.Screen<PVECampaignScreen>();
+		Assert.True(map.ChapterInfoOverlayPlate.IsActive());
+		Assert.Equal(Strings.GetString("LID_CHAPTER_3"), map.ChapterInfoOverlayPlate.Title.label.text);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<MissionNodePlate>());
+		Game.StopServices();
+	}
+
+	// A repeatable mission is locked by its timer once won; buying its set's reset opens its briefing at once.
+	[Fact]
+	public void WonRepeatableMissionWaitsForItsTimerUnlessTheResetIsBought()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Env.play.rules.StartMission("mission_2_2", Env.serverTime.UtcNow);
+		Env.play.rules.FinishMission(true, false, Env.serverTime.UtcNow, "reward_mission_2_2", new System.Collections.Generic.List<StoreItemRef>());
+		Game.Tap("7. ButtonCampaign");
+		Game.Tap("ChapterSelectionPlate(Clone)#2");
+		TapPlateOf("mission_2_2");
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelTimer>());
+
+		Game.Tap("StoreButtonBuy(Clone)");
+		Assert.Equal(5, Env.play.rules.gameState.Inventory.HardCurrency);
+		Assert.False(Env.play.rules.IsMissionLockedByTimer("mission_2_2", Env.serverTime.UtcNow));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>());
 		Game.StopServices();
 	}
 
