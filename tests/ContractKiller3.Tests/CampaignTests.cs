@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Reflection;
 using Services;
@@ -112,6 +111,8 @@ public class CampaignTests
 		Game.StopServices();
 	}
 
+	// Play.FinishMission reads the objective of the GameScene, which is not written: the test sends the offline server's
+	// finishMission itself and hands its answer to Play.OnFinishMissionCommandComplete, as FinishMission does.
 	[Fact]
 	public void FinishedMissionsRewardsAreAppliedAndSaved()
 	{
