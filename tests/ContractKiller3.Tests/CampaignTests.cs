@@ -36,7 +36,7 @@ public class CampaignTests
 		Game.NewPlayer();
 		Game.Start();
 		Game.Tap("7. ButtonCampaign");
-		Game.Tap("Continue");
+		Game.Tap("StoryDialog(Clone)/Continue");
 		MissionRef mission = Env.play.reference.Get<MissionRef>("mission_1_1");
 		RewardRef reward = Env.play.reference.Get<RewardRef>(mission.reward_id_win);
 		TapPlateOf(mission.id);
@@ -56,7 +56,7 @@ public class CampaignTests
 		Game.NewPlayer();
 		Game.Start();
 		Game.Tap("7. ButtonCampaign");
-		Game.Tap("Continue");
+		Game.Tap("StoryDialog(Clone)/Continue");
 		TapPlateOf("mission_1_3");
 		var weaponLock = UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelWeaponLock>();
 		Assert.Equal("15", weaponLock.RequiredPowerLabel.label.text);
@@ -83,9 +83,10 @@ public class CampaignTests
 		Game.Tap("7. ButtonCampaign");
 		Game.Tap("ChapterSelectionPlate(Clone)#2");
 		TapPlateOf("mission_2_2");
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelTimer>());
+		var timer = UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelTimer>();
 
-		Game.Tap("StoreButtonBuy(Clone)");
+		Assert.True(UICamera.Click(timer.BuyButtonPlace.GetComponentInChildren<StoreBuyButton>().gameObject));
+		Engine.RunFrames(60);
 		Assert.Equal(5, Env.play.rules.gameState.Inventory.HardCurrency);
 		Assert.False(Env.play.rules.IsMissionLockedByTimer("mission_2_2", Env.serverTime.UtcNow));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>());
@@ -99,7 +100,7 @@ public class CampaignTests
 		Game.NewPlayer();
 		Game.Start();
 		Game.Tap("7. ButtonCampaign");
-		Game.Tap("Continue");
+		Game.Tap("StoryDialog(Clone)/Continue");
 		TapPlateOf("mission_1_1");
 		Engine.rethrowExceptions = false;
 		Game.Tap("ButtonFight", 120);
@@ -125,9 +126,9 @@ public class CampaignTests
 			response => { response.win = true; onComplete.Invoke(Env.play, new object[] { response, false, 0f }); });
 		Engine.RunFrames(60);
 		Assert.Equal(Strings.GetString("LID_VICTORY"), Assert.Single(UnityEngine.Object.FindObjectsOfType<ResultDialog>()).Title.label.text);
-		Game.Tap("Claim");
+		Game.Tap("ResultDialog(Clone)/Claim");
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelUpDialog>());
-		Game.Tap("Continue");
+		Game.Tap("LevelUpDialog(Clone)/Continue");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<ModalDialogContent>());
 
 		// 1000 SC + 300 for the mission + 500 for level 2; 10 HC + 5 for level 2
