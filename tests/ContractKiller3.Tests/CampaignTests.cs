@@ -37,6 +37,7 @@ public class CampaignTests
 		Game.Start();
 		Game.Tap("7. ButtonCampaign");
 		Game.Tap("StoryDialog(Clone)/Continue");
+		Game.Tap("ChapterInfoOverlayPlate/Button");
 		MissionRef mission = Env.play.reference.Get<MissionRef>("mission_1_1");
 		RewardRef reward = Env.play.reference.Get<RewardRef>(mission.reward_id_win);
 		TapPlateOf(mission.id);
@@ -57,10 +58,11 @@ public class CampaignTests
 		Game.Start();
 		Game.Tap("7. ButtonCampaign");
 		Game.Tap("StoryDialog(Clone)/Continue");
+		Game.Tap("ChapterInfoOverlayPlate/Button");
 		TapPlateOf("mission_1_3");
 		var weaponLock = UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelWeaponLock>();
 		Assert.Equal("15", weaponLock.RequiredPowerLabel.label.text);
-		Assert.True(weaponLock.StoreButton.activeSelf);
+		Assert.True(weaponLock.UpgradeButton.activeSelf);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>());
 
 		Game.Tap("TopBoard/Back");
@@ -82,6 +84,7 @@ public class CampaignTests
 		Env.play.rules.FinishMission(true, false, Env.serverTime.UtcNow, "reward_mission_2_2", new System.Collections.Generic.List<StoreItemRef>());
 		Game.Tap("7. ButtonCampaign");
 		Game.Tap("ChapterSelectionPlate(Clone)#2");
+		Game.Tap("ChapterInfoOverlayPlate/Button");
 		TapPlateOf("mission_2_2");
 		var timer = UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelTimer>();
 
@@ -101,6 +104,7 @@ public class CampaignTests
 		Game.Start();
 		Game.Tap("7. ButtonCampaign");
 		Game.Tap("StoryDialog(Clone)/Continue");
+		Game.Tap("ChapterInfoOverlayPlate/Button");
 		TapPlateOf("mission_1_1");
 		Engine.rethrowExceptions = false;
 		Game.Tap("ButtonFight", 120);
