@@ -109,7 +109,7 @@ public class SettingsTests
 		DateTime now = Env.serverTime.UtcNow;
 		Env.play.rules.StartMission("mission_1", now);
 		Env.play.rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
-		Game.Tap("7. ButtonCampaign");
+		Game.Tap("1. ButtonStore");
 		Game.Tap("0. ButtonHome");
 		LimitedTimeOfferDialog dialog = UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>();
 		Assert.Equal("LIMITED TIME OFFER", dialog.Title.label.text);
@@ -117,7 +117,7 @@ public class SettingsTests
 		Game.Tap("LimitedTimeOfferDialog(Clone)/Close");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>());
 
-		Game.Tap("7. ButtonCampaign");
+		Game.Tap("1. ButtonStore");
 		Game.Tap("0. ButtonHome");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>());
 		Game.Tap("LimitedTimeOffer");
