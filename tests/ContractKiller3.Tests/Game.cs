@@ -32,6 +32,10 @@ public static class Game
 		Engine.Reset();
 		// What the last game's objects subscribed to dies with them, as with the process on a phone.
 		((System.Collections.IList)typeof(GameMessenger).GetField("_messages", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		// The map remembers the last selected mission and side panel in static fields: a new program starts without them.
+		PVECampaignScreen.LastTimeSidePanelWasShown = false;
+		typeof(PVECampaignScreen).GetField("_lastSelectedMissionId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		((System.Collections.IDictionary)typeof(PVECampaignScreen).GetField("_lastSelectedPlateInChapter", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		Env.OnUpdate = null;
 		Env.flags = new FlagsWrapper<EnvFlags>();
 		typeof(GameMessenger).GetField("_messages", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<Message>());
