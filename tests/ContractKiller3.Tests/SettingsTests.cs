@@ -124,4 +124,34 @@ public class SettingsTests
 		Assert.StartsWith("TIME LEFT: 47:59:", UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>().TimeLeft.label.text);
 		Game.StopServices();
 	}
+
+	[Fact]
+	public void RateMeFollowsAWonMissionThatTriggersItUntilThePlayerRates()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Game.Tap("ViewEvent");
+		Game.Tap("7. ButtonCampaign");
+		Game.Tap("StoryDialog(Clone)/Continue");
+		Game.Tap("ChapterInfoOverlayPlate/Button", 300);
+		WinAfterTheScenes("mission_1_2");
+		Game.Tap("Rate");
+		Assert.True(Env.play.rules.gameState.RatedOrDenied);
+
+		WinAfterTheScenes("mission_1_2");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<RateMeDialog>());
+		Game.StopServices();
+	}
+
+	// What Play.FinishMission keeps of a won mission before its scenes' part, then the map as the player comes back to it.
+	static void WinAfterTheScenes(string missionId)
+	{
+		DateTime now = Env.serverTime.UtcNow;
+		Env.play.rules.StartMission(missionId, now);
+		Env.play.rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
+		Env.staticData.LastMissionCompleted = true;
+		Env.staticData.RateMeShowed = false;
+		Game.Tap("0. ButtonHome");
+		Game.Tap("7. ButtonCampaign", 300);
+	}
 }
