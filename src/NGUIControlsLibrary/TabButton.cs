@@ -5,6 +5,9 @@ namespace NGUIControlsLibrary
 	public class TabButton : MonoBehaviour
 	{
 		public TabControl Control;
+		// The handler that a selection announced by the control reaches (as UIButtonMessage wires a button).
+		public GameObject target;
+		public string functionName;
 
 		public bool IsSelected { get; internal set; }
 

@@ -48,7 +48,11 @@ namespace NGUIControlsLibrary
 			if (button != null)
 				button.IsSelected = true;
 			if (notify)
+			{
 				OnSelected.InvokeEvent(button);
+				if (button != null && button.target != null)
+					button.target.SendMessage(button.functionName, SendMessageOptions.DontRequireReceiver);
+			}
 		}
 
 		public void ResetSelection(bool notify)
