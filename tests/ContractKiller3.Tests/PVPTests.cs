@@ -1,5 +1,7 @@
+using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.Localization;
 
 public class PVPTests
 {
@@ -27,6 +29,33 @@ public class PVPTests
 		Game.Start();
 		Assert.Equal(1000 - prices[0] - prices[1], Env.play.rules.SoftCurrency);
 		Assert.Equal(prices[2], Env.play.rules.GetPvpFindPrice());
+		Game.StopServices();
+	}
+
+	// The phone's keyboard fills the nickname's input: the test sets its value.
+	[Fact]
+	public void NicknameDialogRefusesAnEmptyNameAndKeepsAGoodOne()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Game.Tap("5. ButtonPVP");
+		NicknameDialog dialog = Object.FindObjectOfType<NicknameDialog>();
+		dialog.InputControl.value = "";
+		Game.Tap("NicknameDialog(Clone)/ButtonOk", 120);
+		StandardDialog error = Object.FindObjectOfType<StandardDialog>();
+		Assert.Equal(Strings.GetString("LID_NICKNAME_EMPTY"), error.Message.label.text);
+		Game.Tap("OkGroup/ButtonOk");
+		Assert.False(Env.play.rules.gameState.nicknameChanged);
+
+		dialog.InputControl.value = "Agent47";
+		Game.Tap("NicknameDialog(Clone)/ButtonOk", 120);
+		Assert.Null(Object.FindObjectOfType<ModalDialogContent>());
+		Assert.Equal("Agent47", Game.Screen<PVPLandingScreen>().CommonPanel.Name.label.text);
+
+		Game.Start();
+		Assert.Equal("Agent47", Env.play.rules.gameState.nickname);
+		Game.Tap("5. ButtonPVP");
+		Assert.Null(Object.FindObjectOfType<NicknameDialog>());
 		Game.StopServices();
 	}
 }
