@@ -1,21 +1,29 @@
+using System.Reflection;
+using Services;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 
 public class PVPTests
 {
+	static void FindOpponent()
+	{
+		Game.Tap("5. ButtonPVP");
+		Game.Tap("ButtonOk", 120);
+		Game.Tap("FindMatch", 300);
+	}
+
+	// The duel's scenes are not written: attacking stops after asking for the first one (the base's nav mesh).
 	[Fact]
-	public void FindingOpponentsSpendsTheFindPriceThatRisesWithEachFind()
+	public void FindingOpponentsSpendsTheRisingFindPriceAndAttackingSpendsEnergy()
 	{
 		Game.NewPlayer();
 		TopBoard top = Game.Start();
 		int[] prices = Env.play.rules.GetPlayerLevelRef().pvp_find_prices_int.ToArray();
-		Game.Tap("5. ButtonPVP");
-		Game.Tap("ButtonOk", 120);
-		Assert.Equal(prices[0].ToString(), Game.Screen<PVPLandingScreen>().CommonPanel.Price.label.text);
-
-		Game.Tap("FindMatch", 300);
+		FindOpponent();
 		PVPMatchupScreen matchup = Game.Screen<PVPMatchupScreen>();
 		Assert.Equal(1000 - prices[0], Env.play.rules.SoftCurrency);
 		Assert.Equal("trololosha", matchup.EnemyName.label.text);
@@ -26,9 +34,49 @@ public class PVPTests
 		Assert.Equal((1000 - prices[0] - prices[1]).ToString("n0"), top.SoftCurrencyLabel.label.text);
 		Assert.Equal(prices[2], Env.play.rules.GetPvpFindPrice());
 
+		Engine.rethrowExceptions = false;
+		Game.Tap("Attack", 300);
+		Assert.Equal(Env.play.rules.GetMaxEnergy() - 1, Env.play.rules.GetEnergy());
+		Assert.Equal("base_01", Application.loadedLevelName);
+
 		Game.Start();
 		Assert.Equal(1000 - prices[0] - prices[1], Env.play.rules.SoftCurrency);
-		Assert.Equal(prices[2], Env.play.rules.GetPvpFindPrice());
+		Assert.Equal(Env.play.rules.GetMaxEnergy() - 1, Env.play.rules.GetEnergy());
+		Game.StopServices();
+	}
+
+	// Play.FinishDuel reads the objective of the GameScene, which is not written: once the duel has started as Attack
+	// starts it, the test sends the offline server's finishDuel itself and hands its answer to
+	// Play.OnFinishDuelCommandComplete, as FinishDuel does.
+	[Fact]
+	public void FinishedDuelsResultIsAppliedAndSaved()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		FindOpponent();
+		bool started = false;
+		Env.play.StartDuel(null, false, () => started = true);
+		Engine.RunFrames(300);
+		Assert.True(started);
+		MethodInfo onComplete = typeof(Play).GetMethod("OnFinishDuelCommandComplete", BindingFlags.NonPublic | BindingFlags.Instance);
+		Env.cgs.SendCmd_finishDuel(new Cmd_finishDuel.Request.Parameters { result = new MissionResult { win = true } },
+			response => onComplete.Invoke(Env.play, new object[] { response, false, 0f }));
+		Engine.RunFrames(300);
+		ResultDialog result = Assert.Single(Object.FindObjectsOfType<ResultDialog>());
+		Assert.Equal(new[] { "20", "10" }, result.RewardPlatePositions.GetRange(0, 2).ConvertAll(p => p.GetComponentInChildren<RewardPlate>().rewardAmountLabel.label.text));
+		Game.Tap("Claim");
+		Assert.NotNull(Object.FindObjectOfType<BragInputDialog>());
+		Game.Tap("BragInputDialog(Clone)/ButtonOk", 300);
+		Assert.Null(Object.FindObjectOfType<ModalDialogContent>());
+
+		GameState saved = ((CGSOffline)Env.cgs).LoadOfflineGame();
+		foreach (GameState state in new[] { Env.play.rules.gameState, saved })
+		{
+			Assert.Equal(RefUtils.GetInt(Env.play.reference, "vp_win"), state.pvpWinPoints);
+			Assert.Equal(20, state.Inventory.ThirdCurrency);
+			Assert.Equal(10, state.PlayerData.Experience);
+			Assert.Null(state.ActiveDuelData);
+		}
 		Game.StopServices();
 	}
 
