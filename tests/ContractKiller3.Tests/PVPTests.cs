@@ -106,4 +106,53 @@ public class PVPTests
 		Assert.Null(Object.FindObjectOfType<NicknameDialog>());
 		Game.StopServices();
 	}
+
+	// All in spends every bar; with none left, finding an opponent opens the energy dialog, where a recharger is bought and used.
+	[Fact]
+	public void WithNoEnergyLeftTheEnergyDialogOpensAndARechargerRefillsIt()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		FindOpponent();
+		Engine.rethrowExceptions = false;
+		Game.Tap("AllIn", 300);
+		Game.Start();
+		Assert.Equal(0, Env.play.rules.GetEnergy());
+		Game.Tap("5. ButtonPVP");
+		Game.Tap("FindMatch");
+		Assert.NotNull(Object.FindObjectOfType<EnergyDialog>());
+		Game.Screen<PVPLandingScreen>();
+
+		StoreItemRef full = Env.play.rules.GetRefillEnergyItem(true);
+		Game.Tap("FullEnergyRecharger/ButtonBuy");
+		Assert.Equal(10 - full.price_HC, Env.play.rules.HardCurrency);
+		Assert.Equal(1, Env.play.rules.GetAmount(full.Get_item_id()));
+		Game.Tap("FullEnergyRecharger/ButtonUse");
+		Assert.Equal(Env.play.rules.GetMaxEnergy(), Env.play.rules.GetEnergy());
+		Assert.Equal(0, Env.play.rules.GetAmount(full.Get_item_id()));
+		Game.Tap("EnergyDialog(Clone)/ButtonOk");
+		Assert.Null(Object.FindObjectOfType<EnergyDialog>());
+		Game.StopServices();
+	}
+
+	// The social screen opens on the battle log; its tabs switch the pages.
+	[Fact]
+	public void SocialScreensTabsShowTheBattleLogAndTheLeaderboards()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Game.Tap("4. ButtonSocial");
+		SocialScreen social = Game.Screen<SocialScreen>();
+		Assert.True(social.BattleLog.gameObject.activeSelf);
+		Assert.False(social.Leaderboards.gameObject.activeSelf);
+		Assert.Equal(string.Format(Strings.GetString("LID_BATTLELOG_PAGES"), 1, 0), social.BattleLog.pagesLabel.label.text);
+
+		Game.Tap("2. LeaderboardsButton");
+		Assert.True(social.Leaderboards.gameObject.activeSelf);
+		Assert.False(social.BattleLog.gameObject.activeSelf);
+		Assert.Equal("LeaderboardSocial", social.GetScreenName());
+		Game.Tap("1. BattleLogButton");
+		Assert.True(social.BattleLog.gameObject.activeSelf);
+		Game.StopServices();
+	}
 }
