@@ -24,6 +24,8 @@ public static class Game
 		{
 			Env.ShutdownService(service);
 		}
+		// The services that the game starts on demand are started anew, as in a new process.
+		Env.droneTutorial = null;
 	}
 
 	public static void Boot()

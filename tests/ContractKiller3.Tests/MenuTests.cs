@@ -33,4 +33,23 @@ public class MenuTests
 		Assert.False(GameObject.Find("TopBoard/Back"));
 		Game.StopServices();
 	}
+
+	// Once the player owns the parts of the tutorial's drone, the drone tutorial leads through the bottom board's base tab,
+	// the drones plate, the craft and the equip buttons.
+	[Fact]
+	public void DroneTutorialLeadsFromTheBaseTabToTheCraftedDrone()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Env.play.rules.gameState.Inventory.AddCountableItem("drone_part_minigun", 5);
+		Engine.RunFrames(300);
+		Assert.True(Env.droneTutorial.Executing);
+		foreach (string name in new[] { "3. ButtonBaseManagment", "DronesPlate", "StoryDialog(Clone)/Continue", "ContentDrone/Craft", "ContentDrone/Equip", "StoryDialog(Clone)/Continue" })
+		{
+			Game.Tap(name);
+		}
+		Assert.True(Env.play.rules.gameState.DroneTutorialCompleted);
+		Assert.False(Singleton.Instance.AreAnyDialogs());
+		Game.StopServices();
+	}
 }
