@@ -43,6 +43,7 @@ public class MenuTests
 	{
 		Game.NewPlayer();
 		Game.Start();
+		Game.Tap("ViewEvent"); // a new player is first told of the VIP event running now
 		Env.play.rules.gameState.Inventory.AddCountableItem("drone_part_minigun", 5);
 		Engine.RunFrames(300);
 		Assert.True(Env.droneTutorial.Executing);

@@ -53,6 +53,7 @@ public class PVPTests
 	{
 		Game.NewPlayer();
 		Game.Start();
+		Game.Tap("ViewEvent"); // a new player is first told of the VIP event running now
 		FindOpponent();
 		bool started = false;
 		Env.play.StartDuel(null, false, () => started = true);
@@ -86,6 +87,7 @@ public class PVPTests
 	{
 		Game.NewPlayer();
 		Game.Start();
+		Game.Tap("ViewEvent"); // a new player is first told of the VIP event running now
 		Game.Tap("5. ButtonPVP");
 		NicknameDialog dialog = Object.FindObjectOfType<NicknameDialog>();
 		dialog.InputControl.value = "";
