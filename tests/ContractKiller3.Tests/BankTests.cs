@@ -46,4 +46,28 @@ public class BankTests
 			Game.StopServices();
 		}
 	}
+
+	// A TC shortage is offered a conversion to HC where the purchase asks for one, else the not-enough-TC dialog.
+	[Fact]
+	public void ATCShortageOffersAConversionWhereThePurchaseAsksForOneElseTheNotEnoughTCDialog()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		StoreItemRef famas = Env.play.reference.Get<StoreItemRef>("store_weapon_famas");
+		int bought = 0;
+		Env.play.TryToBuy(famas, CountableItem.Type.tc, famas.price_TC, true, (item, currency, price, withConversion) => bought++);
+		Engine.RunFrames(30);
+		CurrencyConversionDialog conversion = Object.FindObjectOfType<CurrencyConversionDialog>();
+		Assert.True(conversion.CurrencyTC.gameObject.activeSelf);
+		Game.Tap("CurrencyConversionDialog(Clone)/Close");
+		Assert.Null(Object.FindObjectOfType<CurrencyConversionDialog>());
+
+		Env.play.TryToBuy(famas, CountableItem.Type.tc, famas.price_TC, (item, currency, price) => bought++);
+		Engine.RunFrames(30);
+		Assert.NotNull(Object.FindObjectOfType<NotEnoughTCDialog>());
+		Game.Tap("NotEnoughTCDialog(Clone)/Close");
+		Assert.Null(Object.FindObjectOfType<NotEnoughTCDialog>());
+		Assert.Equal(0, bought);
+		Game.StopServices();
+	}
 }

@@ -101,14 +101,14 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void LimitedTimeOfferOfTheFirstMissionIsAnnouncedOnceAndOpensFromTheLandingScreensPlate()
+	public void LimitedTimeOfferOfTheSecondLevelIsAnnouncedOnceAndOpensFromTheLandingScreensPlate()
 	{
 		Game.NewPlayer();
 		Game.Start();
 		Assert.False(Game.Screen<LandingScreen>().LTOPlate.gameObject.activeSelf);
 		DateTime now = Env.serverTime.UtcNow;
-		Env.play.rules.StartMission("mission_1", now);
-		Env.play.rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
+		Env.play.rules.AddExperience(Env.play.reference.Get<PlayerLevelRef>("player_level_2").level_experience, now);
+		Assert.Equal(2, Env.play.rules.GetPlayerLevel());
 		Game.Tap("1. ButtonStore");
 		Game.Tap("0. ButtonHome");
 		LimitedTimeOfferDialog dialog = UnityEngine.Object.FindObjectOfType<LimitedTimeOfferDialog>();
