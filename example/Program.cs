@@ -48,13 +48,15 @@ public static class Program
 		if (screens == null || screens.GetCurrentScreen() == null)
 		{
 			Console.WriteLine("Level " + Application.loadedLevelName + ", no screen");
-			return;
 		}
-		TopBoard top = screens.TopBoard;
-		Console.WriteLine("Screen {0}: {1}, SC {2}, HC {3}, TC {4}, energy {5}", screens.GetCurrentScreenName(), top.LvlLabel.label.text,
-			top.SoftCurrencyLabel.label.text, top.HardCurrencyLabel.label.text, top.ThirdCurrencyLabel.label.text, top.EnergyTimer.Label.label.text);
-		Console.WriteLine("  shows: " + string.Join(", ", Names(screens.GetCurrentScreen().gameObject)));
-		foreach (ModalDialogContent dialog in UnityEngine.Object.FindObjectsOfType<ModalDialogContent>())
+		else
+		{
+			TopBoard top = screens.TopBoard;
+			Console.WriteLine("Screen {0}: {1}, SC {2}, HC {3}, TC {4}, energy {5}", screens.GetCurrentScreenName(), top.LvlLabel.label.text,
+				top.SoftCurrencyLabel.label.text, top.HardCurrencyLabel.label.text, top.ThirdCurrencyLabel.label.text, top.EnergyTimer.Label.label.text);
+			Console.WriteLine("  shows: " + string.Join(", ", Names(screens.GetCurrentScreen().gameObject)));
+		}
+		foreach (ModalDialogContent dialog in UnityEngine.Object.FindObjectsOfType<ModalDialogContent>().Where(d => d.Parent != null))
 			Console.WriteLine("  dialog {0}: {1}", dialog.GetType().Name, string.Join(", ", dialog.GetComponentsInChildren<UILabel>().Select(l => l.text).Where(t => !string.IsNullOrEmpty(t))));
 	}
 

@@ -558,6 +558,8 @@ namespace UnityEngine
 				var content = Resources.Load("Levels/" + name) as GameObject;
 				if (content != null)
 					Object.Instantiate(content).name = content.name;
+				else
+					Debug.Log("Engine: level " + name + " has no prefab Resources/Levels/" + name + " (an engine scene that is not written): it loads no object");
 				onLevelLoad?.Invoke(name, index, additive);
 				if (!additive)
 					SendToAll(m => m.OnLevelWasLoaded, index);
