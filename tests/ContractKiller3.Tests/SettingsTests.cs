@@ -60,6 +60,8 @@ public class SettingsTests
 		Assert.Null(UnityEngine.Object.FindObjectOfType<VIPEventRewardDialog>());
 		InventoryData inventory = Env.play.rules.gameState.Inventory;
 		Assert.True(inventory.HasWeapon("weapon_vip_scar"));
+		Assert.Equal(5, inventory.GetCountableItemCount("part_m4a1"));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<CraftPartRewardDialog>());
 		Assert.False(inventory.HasWeapon("weapon_vip_golden_ak"));
 		Assert.Empty(Env.play.rules.gameState.PlayerData.PendingVIPEventRewards);
 

@@ -12,6 +12,9 @@ public class UpgradeTests
 		Game.NewPlayer();
 		Game.Start();
 		Game.Tap("ViewEvent"); // a new player is first told of the VIP event running now
+		Assert.False(Env.play.rules.IsEnoughIngredients(Env.play.reference.Get<StoreItemRef>("store_weapon_m4a1").craftRecipe));
+		// the VIP event's first reward gives the M4A1's parts
+		Env.play.rules.GiveReward(Env.play.reference.Get<RewardRef>("vip_event_1_reward_1"), Env.serverTime.UtcNow);
 		Assert.Equal(5, Env.play.rules.gameState.Inventory.GetCountableItemCount("part_m4a1"));
 		Game.Tap("2. ButtonCraft");
 		Assert.Equal("weapon_m4a1", Game.Screen<StoreScreen>().GetComponentInChildren<StoreScreenContentWeapon>().ItemRef.Get_item_id());
