@@ -10,14 +10,6 @@ using Zenmetor.Localization;
 
 public class CampaignTests
 {
-	// The map remembers the last selected mission and side panel in static fields: each test starts as a new program does.
-	public CampaignTests()
-	{
-		PVECampaignScreen.LastTimeSidePanelWasShown = false;
-		typeof(PVECampaignScreen).GetField("_lastSelectedMissionId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		((System.Collections.IDictionary)typeof(PVECampaignScreen).GetField("_lastSelectedPlateInChapter", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-	}
-
 	static void TapPlateOf(string missionId)
 	{
 		MissionNodePlate plate = UnityEngine.Object.FindObjectsOfType<MissionNodePlate>().First(p => p.CurrentMission != null && p.CurrentMission.id == missionId);

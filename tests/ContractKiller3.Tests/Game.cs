@@ -40,7 +40,6 @@ public static class Game
 		((System.Collections.IDictionary)typeof(PVECampaignScreen).GetField("_lastSelectedPlateInChapter", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		Env.OnUpdate = null;
 		Env.flags = new FlagsWrapper<EnvFlags>();
-		typeof(GameMessenger).GetField("_messages", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<Message>());
 		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.MENU_LEVEL, LevelLoader.GAME_LEVEL });
 		Application.LoadLevel(LevelLoader.BOOT_LEVEL);
 		new GameObject("Env").AddComponent<EnvComponent>();
