@@ -40,6 +40,11 @@ public class CampaignTests
 		Assert.Equal(new[] { reward.xp.ToString(), reward.sc.ToString(), mission.intel.ToString() }, briefing.RewardPlatesPositions.Take(3).Select(Amount));
 		Assert.Equal("weapon_pistol", briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().Ref.id);
 		Assert.Equal(WeaponType.Sniper, briefing.RightWeaponParent.GetComponentInChildren<WeaponPlateEmpty>().WeaponType);
+
+		// The cached panel opened again in the same visit shows its mission once its animation is over.
+		Game.Tap("TopBoard/Back");
+		TapPlateOf(mission.id);
+		Assert.Equal(Strings.GetString(mission.lid_name), UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>()?.MissionDescriptionTitleRegular.label.text);
 		Game.StopServices();
 	}
 

@@ -29,7 +29,7 @@ namespace Zenmetor.ContractKiller3 {
 		bool _firstShow = true;
 
 		public void Show(float delay) {
-			_animationMove.Setup(_offScreenPos, _localPos, delay, 0.5f, Interpolators.EasingType.CircularOut).SetSkipFrame(_firstShow ? 2 : 0).ForcePlay();
+			_animationMove.Setup(_offScreenPos, _localPos, delay, 0.5f, Interpolators.EasingType.CircularOut).SetSkipFrame(_firstShow ? 2 : 0).ForcePlay(null);
 			_animationAlpha.Setup(0, 1, delay, 0.3f, Interpolators.EasingType.Linear).SetSkipFrame(_firstShow ? 2 : 0).ForcePlay();
 
 			_firstShow = false;
