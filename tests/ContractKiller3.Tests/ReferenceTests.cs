@@ -34,12 +34,11 @@ public class ReferenceTests
 	}
 
 	[Fact]
-	public void MissingIdIsAnErrorAndFindGivesNull()
+	public void MissingIdGivesNullAndAnotherClassIsAnError()
 	{
 		Reference reference = LoadShippedReference();
 
-		Exception missing = Assert.ThrowsAny<Exception>(() => RefUtils.GetInt(reference, "no_such_setting"));
-		Assert.Contains("no_such_setting", missing.Message);
+		Assert.Null(reference.Get<CommonRef>("no_such_setting"));
 		Exception wrongClass = Assert.ThrowsAny<Exception>(() => reference.Get<PlayerLevelRef>("energy_max_bars"));
 		Assert.Contains("energy_max_bars", wrongClass.Message);
 		Assert.Null(reference.Find<CommonRef>("no_such_setting"));

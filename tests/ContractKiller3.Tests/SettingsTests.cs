@@ -90,7 +90,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void GameOpenedFromAWeaponLinkShowsThatWeaponInTheStore()
+	public void GameOpenedFromAWeaponLinkShowsThatWeaponInTheStoreAndALinkToNoRowIsRefused()
 	{
 		Game.NewPlayer();
 		Zenmetor.DeepLinking.OpenWith("ck3://open?screen=weapon&select=store_weapon_sniper_m82");
@@ -99,6 +99,12 @@ public class SettingsTests
 		Game.Screen<StoreScreen>();
 		Assert.Equal("M82 BARRETT", UnityEngine.Object.FindObjectOfType<StoreScreenContentWeapon>().ItemName.label.text);
 		Assert.Null(Zenmetor.DeepLinking.GetURL());
+
+		// A link to an id that the reference does not hold is logged and refused: the game stays where it is.
+		Engine.rethrowExceptions = true;
+		Zenmetor.DeepLinking.OpenWith("ck3://open?screen=campaign&select=chapter_9");
+		Engine.RunFrames(60);
+		Game.Screen<StoreScreen>();
 		Game.StopServices();
 	}
 

@@ -82,7 +82,7 @@ namespace Zenmetor.ContractKiller3.Model
             EntityRef entity = null;
             if (id == null || !_byId.TryGetValue(id, out entity))
             {
-                Assertion.Fail("Cannot find reference entity \"{0}\" of type {1}", id, typeof(T).Name);
+                return null;
             }
             T result = entity as T;
             Assertion.Check(result != null, "Reference entity \"{0}\" is {1}, not {2}", id, entity.GetType().Name, typeof(T).Name);
