@@ -60,9 +60,9 @@ public static class Program
 			Console.WriteLine("  dialog {0}: {1}", dialog.GetType().Name, string.Join(", ", dialog.GetComponentsInChildren<UILabel>().Select(l => l.text).Where(t => !string.IsNullOrEmpty(t))));
 	}
 
-	// The texts of the active labels named "Name" or "Title": what the screen names.
+	// The texts of the active labels named "Name" or "Title" (and a list's "NothingAvailable"): what the screen names.
 	static string[] Names(GameObject screen)
 	{
-		return screen.GetComponentsInChildren<UILabel>().Where(l => l.name == "Name" || l.name == "Title").Select(l => l.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
+		return screen.GetComponentsInChildren<UILabel>().Where(l => l.name == "Name" || l.name == "Title" || l.name == "NothingAvailable").Select(l => l.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
 	}
 }

@@ -65,9 +65,21 @@ public class SettingsTests
 		Assert.False(inventory.HasWeapon("weapon_vip_golden_ak"));
 		Assert.Empty(Env.play.rules.gameState.PlayerData.PendingVIPEventRewards);
 
+		// The level's last reward, a weapon, is shown on its own plate; claiming it announces the next level.
+		Game.Tap("ButtonClaim");
+		Env.play.rules.AddCurrency(8, CountableItem.Type.hc, CurrencySource.CHEAT, false);
+		Game.Tap("TopBoard/Energy");
+		Game.Tap("FullEnergyRecharger/ButtonBuy", 120);
+		Game.Tap("Claim");
+		Assert.True(inventory.HasWeapon("weapon_energy_plasma"));
+		Assert.Equal("VIP LEVEL 2", UnityEngine.Object.FindObjectOfType<VIPEventNewLevelDialog>().Title.label.text);
+		Game.Tap("VIPEventNewLevelDialog(Clone)/ViewEvent");
+		Game.Tap("VIPEventWeaponRewardPlate(Clone)/Details");
+		Assert.Equal("PLASMA CANNON", UnityEngine.Object.FindObjectOfType<VIPEventWeaponDetailsDialog>().Name.label.text);
+
 		Game.Start();
 		Game.Tap("6. ButtonVIP");
-		Assert.Equal("(10", Game.Screen<VIPEventScreen>().Lack.label.text);
+		Assert.Equal("(2", Game.Screen<VIPEventScreen>().Lack.label.text);
 		Assert.True(Env.play.rules.gameState.Inventory.HasWeapon("weapon_vip_scar"));
 		Game.StopServices();
 	}
