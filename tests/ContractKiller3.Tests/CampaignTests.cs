@@ -93,6 +93,35 @@ public class CampaignTests
 		Game.StopServices();
 	}
 
+	// The result dialog of a KillAll challenge reads the GameScene's objective, which is not written: the loss is kept as
+	// Play.OnFinishMissionCommandComplete keeps it, and the player comes back to the map, which offers the SVD once.
+	[Fact]
+	public void LostChallengesOneTimeOfferIsShownOnTheMapUntilThePlayerIsSureToCloseIt()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		Game.Tap("ViewEvent"); // a new player is first told of the VIP event running now
+		Game.Tap("7. ButtonCampaign");
+		Game.Tap("StoryDialog(Clone)/Continue");
+		Game.Tap("ChapterInfoOverlayPlate/Button", 300);
+		Env.play.StartMission("mission_1_3");
+		Env.play.rules.FinishMission(false, false, Env.serverTime.UtcNow, "reward_mission_lose", new System.Collections.Generic.List<StoreItemRef>());
+		Game.Tap("0. ButtonHome");
+		Game.Tap("7. ButtonCampaign", 300);
+		OneTimeOfferDialogItem offer = UnityEngine.Object.FindObjectOfType<OneTimeOfferDialogItem>();
+		Assert.Equal("store_weapon_sniper_svd", offer?.Plate.Item.id);
+		Assert.Equal(Strings.GetString("LID_OTO_SVD_TITLE"), offer.Title.label.text);
+
+		Game.Tap("OneTimeOfferDialogItem(Clone)/Close");
+		Assert.Equal("ARE YOU SURE?", UnityEngine.Object.FindObjectOfType<StandardDialog>().Title.label.text);
+		Game.Tap("ButtonYes");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<ModalDialogContent>());
+		Game.Tap("0. ButtonHome");
+		Game.Tap("7. ButtonCampaign", 300);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<OneTimeOfferDialogItem>());
+		Game.StopServices();
+	}
+
 	// The mission's scenes are not written: the level stops after asking for the first one (its nav mesh).
 	[Fact]
 	public void PlayOnTheBriefingShowsTheGameplayLoadingScreenAndAsksForTheMissionsFirstScene()
