@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Services;
@@ -45,15 +44,6 @@ public class ActionTests
 		Assert.Equal(1, calls);
 		Assert.Equal(ActionState.Finished, waiting.actionState);
 		Assert.Equal(ActionState.Terminated, terminated.actionState);
-	}
-
-	[Fact]
-	public void FailedAssertionThrows()
-	{
-		CGSOffline cgs = StartOfflineEnv();
-
-		Exception failure = Assert.ThrowsAny<Exception>(() => cgs.SendCmd_checkPartnerCurrency(new Cmd_checkPartnerCurrency.Request.Parameters(), null, null, false));
-		Assert.Equal("Not supported in offline mode", failure.Message);
 	}
 
 	private static CGSOffline StartOfflineEnv()

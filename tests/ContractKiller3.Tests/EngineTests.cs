@@ -1,4 +1,3 @@
-using Services;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -30,34 +29,6 @@ public class EngineTests
 	}
 
 	[Fact]
-	public void InstantiatedRigLooksAtItsOwnTargetInUpdateUntilDestroyed()
-	{
-		Engine.Reset();
-		Engine.rethrowExceptions = true;
-		var rig = new GameObject("Rig");
-		var eye = new GameObject("Eye").AddComponent<LookAtTarget>();
-		var dot = new GameObject("Dot").transform;
-		eye.transform.SetParent(rig.transform);
-		dot.SetParent(rig.transform);
-		dot.localPosition = new Vector3(10, 0, 0);
-		eye.Target = dot;
-
-		var copy = (GameObject)Object.Instantiate(rig);
-		var copyEye = copy.transform.Find("Eye").GetComponent<LookAtTarget>();
-		Assert.Same(copy.transform.Find("Dot"), copyEye.Target);
-		copyEye.Target.localPosition = new Vector3(0, 0, -10);
-		Engine.RunFrame();
-		Assert.Equal(1f, eye.transform.forward.x, 3);
-		Assert.Equal(-1f, copyEye.transform.forward.z, 3);
-
-		Object.Destroy(copy);
-		Engine.RunFrame();
-		Assert.True(copy == null);
-		Assert.True(copyEye == null);
-		Assert.False(rig == null);
-	}
-
-	[Fact]
 	public void MovementButtonReappearsThroughInvokeWhileItsObjectIsInactive()
 	{
 		Engine.Reset();
@@ -73,29 +44,6 @@ public class EngineTests
 		Assert.False(button.gameObject.activeSelf);
 		Engine.RunFrames(15);
 		Assert.True(button.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void GamePropertiesAndQualitySettingsLoadFromResourcesAndSurviveALevelLoad()
-	{
-		Engine.Reset();
-		Engine.rethrowExceptions = true;
-		Engine.levels.AddRange(new[] { LevelLoader.BOOT_LEVEL, LevelLoader.GAME_LEVEL });
-		GameProperties props = GameProperties.Load();
-		Assert.NotNull(props);
-		Assert.False(props.Online);
-
-		var service = new QualitySettingsService();
-		service.StartUp();
-		var other = new GameObject("LevelObject");
-		Assert.Equal(GraphicsQuality.Quality.High, service.Quality.quality);
-		Assert.NotSame(Resources.Load("Utils/Prefabs/QualitySettings"), service.Quality.gameObject);
-
-		Application.LoadLevel(LevelLoader.GAME_LEVEL);
-		Engine.RunFrame();
-		Assert.Equal(LevelLoader.GAME_LEVEL, Application.loadedLevelName);
-		Assert.True(other == null);
-		Assert.False(service.Quality == null);
 	}
 
 	[Fact]

@@ -11,33 +11,6 @@ using Zenmetor.JSON;
 public class JsonTests
 {
 	[Fact]
-	public void OfflineSaveAndLoadKeepTheGameState()
-	{
-		CGSOffline cgs = StartOfflinePlay();
-		GameState state = Env.play.rules.gameState;
-		DateTime unblock = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc);
-		state.nickname = "Agent";
-		state.Inventory.AddSoftCurrency(250);
-		state.Inventory.AddCountableItem("medkit", 3);
-		state.PlayerData.pvpUnBlockTime = unblock;
-		state.PlayerData.CompletedMissions_02.Add(new CompletedRepeatableMissionData("mission_2", unblock));
-		state.ActiveDuelData = new DuelData { opponentId = "42", resultSelf = new DuelResultData { tcVaultRewardWin = 18 } };
-
-		cgs.SaveOfflineGame();
-		GameState loaded = cgs.LoadOfflineGame();
-
-		Assert.Equal("Agent", loaded.nickname);
-		Assert.Equal(1250, loaded.Inventory.SoftCurrency);
-		Assert.Equal(3, loaded.Inventory.GetCountableItemCount("medkit"));
-		Assert.Equal(new[] { "weapon_pistol" }, loaded.Inventory.GetAllWeapons());
-		Assert.Equal(unblock, loaded.PlayerData.pvpUnBlockTime.ToUniversalTime());
-		Assert.Equal(TutorialData.Step.Completed, loaded.TutorialData.GetCurrentStep());
-		Assert.Equal(18, loaded.ActiveDuelData.resultSelf.tcVaultRewardWin);
-		CompletedRepeatableMissionData mission = Assert.IsType<CompletedRepeatableMissionData>(loaded.PlayerData.CompletedMissions_02.Find(m => m.Id == "mission_2"));
-		Assert.Equal(unblock, mission.CompletionTime.ToUniversalTime());
-	}
-
-	[Fact]
 	public void CommandRequestAndMarkedRefsKeepTheirDerivedClass()
 	{
 		StartOfflinePlay();

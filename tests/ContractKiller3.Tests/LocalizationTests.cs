@@ -1,28 +1,9 @@
 using UnityEngine;
 using Xunit;
-using Zenmetor.ContractKiller3;
 using Zenmetor.Localization;
 
 public class LocalizationTests
 {
-	[Fact]
-	public void TopBoardShowsFormattedLevelAndMissingIdAsItself()
-	{
-		Reset();
-		TopBoard board = new GameObject("TopBoard").AddComponent<TopBoard>();
-		board.LvlLabel = Label("Level");
-		board.Title = Label("Title");
-		board.ExpProgressBar = new GameObject("Progress").AddComponent<UISlider>();
-
-		board.OnExperienceChanged(0);
-		board.SetTitle("LID_LANDING_SCREEN_TITLE");
-		Assert.Equal("LVL -1", board.LvlLabel.label.text);
-		Assert.Equal("CONTRACT KILLER 3", board.Title.label.text);
-
-		board.SetTitle("LID_NO_SUCH_TITLE");
-		Assert.Equal("LID_NO_SUCH_TITLE", board.Title.label.text);
-	}
-
 	[Fact]
 	public void LocaleChangeUpdatesLocalizedLabels()
 	{

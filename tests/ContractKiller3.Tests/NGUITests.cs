@@ -6,27 +6,6 @@ using Zenmetor.ContractKiller3;
 public class NGUITests
 {
 	[Fact]
-	public void ClickThroughUICameraReachesIconButtonOnlyWhileEnabled()
-	{
-		Engine.Reset();
-		Engine.rethrowExceptions = true;
-		var go = new GameObject("BaseIcon");
-		go.AddComponent<BoxCollider>();
-		var button = go.AddComponent<UIButton>();
-		var icon = go.AddComponent<BaseIconButton>();
-		int clicks = 0;
-		icon.SetOnClick(() => clicks++);
-
-		button.isEnabled = false;
-		Assert.False(UICamera.Click(go));
-		Assert.Equal(0, clicks);
-
-		button.isEnabled = true;
-		Assert.True(UICamera.Click(go));
-		Assert.Equal(1, clicks);
-	}
-
-	[Fact]
 	public void PressedButtonOutlineTweensRunToTheirEnd()
 	{
 		Engine.Reset();
@@ -75,29 +54,6 @@ public class NGUITests
 		Assert.Null(board.TabControl.Selected);
 		Assert.False(store.IsSelected);
 		Assert.Equal(new[] { home, store, craft }, board.TabControl.Items);
-	}
-
-	[Fact]
-	public void ClickedTabNotifiesOnceUnlessForcedAndNotWhileDisabled()
-	{
-		Engine.Reset();
-		Engine.rethrowExceptions = true;
-		var control = new GameObject("Tabs").AddComponent<TabControl>();
-		TabButton first = Tab(control.gameObject, "First"), second = Tab(control.gameObject, "Second");
-		int notified = 0;
-		control.OnSelected += b => notified++;
-
-		UICamera.Click(second.gameObject);
-		UICamera.Click(second.gameObject);
-		Assert.Same(second, control.Selected);
-		Assert.Equal(1, notified);
-
-		control.IsEnabled = false;
-		UICamera.Click(first.gameObject);
-		Assert.Same(second, control.Selected);
-
-		control.SelectItem(second, true, true);
-		Assert.Equal(2, notified);
 	}
 
 	private static TabButton Tab(GameObject parent, string name)

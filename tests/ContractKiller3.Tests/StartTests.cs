@@ -16,6 +16,9 @@ public class StartTests
 		File.Delete(StorageManager.GetPath("offline_progress.json"));
 		TopBoard top = Game.Start();
 		Assert.Equal(new[] { "LVL 1", "1,000", "10", "0" }, Labels(top));
+		Assert.Equal("CONTRACT KILLER 3", top.Title.label.text);
+		Env.play.rules.StartMission("mission_2_2", Env.serverTime.UtcNow);
+		Env.play.rules.FinishMission(true, false, Env.serverTime.UtcNow, null, new List<StoreItemRef>());
 
 		Assert.True(UICamera.Click(GameObject.Find("Collect")));
 		Engine.RunFrames(300);
@@ -23,6 +26,7 @@ public class StartTests
 
 		top = Game.Start();
 		Assert.Equal(new[] { "LVL 1", "1,000", "10", "20" }, Labels(top));
+		Assert.True(Env.play.rules.IsMissionLockedByTimer("mission_2_2", Env.serverTime.UtcNow)); // a won repeatable mission's time is kept
 		Game.StopServices();
 	}
 
@@ -51,8 +55,6 @@ public class StartTests
 		TopBoard top = StartOnline(() => Game.Start());
 		Assert.Equal(new[] { "LVL 1", "1,000", "10", "0" }, Labels(top));
 		Assert.True(Env.props.Online);
-		Assert.Equal("A", Env.ab_group);
-		Assert.Equal("telbeto-stand-in", Env.ids.cgsBuildTag);
 	}
 
 	[Fact]

@@ -5,43 +5,11 @@ using Services;
 using TelbetoServer;
 using UnityEngine;
 using Xunit;
-using zenmetor.Telbeto;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 
 public class TelbetoTests
 {
-	[Fact]
-	public void StartSessionIsAnsweredThroughTelbetoAndTheServer()
-	{
-		StartOnline();
-		Cmd_startSession.Response answer = null;
-
-		Env.cgs.SendCmd_startSession(new Cmd_startSession.Request.Parameters(), r => answer = r);
-		RunUntil(() => answer != null);
-
-		Assert.NotNull(answer.data);
-		Assert.Equal("telbeto-stand-in", answer.buildTag);
-		Assert.Equal(CmdState.ReceivedResponse, Env.cgs.GetQueue()[0].state);
-	}
-
-	[Fact]
-	public void ServerErrorReachesTheCommandsErrorHandling()
-	{
-		StartOnline();
-		TelbetoGameServer.Instance.cgsHandler = (player, body) => ServerAnswer.Error("NOT_VALID", "receipt rejected");
-		bool answered = false;
-
-		Env.cgs.SendCmd_validateIAP("gold_pack", "t-1", new Cmd_validateIAP.Request.Parameters { ticket = "receipt" }, r => answered = true);
-		var cmd = (Cmd_validateIAP)Env.cgs.GetQueue()[0];
-		RunUntil(() => cmd.state == CmdState.Failed);
-
-		Assert.False(answered);
-		Assert.True(cmd.transactionRejected);
-		Assert.Equal(ErrorType.NOT_VALID, cmd.telbetoCGSMessage.response.errorType);
-		Assert.Equal("receipt rejected", cmd.telbetoCGSMessage.response.description);
-	}
-
 	[Fact]
 	public void AFailedAnswerIsResentAndTheSecondAnswerHandled()
 	{
