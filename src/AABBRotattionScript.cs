@@ -42,7 +42,7 @@ public class AABBRotattionScript : MonoBehaviour {
 
 	void UpdateBounds()
 	{
-		bounds = new Bounds(Vector3.zero, Vector3.zero);
+		bounds = new Bounds(LeftBot.transform.localPosition, Vector3.zero);
 
 		bounds.Encapsulate(LeftBot.transform.localPosition);
 		bounds.Encapsulate(TopRight.transform.localPosition);
