@@ -31,7 +31,15 @@ public class BoundsCalculator : MonoBehaviour
 		var renderers = new List<Renderer>(gameObject.GetComponentsInChildren<Renderer>(true));
 		foreach(Renderer renderer in renderers)
 		{
-			bounds.Encapsulate(renderer.bounds);
+			var b = renderer.bounds;
+			for(int i = 0; i < 8; i++)
+			{
+				var corner = new Vector3(
+					(i & 1) == 0 ? b.min.x : b.max.x,
+					(i & 2) == 0 ? b.min.y : b.max.y,
+					(i & 4) == 0 ? b.min.z : b.max.z);
+				bounds.Encapsulate(transform.InverseTransformPoint(corner));
+			}
 		}
 	}
 }
