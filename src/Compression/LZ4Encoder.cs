@@ -10,9 +10,12 @@ namespace Compression
             var buf = new byte[65535];
             var bw = new BinaryWriter(output);
             ILZ4Compressor compressor = LZ4CompressorFactory.CreateNew();
+            var chunk = buf.Length;
+            while (compressor.CalculateMaxCompressedLength(chunk) > buf.Length)
+                chunk--;
             while (true)
             {
-                var read = input.Read(buf, 0, buf.Length);
+                var read = input.Read(buf, 0, chunk);
                 if (read == 0)
                     break;
                 var bufout = new byte[compressor.CalculateMaxCompressedLength(read)];
