@@ -250,6 +250,12 @@ namespace DLC
 
         private void ResetIndexInfo()
         {
+            if (_indexInfo != null)
+            {
+                OnDownloadingFinished();
+                _indexInfo.onFail -= OnLoadFromCacheFailed;
+                _indexInfo.onSuccess -= OnLoadFromCacheSucceeded;
+            }
             _indexInfo = null;
         }
 
