@@ -95,7 +95,7 @@ namespace DLC
         {
             Logger.Info("CheckStatusForUnknown started");
 
-            foreach (var pack in _packs.Values)
+            foreach (var pack in _packs.Values.ToList())
             {
                 if (pack.status == AssetBundlePack.Status.Unknown)
                 {
