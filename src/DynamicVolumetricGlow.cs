@@ -308,7 +308,7 @@ public class DynamicVolumetricGlow : MonoBehaviour
     Vector3 rseg = -halfWorldSpaceZ;
     
     m_GlowMeshBounds.center = center;
-    m_GlowMeshBounds.extents = new Vector3(halfWorldSpaceX.x + m_GlowSize, m_GlowSize, halfWorldSpaceZ.z + m_GlowSize);
+    m_GlowMeshBounds.extents = new Vector3(Mathf.Abs(halfWorldSpaceX.x) + Mathf.Abs(halfWorldSpaceZ.x) + m_GlowSize, Mathf.Abs(halfWorldSpaceX.y) + Mathf.Abs(halfWorldSpaceZ.y) + m_GlowSize, Mathf.Abs(halfWorldSpaceX.z) + Mathf.Abs(halfWorldSpaceZ.z) + m_GlowSize);
     
     Vector3 lfb = center + lseg + rseg;
     Vector3 rfb = center + halfWorldSpaceX + rseg;
