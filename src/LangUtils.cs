@@ -175,7 +175,8 @@ public static class LangUtils
 		Dictionary<string, V> unpackedData = new Dictionary<string, V>();
 		foreach (string pair in data.Split(','))
 		{
-			string[] keyValue = pair.Split(':');
+			if (pair.Length == 0) continue;
+			string[] keyValue = pair.Split(new char[] { ':' }, 2);
 			unpackedData.Add(keyValue[0], valueCaster(keyValue[1]));
 		}
 		return unpackedData;
