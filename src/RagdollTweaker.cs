@@ -133,7 +133,8 @@ public class RagdollTweaker : MonoBehaviour
             forceMultiplier *= 0.33f;
         }
 
-        ImpactImpl(hitdir, Vector3.zero, hitBodyPart, forceMultiplier);
+        var hitBone = FindBone(hitBodyPart ?? BodyPart.Pelvis);
+        ImpactImpl(hitdir, hitBone != null ? hitBone.transform.position : Vector3.zero, hitBodyPart, forceMultiplier);
     }
 
     Vector3 GetUpwardImpulse(BodyPart bodyPart)
