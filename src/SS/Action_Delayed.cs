@@ -11,6 +11,7 @@ namespace SS
         {
             base.Init();
             _childAction = GetChildOfType<Action>(transform);
+            _childAction.Init();
         }
 
         public override void Release()
