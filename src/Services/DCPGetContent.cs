@@ -29,6 +29,7 @@ namespace Services
         }
 
         private Action onVerObsolete;
+        private Action onVerDeprecated;
         private Action onConfigsDonwloadFail;
         private Action<Exception> onDCPFail;
         private Action<Result> onDCPSuccess;
@@ -38,6 +39,7 @@ namespace Services
         public DCPGetContent(Action<Result> onDCPSuccess, Action onVerObsolete, Action onVerDeprecated, Action onConfigsDonwloadFail, Action<Exception> onDCPFail, IOperationStatus progressIndicator)
         {
             this.onVerObsolete = onVerObsolete;
+            this.onVerDeprecated = onVerDeprecated;
             this.onConfigsDonwloadFail = onConfigsDonwloadFail;
             this.onDCPFail = onDCPFail;
             this.onDCPSuccess = onDCPSuccess;
@@ -154,7 +156,7 @@ namespace Services
             UnityEngine.Screen.sleepTimeout = UnityEngine.SleepTimeout.SystemSetting;
 
             resolver.StopPipeline();
-            LangUtils.InvokeEvent(onVerObsolete);
+            LangUtils.InvokeEvent(onVerDeprecated);
             Finish();
         }
 
