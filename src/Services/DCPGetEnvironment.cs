@@ -74,6 +74,7 @@ namespace Services
         }
 
         private Action onVerObsolete;
+        private Action onVerDeprecated;
         private Action onConfigsDonwloadFail;
         private Action<Exception> onDCPFail;
         private Action<Result> onDCPSuccess;
@@ -85,6 +86,7 @@ namespace Services
         public DCPGetEnvironment(String baseUrl, Boolean onStart, Action<Result> onDCPSuccess, Action onVerObsolete, Action onVerDeprecated, Action onConfigsDonwloadFail, Action<Exception> onDCPFail, IOperationStatus progressIndicator)
         {
             this.onVerObsolete = onVerObsolete;
+            this.onVerDeprecated = onVerDeprecated;
             this.onConfigsDonwloadFail = onConfigsDonwloadFail;
             this.onDCPFail = onDCPFail;
             this.onDCPSuccess = onDCPSuccess;
@@ -241,7 +243,7 @@ namespace Services
             UnityEngine.Screen.sleepTimeout = UnityEngine.SleepTimeout.SystemSetting;
 
             resolver.StopPipeline();
-            LangUtils.InvokeEvent(onVerObsolete);
+            LangUtils.InvokeEvent(onVerDeprecated);
             Finish();
         }
 
