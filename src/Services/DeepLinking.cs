@@ -224,6 +224,8 @@ namespace Services
 			for (int i = 1; i < parts.Length; ++i)
 			{
 				string[] keyValue = parts[i].Split(new char[] { '=' });
+				if (keyValue.Length < 2)
+					continue;
 				requestParameters[keyValue[0]] = keyValue[1];
 			}
 			return requestParameters;

@@ -117,6 +117,11 @@ public class SettingsTests
 		Zenmetor.DeepLinking.OpenWith("ck3://open?screen=campaign&select=chapter_9");
 		Engine.RunFrames(60);
 		Game.Screen<StoreScreen>();
+
+		// A parameter without a value is skipped.
+		Zenmetor.DeepLinking.OpenWith("ck3://open?screen=campaign&select=chapter_1&promo");
+		Engine.RunFrames(60);
+		Game.Screen<PVECampaignScreen>();
 		Game.StopServices();
 	}
 
