@@ -638,7 +638,7 @@ namespace Services
 				freq_cap = string.Empty,
 				ad_guid = _videoAdsGUID
 			};
-			LogEvent("AD", "AD_WINDOW", "VIDEO", GetCVAType(_currentCVAOffer), null, Calculator.GetLastPlayedMissionLevel(), MergeDataForADEvents(context));
+			LogEvent("AD", "AD_WINDOW", "VIDEO", context.ad_type, null, Calculator.GetLastPlayedMissionLevel(), MergeDataForADEvents(context));
 		}
 
 		public void Clear_CVA_AD()
