@@ -275,7 +275,7 @@ namespace Services
 			//receiving ad info
 			Calculator.ADContext adContext = new Calculator.ADContext();
 			adContext.ad_guid = context.itemRef != null? Calculator.GetCVAOfferGUID(context.itemRef.id) : string.Empty;
-			Calculator.SetCVAOfferGUID(context.itemId, string.Empty);
+			Calculator.SetCVAOfferGUID(context.itemRef != null ? context.itemRef.id : context.itemId, string.Empty);
 			if(!string.IsNullOrEmpty(adContext.ad_guid))
 				context.sourceName = "VIDEOADS";
 			
