@@ -139,6 +139,7 @@ namespace Services {
 
 			if(opp != ongoingOperation) {
 				LoggerSingleton<GlobalLogger>.Error("NETFLOW. ATTEMPTING TO FINISH WITH SUCCESS OPERATION WHICH IS NOT ONGOING: " + opp.GetPrintout());
+				return;
 			}
 
 			LoggerSingleton<GlobalLogger>.Info("NETFLOW. NETWORK OPERATION SUCCESS: " + opp.GetPrintout());
