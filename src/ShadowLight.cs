@@ -32,6 +32,7 @@ public class ShadowLight : MonoBehaviour
     }
     private static readonly UnityEngine.Color CLEAR_COLOR = new UnityEngine.Color(1,1,1,1);
     private bool m_HasStarted = false;
+    private bool m_PausedWhileStarted = false;
     private ShadowProjectionGenerator _projectionGenerator;
 
     public UnityEngine.Color shadowColor
@@ -127,6 +128,8 @@ public class ShadowLight : MonoBehaviour
         {   
             shadowMapShader = Shader.Find("AGT/Shadow/ShadowMap");
         }
+
+        UpdateSerializedProperties();
     }
 
     private void OnDestroy()
@@ -140,12 +143,13 @@ public class ShadowLight : MonoBehaviour
     
     void OnApplicationPause(bool pause)
     {
-        if(m_HasStarted && enabled)
+        if((m_HasStarted || m_PausedWhileStarted) && enabled)
         {
             if(pause) 
             {	
                 Debug.Log("DEV: ShadowLight.OnApplicationPause() m_HasStarted = false");
                 m_HasStarted = false;
+                m_PausedWhileStarted = true;
             }
             
             if (null != ShadowMap)
@@ -155,6 +159,8 @@ public class ShadowLight : MonoBehaviour
             if (! pause)
             {   
                 CreateShadowMap();
+                m_HasStarted = true;
+                m_PausedWhileStarted = false;
             }
         }
     }
