@@ -256,7 +256,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
             {
                 _basePosition = _rootMotion.position;
                 _baseDirection = _rootMotion.direction;
-                ToShooting(ShootingPoses.OpenSpaceStanding, parameters.targeter, onArrival);
+                ToShooting(ShootingPoses.OpenSpaceStanding, targeter, onArrival);
             };
             parameters.grip = _weaponGrip;
 
