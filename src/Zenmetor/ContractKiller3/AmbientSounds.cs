@@ -93,7 +93,9 @@ public class AmbientSounds : Message.ISubscriber, MessageRoomActivated.ISubscrib
 		if(_currentAmbient != null)
 		{
 			_currentAmbient.Stop();
+			_currentAmbient = null;
 		}
+		_currentSoundID = string.Empty;
 
 
 		if (_ambientSoundsForRooms != null)
