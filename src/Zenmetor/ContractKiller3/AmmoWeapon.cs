@@ -207,7 +207,7 @@ namespace Zenmetor.ContractKiller3
                     pos = hasHit ? hit.point : curFiringPos + shotDir*1000.0f;
                     hitNormal = (pos - visualPosition).normalized;
 
-                    curFiringPos += dir*realDistance*1.1f;
+                    curFiringPos += shotDir*realDistance*1.1f;
 
                 } while (hasHit && Vector3.Dot(hitNormal, dir) < 0.7f && dotProcCounter < 5);
 
