@@ -57,7 +57,7 @@ namespace Zenmetor.ContractKiller3
 
     private void CorrectPvPBossSettingsByPlayerStats()
     {
-      if (PrototypeGame.Mission.pvpBossData != null)
+      if (PrototypeGame.Mission != null && PrototypeGame.Mission.pvpBossData != null)
       {
         AIBossPVPRef bossPVPRef = _configRefs[0].reference.Get<AIBossPVPRef>("boss_pvp");
         float health = PrototypeGame.Mission.pvpBossData.health;
