@@ -128,6 +128,12 @@ namespace Zenmetor.ContractKiller3
 				return;
 			}
 
+			if (response == null)
+			{
+				OnMailReceiveFailed();
+				return;
+			}
+
 			if (response != null && response.messages != null && gameObject.activeInHierarchy)
 			{
 				List<MailMessage> messages = new List<MailMessage>(response.messages);
