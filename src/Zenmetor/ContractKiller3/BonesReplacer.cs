@@ -81,8 +81,11 @@ namespace Zenmetor.ContractKiller3
                 newBones[i] = sourceBone;
             }
             targetSkin.bones = newBones;
-            Transform sourceRootBone = bonesHash[rootBoneName];
-            targetSkin.rootBone = sourceRootBone;
+            if (!string.IsNullOrEmpty(rootBoneName))
+            {
+                Transform sourceRootBone = bonesHash[rootBoneName];
+                targetSkin.rootBone = sourceRootBone;
+            }
         }
     }
 }
