@@ -340,7 +340,8 @@ namespace Zenmetor.ContractKiller3
 				Destroy(chassisJoint);
 			}
 
-			GameObject g = Utils.FindChildTransform(gameObject.transform, "FxExplosion").gameObject;
+			var fxExplosionTransform = Utils.FindChildTransform(gameObject.transform, "FxExplosion");
+			GameObject g = fxExplosionTransform ? fxExplosionTransform.gameObject : null;
 
 			if (!g)
 			{
@@ -449,8 +450,9 @@ namespace Zenmetor.ContractKiller3
 		{
 			if (fxEngineSmokePrefab)
 			{
-				GameObject hoodFxTransform = Utils.FindChildTransform(gameObject.transform,
-					"FxEngineSmoke").gameObject;
+				var hoodFxChild = Utils.FindChildTransform(gameObject.transform,
+					"FxEngineSmoke");
+				GameObject hoodFxTransform = hoodFxChild ? hoodFxChild.gameObject : null;
 
 				if (hoodFxTransform)
 				{
