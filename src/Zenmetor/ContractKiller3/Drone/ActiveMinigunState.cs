@@ -101,6 +101,7 @@ namespace Zenmetor.ContractKiller3.Drone
 			}
 			else
 			{
+				yield return null;
 				_me.runner.StartCoroutine( MovingCoroutine() );
 			}
 		}
