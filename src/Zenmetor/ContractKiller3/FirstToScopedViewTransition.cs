@@ -45,7 +45,14 @@ namespace Zenmetor.ContractKiller3
             _weaponMessageSent = true;
             _weaponMessageReceived = true;
 
-            GameMessenger.Get<MessageStartWeaponAppearance>().Send();
+            if(_direction == TransitionDirection.Forward)
+            {
+                GameMessenger.Get<MessageStartWeaponDisappearance>().Send();
+            }
+            else
+            {
+                GameMessenger.Get<MessageStartWeaponAppearance>().Send();
+            }
 
             // when direction is forward scope is shown on very beginning of sequence
             if(_direction == TransitionDirection.Forward)
