@@ -36,6 +36,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		Cmd_load cmdSync;
 		GameState clientStateSnapshot;
 		bool failedSauronsCheck;
+		bool playStatesSyncChecked;
 
 		public CmdFlow flow
 		{
@@ -155,7 +156,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 				if(telbetoCGSMessage.succeeded)
 				{
-					if (Env.props.SauronsEye && IsPlayStateSynchronizationRequired() && clientStateSnapshot != null)
+					if (Env.props.SauronsEye && IsPlayStateSynchronizationRequired() && clientStateSnapshot != null && !playStatesSyncChecked)
 					{
 						CheckPlayStatesSync();
 						return;		
@@ -182,7 +183,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				else
 				{
 					// sauron
-					if(Env.props.SauronsEye && telbetoCGSMessage.response.description.Contains("CGS_FAILURE: ") && !telbetoCGSMessage.response.description.Contains("Opponent not found"))
+					if(Env.props.SauronsEye && !playStatesSyncChecked && telbetoCGSMessage.response.description.Contains("CGS_FAILURE: ") && !telbetoCGSMessage.response.description.Contains("Opponent not found"))
 					{
 						CheckPlayStatesSync();
 						return;
@@ -219,6 +220,9 @@ namespace Zenmetor.ContractKiller3.Game.Server
 					telbetoCGSMessage.response.errorType = ErrorType.RESOLVE_CONFLICT_ERROR;
 					return;
 				}
+
+				playStatesSyncChecked = true;
+				cmdSync = null;
 			};
 			cmdSync.Send();
 		}
