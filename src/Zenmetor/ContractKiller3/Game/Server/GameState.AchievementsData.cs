@@ -140,7 +140,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 		
 		public override float GetPercentage(string achievementParameter)
 		{
-			return ElementExist(achievementParameter) ? 100f : 0f;
+			return (_strings != null && ElementExist(achievementParameter)) ? 100f : 0f;
 		}
 		
 		private bool ElementExist(string element)
