@@ -51,12 +51,13 @@ namespace Zenmetor.ContractKiller3
 
     protected virtual void OnDestruct(DestructibleActor actor, IWeapon weapon, DamageDescription damage, Hitable hitable)
     {
+      var prefab = DestructedPrefab;
       if (damage.stun)
       {
-        DestructedPrefab = DisabledPrefab;
+        prefab = DisabledPrefab;
       }
 
-      var go = UnityEngine.Object.Instantiate(DestructedPrefab,
+      var go = UnityEngine.Object.Instantiate(prefab,
         actor.transform.position,
         actor.transform.rotation) as GameObject;
 
