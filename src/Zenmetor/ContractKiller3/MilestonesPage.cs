@@ -16,6 +16,7 @@ namespace Zenmetor.ContractKiller3
         public LabelLocalization statusLabel;
         private List<PVPEventRewardRef> _rewards;
         private List<GameObject> _plates;
+        private List<GameObject> _rewardPlates = new List<GameObject>();
         private UIScrollView _scrollView;
         private UIGrid _uiGrid;
         private PVPEventRef.EventType _eventType;
@@ -41,6 +42,11 @@ namespace Zenmetor.ContractKiller3
                     break;
             }
 
+            foreach (GameObject go in _rewardPlates)
+            {
+                DestroyImmediate(go);
+            }
+            _rewardPlates.Clear();
             for (int i = _rewards.Count - 1; i >= 0; i--)
             {
                 PVPEventRewardRef reward = _rewards[i];
@@ -134,6 +140,7 @@ namespace Zenmetor.ContractKiller3
             long score = reward.score;
             bool earned = pEarned >= score;
             GameObject goodies = Utils.Instantiate(RewardsPlatePrefab);
+            _rewardPlates.Add(goodies);
             Utils.PlaceUnderAndApplyLayer(goodies, _uiGrid.transform);
             PVPEventScoreRewardsPlate plate = goodies.GetComponent<PVPEventScoreRewardsPlate>();
             plate.Init(reward.store_item_ids, earned, grand, score, _scrollView, _eventType);
