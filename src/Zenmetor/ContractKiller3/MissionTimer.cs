@@ -12,6 +12,7 @@ namespace Zenmetor.ContractKiller3
         private DateTime _targetTime;
         private bool _timerUpdated;
         private bool _useServerTime;
+        private bool _wasActive;
 
         public void Awake()
         {
@@ -40,13 +41,17 @@ namespace Zenmetor.ContractKiller3
         public void OnObjectiveResult(ObjectiveResult result)
         {
             this._active = false;
+            this._wasActive = false;
         }
 
         public void OnPauseFinished()
         {
             if (!this._useServerTime)
             {
-                this.Start();
+                if (this._wasActive)
+                {
+                    this.Start();
+                }
                 DateTime currentTime = this.GetCurrentTime();
                 this._targetTime = this._targetTime.Add(currentTime - this._pausedTime);
             }
@@ -56,6 +61,7 @@ namespace Zenmetor.ContractKiller3
         {
             if (!this._useServerTime)
             {
+                this._wasActive = this._active;
                 this.Stop();
                 this._pausedTime = this.GetCurrentTime();
             }
