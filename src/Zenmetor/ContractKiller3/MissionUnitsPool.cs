@@ -70,6 +70,7 @@ namespace Zenmetor.ContractKiller3
 
 		public override void ReturnUnit(Unit unit)
 		{
+			if(_units != null)
 			foreach(var allUnits in _units.Values)
 			{
 				var cachedUnit = allUnits.Find((u)=>{ return u.unit == unit; });
