@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Zenmetor.ContractKiller3.Model
@@ -17,7 +18,7 @@ namespace Zenmetor.ContractKiller3.Model
             boss_sets = new List<BossLevelSettings>();
             for (var i = 0; i < sets.Length; ++i)
             {
-                var floats = sets[i].Split(',').Select(s => float.Parse(s)).ToArray();
+                var floats = sets[i].Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
                 if (floats.Length >= 3)
                 {
                     var set = new BossLevelSettings(floats[0], floats[1], floats[2]);
