@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -10,7 +11,7 @@ namespace Zenmetor.ContractKiller3.Model {
 
     public override void CacheReference(IReference reference) {
       base.CacheReference(reference);
-      _valuesPerTierList = values_per_tier.HumanListToArray().Select(s => float.Parse(s)).ToList();
+      _valuesPerTierList = values_per_tier.HumanListToArray().Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToList();
     }
 
     public float GetValueForTier(int tier) {
