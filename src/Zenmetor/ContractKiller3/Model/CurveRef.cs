@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3.Model
@@ -20,8 +21,8 @@ namespace Zenmetor.ContractKiller3.Model
 			foreach (string key in keysFirstCoordinates)
 			{
 				string[] values = key.Split(new char[] { ',' });
-				float x = float.Parse(values[0].Trim());
-				float y = float.Parse(values[1].Trim());
+				float x = float.Parse(values[0].Trim(), CultureInfo.InvariantCulture);
+				float y = float.Parse(values[1].Trim(), CultureInfo.InvariantCulture);
 				curve.AddKey(new Keyframe(x, y));
 			}
 			return curve;
