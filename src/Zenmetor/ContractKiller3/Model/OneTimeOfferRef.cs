@@ -92,7 +92,7 @@ namespace Zenmetor.ContractKiller3.Model {
     }
 
     private MonetizationType GetMonetizationType(string hasMonetized) {
-      if (string.IsNullOrEmpty(has_monetized)) {
+      if (string.IsNullOrEmpty(hasMonetized)) {
         return MonetizationType.Any;
       }
       return (MonetizationType)System.Enum.Parse(typeof(MonetizationType), hasMonetized, true);
