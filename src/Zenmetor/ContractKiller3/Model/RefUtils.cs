@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -44,7 +45,7 @@ namespace Zenmetor.ContractKiller3.Model {
     }
 
     public static float GetFloat(IReference reference, string id) {
-      return float.Parse(GetString(reference, id));
+      return float.Parse(GetString(reference, id), CultureInfo.InvariantCulture);
     }
 
     public static int GetInt(IReference reference, string id) {
@@ -67,7 +68,7 @@ namespace Zenmetor.ContractKiller3.Model {
     }
 
     public static List<float> GetListOfFloat(IReference reference, string id) {
-      return GetListOfString(reference, id).ConvertAll(s => float.Parse(s.Replace(',', '.')));
+      return GetListOfString(reference, id).ConvertAll(s => float.Parse(s.Replace(',', '.'), CultureInfo.InvariantCulture));
     }
 
     public static ShieldRef GetDefeatShield(IReference reference) {
