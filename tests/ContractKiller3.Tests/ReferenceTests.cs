@@ -11,6 +11,7 @@ public class ReferenceTests
 {
 	private const string Override =
 		"<overrides>" +
+		"<patch id=\"no_such_setting\"><timing start=\"2000-01-01T00:00:00Z\" end=\"2100-01-01T00:00:00Z\"/><set property=\"value\" value=\"1\"/></patch>" +
 		"<patch id=\"energy_max_bars\"><timing start=\"2000-01-01T00:00:00Z\" end=\"2100-01-01T00:00:00Z\"/><set property=\"value\" value=\"15\"/></patch>" +
 		"<patch id=\"energy_restore_time\"><timing start=\"2000-01-01T00:00:00Z\" end=\"2001-01-01T00:00:00Z\"/><set property=\"value\" value=\"1\"/></patch>" +
 		"</overrides>";

@@ -64,6 +64,10 @@ namespace Zenmetor.ContractKiller3.Model
             foreach (PatchingSchedule.Patch patch in patchingSchedule.patches)
             {
                 EntityRef entity = Get<EntityRef>(patch.id);
+                if (entity == null)
+                {
+                    continue;
+                }
                 foreach (KeyValuePair<string, string> property in patch.properties)
                 {
                     Type memberType = GetMemberType(entity.GetType(), property.Key);
