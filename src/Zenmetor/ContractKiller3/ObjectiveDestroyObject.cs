@@ -111,7 +111,9 @@ namespace Zenmetor.ContractKiller3
             var objectiveParameter = missionRef.objective_parameter;
 
             NeedCalculatePrice = IsPrice(objectiveParameter);
-            ObjectsTotalCount = NeedCalculatePrice ? ParcePrice(objectiveParameter) : 0;
+            int parsedCount;
+            int.TryParse(objectiveParameter, out parsedCount);
+            ObjectsTotalCount = NeedCalculatePrice ? ParcePrice(objectiveParameter) : parsedCount;
 
             _availableExplosions = new List<string>();
             if (!string.IsNullOrEmpty(missionRef.objective_parameter2))
