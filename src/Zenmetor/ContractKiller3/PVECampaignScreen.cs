@@ -559,7 +559,9 @@ namespace Zenmetor.ContractKiller3
 
             Env.SyncMailLeaderboards(null);
             
-            _delayedInitAction.InvokeEvent(this);
+            var delayedInitAction = _delayedInitAction;
+            _delayedInitAction = null;
+            delayedInitAction.InvokeEvent(this);
 		}
 
 	    private MissionNodePlate GetPlate(string missionId)
