@@ -171,6 +171,7 @@ namespace Zenmetor.ContractKiller3
 			}, delegate
 			{
 				DialogWait.HideModal();
+				Env.netflow.EnableAutoResolver();
 				Env.gameAnalytics.PROG__MATCH_MAKING_FAIL(Calculator.FindOpponentFailReason.NOT_ENOUGH_MONEY);
 			});
 		}
