@@ -452,7 +452,7 @@ namespace Zenmetor.ContractKiller3
                 {
                     base.transform.rotation = this._angleDamper.GetRotation(targetNode.transform.forward);
                 }
-                else if (arriveInProgress || ((targetNode != null && targetNode.Frontline == this._currentNode.Frontline) || this._isRunningBetweenRooms))
+                else if (arriveInProgress || ((targetNode != null && this._currentNode != null && targetNode.Frontline == this._currentNode.Frontline) || this._isRunningBetweenRooms))
                 {
                     base.transform.rotation = this._angleDamper.GetRotation((center - base.transform.position).normalized);
                 }
