@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Destructible;
 using UnityEngine;
@@ -181,8 +182,8 @@ namespace Zenmetor.ContractKiller3
             Protagonist.travelingBehaviour.travelFinishedEvent += TravelingToNodeFinished;
             TravelingToNodeFinished(Protagonist.travelingBehaviour.CurrentNode);
 
-            _timeToSpecialIdleMin = float.Parse(Model.PlayerRef.GetString(Env.play.reference, "player_idle_special_time_min"));
-            _timeToSpecialIdleMax = float.Parse(Model.PlayerRef.GetString(Env.play.reference, "player_idle_special_time_max"));
+            _timeToSpecialIdleMin = float.Parse(Model.PlayerRef.GetString(Env.play.reference, "player_idle_special_time_min"), CultureInfo.InvariantCulture);
+            _timeToSpecialIdleMax = float.Parse(Model.PlayerRef.GetString(Env.play.reference, "player_idle_special_time_max"), CultureInfo.InvariantCulture);
             yield return new WaitForEndOfFrame();
 
             CreateAndInitStateMachine();
@@ -317,8 +318,8 @@ namespace Zenmetor.ContractKiller3
         private void InitPlayer(PlayerUnit player)
         {
             player.destructible.maxHP = Env.play.GetEquippedBaseDescriptor().player_health;
-            (player.destructible as PlayerDestructible).damage_multiplier_on_side_run = float.Parse(Model.PlayerRef.GetString(Env.play.reference, "damage_multiplier_on_side_run"));
-            (player.destructible as PlayerDestructible).damage_multiplier_on_forward_run = float.Parse(Model.PlayerRef.GetString(Env.play.reference, "damage_multiplier_on_forward_run"));
+            (player.destructible as PlayerDestructible).damage_multiplier_on_side_run = float.Parse(Model.PlayerRef.GetString(Env.play.reference, "damage_multiplier_on_side_run"), CultureInfo.InvariantCulture);
+            (player.destructible as PlayerDestructible).damage_multiplier_on_forward_run = float.Parse(Model.PlayerRef.GetString(Env.play.reference, "damage_multiplier_on_forward_run"), CultureInfo.InvariantCulture);
         }
 
         private void InitArmor(PlayerUnit player)
