@@ -124,8 +124,9 @@ namespace Zenmetor.ContractKiller3 {
                 RemoveFromUpdateQue();
                 _animationBehaviour.baseLayerTransitionTagEventStart -= OnComplete;
                 _animationBehaviour.BaseLayerAction = 0;
-                _onComplete();
+                var onComplete = _onComplete;
                 _onComplete = null;
+                onComplete();
                 if (tagID == END_THROW_TAG) {
                     _prepareStateEnded = false;
                 }
