@@ -5,8 +5,8 @@ namespace Zenmetor.ContractKiller3
 {	
 	public class PlayerTransparencyController : MonoBehaviour
 	{
-		public Shader shaderOpaque = Shader.Find ("CK3/Bumped Specular with RealLights");
-		public Shader shaderTransparent = Shader.Find ("CK3/Bumped Specular Transparent with RealLights");
+		public Shader shaderOpaque;
+		public Shader shaderTransparent;
 		public Transform Head;
 		public List<Material> Materials = new List<Material>();
 
@@ -42,6 +42,14 @@ namespace Zenmetor.ContractKiller3
 		{
 			CloneMaterials();
 			ClearEffect();
+		}
+
+		private void Awake()
+		{
+			if (shaderOpaque == null)
+				shaderOpaque = Shader.Find ("CK3/Bumped Specular with RealLights");
+			if (shaderTransparent == null)
+				shaderTransparent = Shader.Find ("CK3/Bumped Specular Transparent with RealLights");
 		}
 
 		private void Start()
