@@ -99,13 +99,13 @@ namespace Zenmetor.ContractKiller3
 		}
 		protected override void OnDestroy ()
 		{
-			_throwingBehaviour.Cleanup();
+			if (_throwingBehaviour != null) _throwingBehaviour.Cleanup();
 			_throwingBehaviour = null;
-			_nodeArrivalBehaviour.Cleanup();
+			if (_nodeArrivalBehaviour != null) _nodeArrivalBehaviour.Cleanup();
 			_nodeArrivalBehaviour = null;
-			_leaveNodeBehaviour.Cleanup();
+			if (_leaveNodeBehaviour != null) _leaveNodeBehaviour.Cleanup();
 			_leaveNodeBehaviour = null;
-			_reactionBehaviour.Cleanup();
+			if (_reactionBehaviour != null) _reactionBehaviour.Cleanup();
 			_reactionBehaviour = null;
 			base.OnDestroy ();
 		}
