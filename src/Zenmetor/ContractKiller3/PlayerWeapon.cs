@@ -27,6 +27,8 @@ namespace Zenmetor.ContractKiller3
 		private float _criticalHitCooldownTimer;
 		private WeaponAnimationPlayer _weaponAnimationPlayer;
 		private AccuracyDataSet _accuracyHip, _accuracyZoom;
+		private Action _scopeShotHandler;
+		private Action<bool> _scopeSetShootingHandler;
 		
 		protected float _currentHeatTime;
 		protected bool _isOverheated;
@@ -109,6 +111,8 @@ namespace Zenmetor.ContractKiller3
 
 			if(HudScope != null)
 			{
+				ShotOccured -= _scopeShotHandler;
+				SetShooting -= _scopeSetShootingHandler;
 				DestroyImmediate(HudScope);
 			}
 
@@ -136,8 +140,10 @@ namespace Zenmetor.ContractKiller3
 			{
 				scopeShooting.Init(descriptor.fire_type, fireRate, Mathf.Max(descriptor.delay_before_start_shooting,
 					descriptor.charges_per_second > 0 ? descriptor.max_charges / descriptor.charges_per_second : 0));
-				ShotOccured += () => scopeShooting.ShotOccured(zoomMode);
-				SetShooting += (bool isShooting) => scopeShooting.SetShooting(isShooting, zoomMode);
+				_scopeShotHandler = () => scopeShooting.ShotOccured(zoomMode);
+				ShotOccured += _scopeShotHandler;
+				_scopeSetShootingHandler = (bool isShooting) => scopeShooting.SetShooting(isShooting, zoomMode);
+				SetShooting += _scopeSetShootingHandler;
 			}
 
 			have_scope = descriptor.have_scope;
