@@ -84,8 +84,10 @@ namespace Zenmetor.ContractKiller3
                 _oldWeapon = weapon;
                 base.weapon = value;
                 if(weapon != null)
+                {
                     (weapon as PlayerWeapon).ShotOccured += this.OnShotOccured;
-                GameMessenger.Get<MessageAccuracyDataSetChanged>().Send((weapon as PlayerWeapon).Accuracy);
+                    GameMessenger.Get<MessageAccuracyDataSetChanged>().Send((weapon as PlayerWeapon).Accuracy);
+                }
 
                 if (ViewState == WeaponViewState.ThirdPerson)
                 {
