@@ -11,14 +11,19 @@ namespace Zenmetor.ContractKiller3
 		private PlayerHandsTransparencyController _hands;
 		private PlayerWeaponBehaviour _weaponBehaviour;
 		
-		public Shader shaderOpaque = Shader.Find ("CK3/Bumped Specular with RealLights");
-		public Shader shaderTransparent = Shader.Find ("CK3/Bumped Specular Transparent with RealLights");
+		public Shader shaderOpaque;
+		public Shader shaderTransparent;
 
 		private List<Material> _clonedMaterials = new List<Material>();
 		private List<Material> _alwaysTransparentMaterials = new List<Material>();
 		
 		public void Start()
 		{
+			if (shaderOpaque == null)
+				shaderOpaque = Shader.Find ("CK3/Bumped Specular with RealLights");
+			if (shaderTransparent == null)
+				shaderTransparent = Shader.Find ("CK3/Bumped Specular Transparent with RealLights");
+
 			CloneMaterials();
 			
 			_player = GameplayController.PlayerController.Protagonist.transform.GetComponent<PlayerTransparencyController>();
