@@ -195,7 +195,8 @@ namespace Zenmetor.ContractKiller3
         void SetPVERewards(RewardRef reward, int missionIntel)
         {
             _pveReward = reward;
-            AAds_Wrapper.Instance._doubleRewardCVAAmount = reward.sc;
+            if (reward != null)
+                AAds_Wrapper.Instance._doubleRewardCVAAmount = reward.sc;
 
             int position = 0;
 
