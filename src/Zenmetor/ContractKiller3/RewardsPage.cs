@@ -17,6 +17,7 @@ public class RewardsPage : MonoBehaviour {
   private List<PVPEventRewardRef> _rewards;
   private UIScrollView _scrollView;
   private UIGrid _uiGrid;
+  private readonly List<GameObject> _plates = new List<GameObject>();
 
   private void Start() {
     _uiGrid.Reposition();
@@ -27,6 +28,13 @@ public class RewardsPage : MonoBehaviour {
     if (_rewards == null) {
       return;
     }
+    foreach (GameObject plate in _plates) {
+      if (plate != null) {
+        plate.transform.parent = null;
+        Destroy(plate);
+      }
+    }
+    _plates.Clear();
     foreach (PVPEventRewardRef reward in _rewards) {
       if (reward.score > 0) {
         continue;
@@ -64,6 +72,7 @@ public class RewardsPage : MonoBehaviour {
 
   private void CreateWeaponPlate(PlayerWeaponRef weapon, StoreItemRef storeItem, long placeFrom, long placeTo) {
     GameObject obj = Utils.LoadAndInstantiate(WEAPON_PLATE_RESOURCE_PATH);
+    _plates.Add(obj);
     Utils.PlaceUnderAndApplyLayer(obj, _uiGrid.transform);
 
     PVPEventWeaponRewardPlate weaponplate = obj.GetComponent<PVPEventWeaponRewardPlate>();
@@ -72,6 +81,7 @@ public class RewardsPage : MonoBehaviour {
 
   private void CreateRewardsPlate(PVPEventRewardRef reward) {
     GameObject obj = Utils.LoadAndInstantiate(REWARDS_PLATE_RESOURCE_PATH);
+    _plates.Add(obj);
     Utils.PlaceUnderAndApplyLayer(obj, _uiGrid.transform);
 
     PVPEventRewardsPlate rewardsPlate = obj.GetComponent<PVPEventRewardsPlate>();
