@@ -191,7 +191,7 @@ namespace Zenmetor.ContractKiller3
 			var frontlines = new List<int>(_frontlines.Keys);
 			for (int front = 0; front < frontlines.Count; front++)
 			{
-				var nodesList = _frontlines[front];
+				var nodesList = _frontlines[frontlines[front]];
 				for (int i = 0; i < nodesList.Count; ++i)
 				{
 					if (spec.IsSatisfied(nodesList[i]))
@@ -209,7 +209,7 @@ namespace Zenmetor.ContractKiller3
 
 			for (int front = 0; front < frontlines.Count; front++)
 			{
-				var nodesList = _frontlines[front];
+				var nodesList = _frontlines[frontlines[front]];
 				for (int i = 0; i < nodesList.Count; ++i)
 				{
 					var node = nodesList[i];
@@ -252,7 +252,7 @@ namespace Zenmetor.ContractKiller3
                 _allnodes = new List<UnitNode>();
 
                 UnytilityExtensions.For(0, _frontlines.Count,
-                    (i) => { _allnodes.AddRange(_frontlines[i]); }
+                    (i) => { _allnodes.AddRange(_frontlines.Values.ElementAt(i)); }
                     );
             }
 
