@@ -108,7 +108,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				_corpses.Remove(corpse);
 			}
-			else if (!_corpses.Contains(corpse) && Units.Exists(u => u != null && u.destructible.isDestructed))
+			else if (!_corpses.Contains(corpse) && System.Array.Exists(GetComponentsInChildren<Unit>(), u => u.destructible.isDestructed))
 			{
 				_corpses.Add(corpse);
 			}
