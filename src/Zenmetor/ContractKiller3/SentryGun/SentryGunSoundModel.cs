@@ -46,6 +46,7 @@ namespace Zenmetor.ContractKiller3.SentryGun
 
         public void Activate()
         {            
+	        if (_activateSoundEffectInstance == null) return;
 	        _activateSoundEffectInstance.position = Position;
             _activateSoundEffectInstance.Play();
         }
@@ -57,46 +58,54 @@ namespace Zenmetor.ContractKiller3.SentryGun
 
         public void SpinUp()
         {
+	        if (_spinUpSoundEffectinstance == null) return;
 	        _spinUpSoundEffectinstance.position = Position;
             _spinUpSoundEffectinstance.Play();
         }
 
         public void SpinDown()
         {
+	        if (_spinDownSoundEffectInstance == null) return;
 	        _spinDownSoundEffectInstance.position = Position;
             _spinDownSoundEffectInstance.Play();
         }
 
         public void StartTurning()
         {
+	        if (_turningSoundEffectInstance == null) return;
 	        _turningSoundEffectInstance.position = Position;
 	        _turningSoundEffectInstance.Play();
         }
 
         public void EndTurning()
         {
+	        if (_turningSoundEffectInstance == null) return;
 	        _turningSoundEffectInstance.Stop();
         }
 
         public void Die()
         {
+	        if (_deathSoundEffectInstance == null) return;
 	        _deathSoundEffectInstance.position = Position;
 	        _deathSoundEffectInstance.Play();
         }
 
         public void StartSteadySpin()
         {
+	        if (_spinSteadySoundEffectInstance == null) return;
 	        _spinSteadySoundEffectInstance.position = Position;
 	        _spinSteadySoundEffectInstance.Play();
         }
 
         public void StopSteadySpin()
         {
+	        if (_spinSteadySoundEffectInstance == null) return;
 	        _spinSteadySoundEffectInstance.Stop();
         }
 
         public void Dispose()
         {
+	        if (_activateSoundEffectInstance == null) return;
 	        _activateSoundEffectInstance.Dispose();
 	        _turningSoundEffectInstance.Dispose();
 	        _spinUpSoundEffectinstance.Dispose();
