@@ -87,6 +87,7 @@ namespace Zenmetor.ContractKiller3.StateMachine.States {
         if (shotsLeft <= 0) {
           model.StartIdle();
           me.messaging.TriggerEvent(BaseEvent<AlertProcessed>.Instance);
+          return;
         }
         me.weapon.MakeStraightShot();
         shotsLeft--;
