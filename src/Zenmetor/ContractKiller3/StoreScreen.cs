@@ -202,7 +202,7 @@ namespace Zenmetor.ContractKiller3
 					return 1;
 				if (a.disable_auto_sorting && !b.disable_auto_sorting)
 					return -1;
-				if (!b.disable_auto_sorting && a.disable_auto_sorting)
+				if (!a.disable_auto_sorting && b.disable_auto_sorting)
 					return 1;
 				if (playRules.CanBeCraftedNow(a)&& !playRules.CanBeCraftedNow(b))
 					return -1;
