@@ -211,7 +211,9 @@ namespace Zenmetor.ContractKiller3 {
             // Scroll towards the first item
             _appearAnimationTime = 0f;
             StopAllCoroutines();
-            StartCoroutine(FocusOn(_plates.First().Item.id, 2000f, false, 10));
+            if (_plates.Count > 0) {
+                StartCoroutine(FocusOn(_plates.First().Item.id, 2000f, false, 10));
+            }
         }
 
         private void PopulateItems() {
