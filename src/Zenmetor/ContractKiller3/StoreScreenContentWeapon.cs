@@ -408,10 +408,9 @@ namespace Zenmetor.ContractKiller3
 
 			if (Env.play.rules.IsStoreItemLockedByChapter(item, Env.serverTime.UtcNow)) 
 			{
-				ChapterRef chapter = null;
+				ChapterRef chapter = Env.play.reference.Find<ChapterRef>(item.Get_locked_by_chapter());
 				if (!Env.localWatchdog.Contains(item.Get_locked_by_chapter()))
 				{
-					chapter = Env.play.reference.Find<ChapterRef>(item.Get_locked_by_chapter());
 					if (chapter != null)
 					{
 						Env.localWatchdog.AddWatchdogItem(chapter.id, chapter.Get_unlock_date_utc());
