@@ -132,12 +132,12 @@ namespace Zenmetor.ContractKiller3 {
 
 		public T AttachElement<T>() where T : UIElement
 		{
-			return AttachElement<T>(typeof(T).ToString());
+			return AttachElement<T>(typeof(T).Name);
 		}
 
 		public T AttachElement<T>(Transform parent) where T : UIElement
 		{
-			return AttachElement<T>(typeof(T).ToString(), parent);
+			return AttachElement<T>(typeof(T).Name, parent);
 		}
 
 		public T AttachPrefab<T>(string prefabPath, Transform parent) where T : UnityEngine.Component
