@@ -13,11 +13,8 @@ namespace Zenmetor.ContractKiller3
         
         public int Compare(Unit x, Unit y)
         {
-            if ((x.transform.position - _basePosition).sqrMagnitude <
-                (y.transform.position - _basePosition).sqrMagnitude)
-                return 1;
-
-            return -1;
+            return (y.transform.position - _basePosition).sqrMagnitude.CompareTo(
+                (x.transform.position - _basePosition).sqrMagnitude);
         }
     }
 }
