@@ -44,6 +44,7 @@ namespace Zenmetor.ContractKiller3
 		private int _firstLockedLevel;
 		private int _maxLevel;
 		private UpgradesIcon _icon;
+		private GameObject _loadingIndicator;
 		private TreeNodePlate _lastClickedPlate;
 		
 		public IUpgradableParameterInfoProvider infoProvider
@@ -512,6 +513,10 @@ namespace Zenmetor.ContractKiller3
 		private void InitItemIcon()
 		{
 			StopCoroutine("IconLoadingCoroutine");
+			if (_loadingIndicator != null)
+			{
+				UnityEngine.Object.Destroy(_loadingIndicator);
+			}
 			StartCoroutine("IconLoadingCoroutine");
 		}
 		
@@ -537,6 +542,7 @@ namespace Zenmetor.ContractKiller3
 				if (packStatus != DLC.AssetBundlePack.Status.UpToDate)
 				{
 					GameObject loadingIndicator = Utils.LoadAndInstantiate("GUI/Common/Prefabs/LoadingIndicator");
+					_loadingIndicator = loadingIndicator;
 					Utils.PlaceUnderAndApplyLayer(loadingIndicator, IconParent);
 					loadingIndicator.transform.SetLocalScale(0.4f);
 					wasLoading = true;
