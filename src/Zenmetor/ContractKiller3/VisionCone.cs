@@ -66,9 +66,11 @@ namespace Zenmetor.ContractKiller3
 				// do  x-coordinate to determine what part of circle it is in
 				
 				// so multiply both inequalities by A to avoid unnecessary division
-				if (_accessoryAngleTan * (myDirection.x - _visibleBaseWidth) > myDirection.z)
+				float localX = Vector3.Dot(myDirection, new Vector3(normalizedForward.z, 0, -normalizedForward.x));
+				float localZ = Vector3.Dot(myDirection, normalizedForward);
+				if (_accessoryAngleTan * (localX - _visibleBaseWidth) > localZ)
 					return false;
-				if (-_accessoryAngleTan * (myDirection.x + _visibleBaseWidth) > myDirection.z)
+				if (-_accessoryAngleTan * (localX + _visibleBaseWidth) > localZ)
 					return false;
 			}
 
