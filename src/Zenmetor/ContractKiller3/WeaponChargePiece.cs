@@ -6,16 +6,20 @@ namespace Zenmetor.ContractKiller3
     public class WeaponChargePiece : ProgressDot<UIWidget>
     {
         private int _maxWidth;
+        private int _markedWidth;
+        private int _unmarkedWidth;
 
         public void SetWidth(int width)
         {
             if (_maxWidth == 0)
             {
                 _maxWidth = Mathf.Max(Marked.width, Unmarked.width);
+                _markedWidth = Marked.width;
+                _unmarkedWidth = Unmarked.width;
             }
 
-            Marked.width = Marked.width * width / _maxWidth;
-            Unmarked.width = Unmarked.width * width / _maxWidth;
+            Marked.width = _markedWidth * width / _maxWidth;
+            Unmarked.width = _unmarkedWidth * width / _maxWidth;
         }
     }
 }
