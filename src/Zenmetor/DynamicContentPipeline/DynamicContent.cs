@@ -177,7 +177,14 @@ namespace Zenmetor.DynamicContentPipeline
 				return;
 			}
 			var doc = new XmlDocument();
-			doc.LoadXml(System.Text.Encoding.UTF8.GetString(data));
+			try
+			{
+				doc.LoadXml(System.Text.Encoding.UTF8.GetString(data));
+			}
+			catch (XmlException)
+			{
+				return;
+			}
 			XmlElement root = doc.DocumentElement;
 			forcedUpdateURL = root.GetAttribute("url");
 			forcedUpdateConfirmedOnline = true;
