@@ -172,6 +172,11 @@ namespace Zenmetor.UIAnimation
 
 			Stop();
 
+			foreach (var entry in this.nodes)
+			{
+				entry.Value.Reset();
+			}
+
 			isPlaying = true;
 		}
 
