@@ -77,7 +77,8 @@ namespace Zenmetor.UIAnimation
 
                     if (c == '[')
                     {
-                        var extraLength = _text[_readyText.Length] == '-' ? 2 : 7;
+                        var close = _text.IndexOf(']', _readyText.Length);
+                        var extraLength = close >= 0 ? close - _readyText.Length + 1 : 0;
                         _readyText += _text.Substring(_readyText.Length, extraLength);
                     }
                 }
