@@ -51,6 +51,7 @@ namespace Zenmetor.ContractKiller3.Drone
 
         public void Activate()
         {
+            if (_activateEffectInstance == null) return;
             // drone activation sound effect
             _activateEffectInstance.position = Position;
             _activateEffectInstance.Play();     
@@ -62,6 +63,7 @@ namespace Zenmetor.ContractKiller3.Drone
         /// </summary>
         public void StartIdle()
         {
+            if (_idleEffectInstance == null) return;
             _currentPlayingEffect = _idleEffectInstance;
             _idleEffectInstance.Play();
         }
@@ -72,6 +74,7 @@ namespace Zenmetor.ContractKiller3.Drone
         /// </summary>
         public void StopIdle()
         {
+            if (_idleEffectInstance == null) return;
             _idleEffectInstance.Stop();          
         }
 
@@ -81,6 +84,7 @@ namespace Zenmetor.ContractKiller3.Drone
         /// </summary>
         public void StartMove()
         {          
+            if (_moveEffectInstance == null) return;
             _currentPlayingEffect = _moveEffectInstance;
             _moveEffectInstance.Play();
         }
@@ -91,6 +95,7 @@ namespace Zenmetor.ContractKiller3.Drone
         /// </summary>
         public void StopMove()
         {
+            if (_moveEffectInstance == null) return;
             _moveEffectInstance.Stop();       
         }
 
@@ -100,6 +105,7 @@ namespace Zenmetor.ContractKiller3.Drone
         /// </summary>
         public void Shoot()
         {
+            if (_shootEffect == null) return;
             _shootEffect.Play(Position);
         }
 
@@ -109,12 +115,14 @@ namespace Zenmetor.ContractKiller3.Drone
         /// </summary>
         public void Die()
         {
+            if (_deathSoundEffectInstance == null) return;
             _deathSoundEffectInstance.position = Position;
             _deathSoundEffectInstance.Play();        
         }
 
         public void Dispose()
         {
+            if (_idleEffectInstance == null) return;
             _idleEffectInstance.Dispose();
             _moveEffectInstance.Dispose();      
             _shootEffect.Dispose();
@@ -124,6 +132,7 @@ namespace Zenmetor.ContractKiller3.Drone
 
         public void Update()
         {
+            if (_currentPlayingEffect == null) return;
             _currentPlayingEffect.position = Position;
         }
     }
