@@ -113,6 +113,7 @@ namespace Zenmetor.ContractKiller3.AI.Humanoid
         public void Deactivate()
         {
             _onShot = null;
+            _animatorTools.animator.SetBool(FIRING_FLAG, false);
 
             _animatorTools.TweenLayerWeight(FIRING_LAYER_INDEX, 0.0f, FIRING_LAYER_TWEEN_DURATION);
             _animatorTools.animator.speed = 1.0f;
