@@ -5,8 +5,8 @@ namespace Zenmetor.ContractKiller3 {
     
     public class PlayerHandsTransparencyController : MonoBehaviour, Message.ISubscriber, MessageHUDState.ISubscriber
     {
-        public Shader shaderOpaque = Shader.Find ("CK3/Bumped Specular with RealLights");
-        public Shader shaderTransparent = Shader.Find ("CK3/Bumped Specular Transparent with RealLights");
+        public Shader shaderOpaque;
+        public Shader shaderTransparent;
         public List<Material> Materials = new List<Material>();
         public float ChangeTime = 0.15f;
 
@@ -19,6 +19,11 @@ namespace Zenmetor.ContractKiller3 {
 
         private void Awake()
         {
+            if (shaderOpaque == null)
+                shaderOpaque = Shader.Find ("CK3/Bumped Specular with RealLights");
+            if (shaderTransparent == null)
+                shaderTransparent = Shader.Find ("CK3/Bumped Specular Transparent with RealLights");
+
             CloneMaterials();
 
             GameMessenger.Get<MessageHUDState>().Subscribe(this);
