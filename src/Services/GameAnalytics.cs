@@ -439,7 +439,7 @@ namespace Services
 			{
 				ad_guid = context.itemRef != null ? Calculator.GetCVAOfferGUID(context.itemRef.id) : string.Empty
 			};
-			Calculator.SetCVAOfferGUID(context.itemId, string.Empty);
+			Calculator.SetCVAOfferGUID(context.itemRef != null ? context.itemRef.id : context.itemId, string.Empty);
 
 			if (!string.IsNullOrEmpty(adContext.ad_guid))
 			{
