@@ -179,12 +179,7 @@ namespace Zenmetor.ContractKiller3
 
         private void ShowLeaderboardEntries()
         {
-            for (int i = _uiGrid.transform.childCount - 1; i >= 0; i--)
-            {
-                Transform oldPlate = _uiGrid.transform.GetChild(i);
-                oldPlate.SetParent(null);
-                Object.Destroy(oldPlate.gameObject);
-            }
+            _uiGrid.transform.DestroyChilds();
             foreach (RankedLeaderboardEntry entry in _allEntries)
             {
                 CreateLeaderboardPlate(entry);
