@@ -13,14 +13,14 @@ namespace Zenmetor.UIAnimation
 		private PropertyInfo _propertyInfo;
 		private FieldInfo _fieldInfo;
 
-		public UIAnimationAlpha Setup(Component component, string field, Type from, Type to, float delay, float duration, Interpolators.EasingType easingType)
+		public UIAnimationCustomField<Type> Setup(Component component, string field, Type from, Type to, float delay, float duration, Interpolators.EasingType easingType)
 		{
 			this.component = component;
 			this.field = field;
 			this.from = from;
 			this.to = to;
 
-			return Setup(delay, duration, easingType) as UIAnimationAlpha;
+			return Setup(delay, duration, easingType) as UIAnimationCustomField<Type>;
 		}
 
 		protected override void OnPlay()
