@@ -39,9 +39,9 @@ namespace Zenmetor.ContractKiller3
         {
             if (target != null)
             {
+                _conflictedAnimation = target.gameObject.GetComponent<UIAnimationShaderSelflum>();
                 _animation = target.gameObject.AddComponent<UIAnimationShaderSelflum>();
                 _animation.revertMaterialAtTheEnd = false;
-                _conflictedAnimation = target.gameObject.GetComponent<UIAnimationShaderSelflum>();
             }
         }
     }
