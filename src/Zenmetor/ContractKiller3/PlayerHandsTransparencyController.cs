@@ -25,12 +25,11 @@ namespace Zenmetor.ContractKiller3 {
                 shaderTransparent = Shader.Find ("CK3/Bumped Specular Transparent with RealLights");
 
             CloneMaterials();
-
-            GameMessenger.Get<MessageHUDState>().Subscribe(this);
         }
 
         private void OnEnable()
         {
+            GameMessenger.Get<MessageHUDState>().Subscribe(this);
             StartAppearance();
         }
 
