@@ -82,7 +82,6 @@ namespace Zenmetor.ContractKiller3
         protected void HideAll() {
             hud.Hands.Hide();
             hud.Arrow.Hide();
-            hud.Message.HideImmediate();
 
             if (hud.Message != null) {
                 hud.Message.HideImmediate();
@@ -102,7 +101,6 @@ namespace Zenmetor.ContractKiller3
         protected void ShowAll() {
             hud.Hands.Hide();
             hud.Arrow.Hide();
-            hud.Message.HideImmediate();
 
             if (hud.Message != null) {
                 hud.Message.HideImmediate();
@@ -158,11 +156,11 @@ namespace Zenmetor.ContractKiller3
         }
 
         protected void LockRotation() {
-            hud.TouchInput.SetLocked(false);
+            hud.TouchInput.SetLocked(true);
         }
 
         protected void UnlockRotation() {
-            hud.TouchInput.SetLocked(true);
+            hud.TouchInput.SetLocked(false);
         }
     }
 }
