@@ -67,6 +67,7 @@ namespace Zenmetor.ContractKiller3.StateMachine.States {
               reactionTriggered = true;
               break;
           }
+          t.Return();
         }
       }
       if (!reactionTriggered) {
