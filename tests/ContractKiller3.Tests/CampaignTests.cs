@@ -142,6 +142,24 @@ public class CampaignTests
 		Game.StopServices();
 	}
 
+	// The mission's hands fade out in the scope, also after their object was disabled and enabled again.
+	[Fact]
+	public void HandsFadeOutWhenTheHUDZoomsAfterTheirObjectWasReenabled()
+	{
+		Game.NewPlayer();
+		Game.Start();
+		var hands = new GameObject("Hands").AddComponent<PlayerHandsTransparencyController>();
+		hands.gameObject.SetActive(false);
+		hands.gameObject.SetActive(true);
+		Engine.RunFrames(30);
+		Assert.Equal(1f, hands.Alpha);
+
+		GameMessenger.Get<MessageHUDState>().Send(HUDState.Zoomed);
+		Engine.RunFrames(30);
+		Assert.Equal(0f, hands.Alpha);
+		Game.StopServices();
+	}
+
 	// Play.FinishMission reads the objective of the GameScene, which is not written: the test sends the offline server's
 	// finishMission itself and hands its answer to Play.OnFinishMissionCommandComplete, as FinishMission does.
 	[Fact]

@@ -27,6 +27,37 @@ public class UIAnimationTests
 	}
 
 	[Fact]
+	public void CustomFieldSetupChainsToPlayAndAnimatesTheNamedMember()
+	{
+		Engine.Reset();
+		Engine.rethrowExceptions = true;
+		var go = new GameObject("Icon");
+		go.AddComponent<UIAnimationCustomFieldVector3>().Setup(go.transform, "localScale", Vector3.zero, new Vector3(2, 2, 2), 0f, 0.25f, Interpolators.EasingType.Linear).Play();
+
+		Engine.RunFrames(30);
+		Assert.Equal(new Vector3(2, 2, 2), go.transform.localScale);
+	}
+
+	// A pressed button's selflum animation plays on a target that had none of its own.
+	[Fact]
+	public void PressedSelflumButtonPlaysItsTargetsAnimation()
+	{
+		Engine.Reset();
+		Engine.rethrowExceptions = true;
+		var target = new GameObject("Icon");
+		var go = new GameObject("Button");
+		go.SetActive(false);
+		var button = go.AddComponent<Zenmetor.ContractKiller3.UIButtonSelflum>();
+		button.target = target;
+		button.multiplier = 2f;
+		button.transition = 0.25f;
+		go.SetActive(true);
+
+		go.SendMessage("OnPress", true);
+		Assert.True(target.GetComponent<UIAnimationShaderSelflum>().isPlaying);
+	}
+
+	[Fact]
 	public void EveryEasingStartsAtZeroAndEndsAtOne()
 	{
 		Engine.Reset();
